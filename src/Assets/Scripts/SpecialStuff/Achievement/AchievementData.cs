@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu]
+public class AchievementData : ScriptableObject
+{
+    public Achievement[] achievementList;
+}

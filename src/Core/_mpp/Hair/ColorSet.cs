@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[CreateAssetMenu]
+public class ColorSet: ScriptableObject {
+    public Color[] Colors;
+}
