@@ -155,12 +155,12 @@ public class HintService : MonoBehaviour
             return false;
         }
 
-        if (p_step.RequiredPimpleType != m_gameManager.GetCurrentPimpleType() && p_step.RequiredPimpleType != PimpleType.Any)
+        if (p_step.RequiredPimpleType != m_gameManager.GetCurrentPimpleType() && p_step.RequiredPimpleType != Pimple.None)
         {
             return false;
         }
 
-        if (p_step.RequiredPimpleType != PimpleType.Any && !m_gameManager.HasActivePimple())
+        if (p_step.RequiredPimpleType != Pimple.None && !m_gameManager.HasActivePimple())
         {
             return false;
         }
@@ -185,7 +185,7 @@ public class HintService : MonoBehaviour
 
     public void FinalizePimple()
     {
-        if (m_gameManager.GetCurrentPimpleType() != PimpleType.Any)
+        if (m_gameManager.GetCurrentPimpleType() != Pimple.None)
         {
             m_currentStep = m_currentItem.Steps.Length - 1;
         }

@@ -210,7 +210,7 @@ public class OnboardingService : HintService, ITouchReceiver
 
     public bool OnTouchesBegan(List<TouchEvent> p_touchIndices)
     {
-        if (m_cameraManager.CurrentZoom == CameraZoom.CameraZoom10X && !IsPointerOverUIObject())
+        if (m_cameraManager.CurrentZoom == ZoomLevel.First && !IsPointerOverUIObject())
         {
             TouchEvent touch;
             touch = new TouchEvent();

@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using PimpleData;
 using UnityEngine;
-using MiniJSON;
 
 /// <summary>
 /// The Game Manager script tasked with the following things:

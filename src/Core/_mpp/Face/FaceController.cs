@@ -79,7 +79,7 @@ public class FaceController : MonoBehaviour {
 
 				if(fWillBlinkVal < -3f) {
 					if(m_viewController != null)
-						m_faceAnimator.SetInteger("Mood", Random.Range((int)m_viewController.GetMood(), (int)MoodType.Count));
+						m_faceAnimator.SetInteger("Mood", Random.Range((int)m_viewController.GetMood(), (int)FaceMood.Count));
 
 					m_faceAnimator.SetFloat("EmoteTimer", Random.Range(m_minTimeBetweenIdleEmote, m_maxTimeBetweenIdleEmote));
 					m_bIsMoody = false;

@@ -1,0 +1,7 @@
+public enum TarLength
+{
+    None = 0,
+    Short,
+    Medium,
+    Long,
+}

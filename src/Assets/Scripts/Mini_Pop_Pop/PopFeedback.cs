@@ -1,0 +1,7 @@
+public enum PopFeedback
+{
+    Unpopped,
+    Popped,
+    Failed,
+    Completed,
+}

@@ -1,0 +1,7 @@
+public enum FaceMood
+{
+    Down,
+    Neutral,
+    Happy,
+    Count,
+}

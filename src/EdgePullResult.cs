@@ -1,0 +1,7 @@
+public enum EdgePullResult
+{
+    NotTouchingAnEdge,
+    NotPullingAwayFromCenter,
+    EdgeIsUsedAlready,
+    SuccessfulPull,
+}

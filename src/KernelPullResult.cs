@@ -1,0 +1,7 @@
+public enum KernelPullResult
+{
+    NotTouchingAnActiveKernel,
+    KernelAlreadyFullyMoved,
+    SuccessfulPull,
+    SuccessfulPullToFullMovement,
+}

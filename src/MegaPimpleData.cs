@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class MegaPimpleData
+{
+    public GameObject UseablePrefab;
+    public bool WillSpawnBeforeLevel6;
+}

@@ -1,0 +1,6 @@
+public enum BGM
+{
+    Title,
+    Main,
+    Mega,
+}

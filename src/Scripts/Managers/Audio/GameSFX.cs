@@ -1,0 +1,5 @@
+public enum GameSFX
+{
+    Good,
+    Bad,
+}

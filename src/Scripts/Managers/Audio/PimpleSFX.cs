@@ -1,0 +1,23 @@
+public enum PimpleSFX
+{
+    WhiteheadMid,
+    WhiteheadOut,
+    MegaWHOut,
+    BlackheadInit,
+    BlackheadMid,
+    BlackheadOut,
+    NuttyMid,
+    NuttyOut,
+    NuttySplat,
+    EasyCheeseOut,
+    Scab,
+    TwinOut,
+    TwinSmallOut,
+    TarIntro,
+    TarOut,
+    CraterSqueeze,
+    CraterStretch,
+    CraterOut,
+    IcebergMid,
+    IcebergOut,
+}

@@ -1,0 +1,10 @@
+public enum VoiceSFX
+{
+    HumanGood,
+    HumanBad,
+    HumanSurprised,
+    HumanAnnoyed,
+    HumanSigh,
+    HumanLaugh,
+    HairSwipe,
+}

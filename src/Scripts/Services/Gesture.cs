@@ -1,0 +1,7 @@
+public enum Gesture
+{
+    None,
+    Tap,
+    Squeeze,
+    Drag,
+}

@@ -1,0 +1,11 @@
+public enum GestureTarget
+{
+    None,
+    Pimple,
+    RandomHair,
+    Top,
+    Bottom,
+    Menu,
+    ViewControls,
+    ZoomButton,
+}

@@ -1,0 +1,6 @@
+[System.Serializable]
+public struct OnboardingItem
+{
+    public string Key;
+    public OnboardingStep[] Steps;
+}

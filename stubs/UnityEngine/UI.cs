@@ -1,0 +1,199 @@
+// Stand-in for Unity's UI: Canvas, CanvasGroup, UnityEngine.UI (Graphic, Image, Button, Toggle),
+// UnityEngine.Events and UnityEngine.EventSystems, TextMeshPro's text and Anima2D's SpriteMeshInstance.
+// They hold their values; no touch is over UI unless the start says so (EngineHost.PointerOverUI).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+
+    public class Canvas : Behaviour
+    {
+        public int sortingOrder;
+        public RenderMode renderMode;
+        public Camera worldCamera;
+        public float scaleFactor = 1f;
+    }
+
+    public class CanvasGroup : Behaviour
+    {
+        public float alpha = 1f;
+        public bool interactable = true, blocksRaycasts = true, ignoreParentGroups;
+    }
+}
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 p_arg0);
+
+    [Serializable]
+    public class UnityEvent
+    {
+        UnityAction m_calls;
+        public void AddListener(UnityAction p_call) => m_calls += p_call;
+        public void RemoveListener(UnityAction p_call) => m_calls -= p_call;
+        public void RemoveAllListeners() => m_calls = null;
+        public void Invoke() => m_calls?.Invoke();
+    }
+
+    [Serializable]
+    public class UnityEvent<T0>
+    {
+        UnityAction<T0> m_calls;
+        public void AddListener(UnityAction<T0> p_call) => m_calls += p_call;
+        public void RemoveListener(UnityAction<T0> p_call) => m_calls -= p_call;
+        public void RemoveAllListeners() => m_calls = null;
+        public void Invoke(T0 p_arg0) => m_calls?.Invoke(p_arg0);
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class UIBehaviour : MonoBehaviour { public virtual bool IsActive() => isActiveAndEnabled; }
+
+    public class EventSystem : UIBehaviour
+    {
+        static EventSystem s_current;
+        public static EventSystem current { get => s_current != null && s_current ? s_current : (s_current = FindObjectOfType<EventSystem>()); set => s_current = value; }
+        public GameObject currentSelectedGameObject { get; private set; }
+        public void SetSelectedGameObject(GameObject p_go) => currentSelectedGameObject = p_go;
+        public bool IsPointerOverGameObject() => EngineHost.PointerOverUI;
+        public bool IsPointerOverGameObject(int p_pointerId) => EngineHost.PointerOverUI;
+        public void RaycastAll(PointerEventData p_data, List<RaycastResult> p_results)
+        {
+            p_results.Clear();
+            if (EngineHost.PointerOverUI) p_results.Add(new RaycastResult { gameObject = gameObject });
+        }
+    }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem p_eventSystem) { }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public Vector2 position;
+        public int pointerId;
+        public PointerEventData(EventSystem p_eventSystem) : base(p_eventSystem) { }
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject;
+    }
+
+    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, BeginDrag, EndDrag }
+
+    public class EventTrigger : MonoBehaviour
+    {
+        [Serializable] public class TriggerEvent : Events.UnityEvent<BaseEventData> { }
+        [Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+        public List<Entry> triggers = new List<Entry>();
+    }
+}
+
+namespace UnityEngine.UI
+{
+    using UnityEngine.Events;
+    using UnityEngine.EventSystems;
+
+    public class Graphic : UIBehaviour
+    {
+        public Color color = Color.white;
+        public bool raycastTarget = true;
+        public Material material;
+        public RectTransform rectTransform => transform as RectTransform;
+    }
+
+    public class MaskableGraphic : Graphic { }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public Sprite sprite;
+        public Sprite overrideSprite { get => m_override ?? sprite; set => m_override = value; }
+        Sprite m_override;
+        public float fillAmount = 1f;
+        public Type type;
+        public bool preserveAspect;
+        public void SetNativeSize() { }
+    }
+
+    public class Text : MaskableGraphic
+    {
+        public string text = "";
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        public bool interactable = true;
+        public Graphic targetGraphic;
+        public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
+    }
+
+    public class Button : Selectable
+    {
+        [Serializable] public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+    }
+
+    public class Toggle : Selectable
+    {
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
+        public ToggleEvent onValueChanged = new ToggleEvent();
+        bool m_isOn;
+        public bool isOn { get => m_isOn; set { if (m_isOn == value) return; m_isOn = value; onValueChanged.Invoke(value); } }
+        public void SetIsOnWithoutNotify(bool p_value) => m_isOn = p_value;
+    }
+}
+
+namespace TMPro
+{
+    using UnityEngine;
+
+    public class TMP_Text : UnityEngine.UI.MaskableGraphic
+    {
+        public virtual string text { get; set; } = "";
+        public bool parseCtrlCharacters = true;
+        public float fontSize = 36f;
+        public Bounds textBounds => new Bounds(Vector3.zero, new Vector3(text.Length * fontSize * 0.5f, fontSize, 0));
+        public void ForceMeshUpdate() { }
+        public void SetText(string p_text) => text = p_text;
+    }
+
+    public class TextMeshProUGUI : TMP_Text { }
+    public class TextMeshPro : TMP_Text { }
+}
+
+namespace UnityEngine
+{
+    public struct Bounds
+    {
+        public Vector3 center, extents;
+        public Bounds(Vector3 p_center, Vector3 p_size) { center = p_center; extents = p_size / 2; }
+        public Vector3 size => extents * 2;
+        public Vector3 min => center - extents;
+        public Vector3 max => center + extents;
+        public bool Contains(Vector3 p) => Mathf.Abs(p.x - center.x) <= extents.x && Mathf.Abs(p.y - center.y) <= extents.y && Mathf.Abs(p.z - center.z) <= extents.z;
+    }
+}
+
+namespace Anima2D
+{
+    using UnityEngine;
+
+    /// <summary>Anima2D's skinned sprite: keeps its colour.</summary>
+    public class SpriteMeshInstance : MonoBehaviour
+    {
+        public Color color = Color.white;
+        public int sortingOrder;
+    }
+}
