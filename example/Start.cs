@@ -7,7 +7,8 @@
 //   pinch CX CY R1 R2 S     fingers 0 and 1 either side of (CX,CY), their distance from it going R1 -> R2 over S seconds, up
 //   click NAME              a Button on the active object NAME (interactable): onClick, then one frame
 //   toggle NAME             flips the Toggle on the active object NAME, then one frame
-//   quit                    saves PlayerPrefs (as the player does on quit) and stops
+//   show                    prints each active pimple, eye and hair strand with its screen position
+//   quit                    quits as the player does (OnApplicationQuit, PlayerPrefs saved) and stops
 using System;
 using System.Globalization;
 using UnityEngine;
@@ -20,6 +21,8 @@ public static class Start
         EngineHost.RegisterScene("Boot", () => SceneKit.Add<MPPGameLoopManager>("GameLoopManager"));
         TitleScenes.Register();
         GameScene.Register();
+        WhiteheadPrefabs.Register();
+        BlackheadPrefabs.Register();
         EngineHost.Boot("Boot");
     }
 
@@ -34,7 +37,7 @@ public static class Start
         {
             switch (a[0])
             {
-                case "quit": PlayerPrefs.Save(); return false;
+                case "quit": EngineHost.Quit(); PlayerPrefs.Save(); return false;
                 case "wait": EngineHost.Run(F(a, 1)); break;
                 case "tap": Fingers(new[] { 0 }, new[] { P(a, 1) }, new[] { P(a, 1) }, 0f); break;
                 case "down": EngineHost.FingerDown(int.Parse(a[1]), P(a, 2)); EngineHost.Step(); break;
@@ -47,7 +50,7 @@ public static class Start
                     break;
                 case "click":
                     Button button = Find<Button>(a[1]);
-                    if (button != null && button.interactable) { button.onClick.Invoke(); EngineHost.Step(); }
+                    if (button != null && button.interactable && (button.GetComponentInParent<CanvasGroup>() == null || button.GetComponentInParent<CanvasGroup>().interactable)) { button.onClick.Invoke(); EngineHost.Step(); }
                     else Console.WriteLine("click: no active, interactable button named " + a[1]);
                     break;
                 case "toggle":
@@ -55,6 +58,7 @@ public static class Start
                     if (toggle != null && toggle.interactable) { toggle.isOn = !toggle.isOn; EngineHost.Step(); }
                     else Console.WriteLine("toggle: no active, interactable toggle named " + a[1]);
                     break;
+                case "show": Show(); break;
                 default: Console.WriteLine("unknown command: " + a[0]); break;
             }
         }
@@ -78,6 +82,31 @@ public static class Start
         }
         for (int i = 0; i < p_ids.Length; i++) EngineHost.FingerUp(p_ids[i]);
         EngineHost.Step();
+    }
+
+    /// <summary>What the camera sees: each active pimple (with its rotation and its enabled child colliders), eye and
+    /// hair strand on screen, at its screen position.</summary>
+    static void Show()
+    {
+        if (Camera.main == null) return;
+        foreach (Transform t in EngineHost.SceneObjects<Transform>())
+        {
+            GameObject go = t.gameObject;
+            bool pimple = go.CompareTag("Pimple") || go.GetComponent<APimpleBase>() != null;
+            if (!go.activeInHierarchy || (!pimple && !go.CompareTag("Eye") && !go.CompareTag("HairStrand")) || At(t) == null) continue;
+            Console.WriteLine("show: " + go.name + " [" + go.tag + "] at " + At(t) + (pimple ? " rot " + Mathf.RoundToInt(t.eulerAngles.z) : ""));
+            foreach (Collider2D c in pimple ? go.GetComponentsInChildren<Collider2D>() : new Collider2D[0])
+            {
+                if (c.gameObject != go && c.enabled) Console.WriteLine("show:   " + c.gameObject.name + " at " + At(c.transform));
+            }
+        }
+    }
+
+    /// <summary>p_transform's screen position as "x y", null when off screen.</summary>
+    static string At(Transform p_transform)
+    {
+        Vector3 s = Camera.main.WorldToScreenPoint(p_transform.position);
+        return s.x < 0 || s.y < 0 || s.x > Screen.width || s.y > Screen.height ? null : Mathf.RoundToInt(s.x) + " " + Mathf.RoundToInt(s.y);
     }
 
     static T Find<T>(string p_name) where T : Component

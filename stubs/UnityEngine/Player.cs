@@ -363,8 +363,8 @@ namespace UnityEngine
 
         static void CopyFields(object p_from, object p_to, Dictionary<Object, Object> p_map)
         {
-            for (Type t = p_from.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Object); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            for (Type t = p_from.GetType(); t != null && t != typeof(Object); t = t.BaseType)
+                foreach (FieldInfo f in t == typeof(MonoBehaviour) ? new FieldInfo[0] : t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (IsSerialized(f) || (f.DeclaringType.Namespace ?? "").StartsWith("UnityEngine") || f.Name == "m_enabled")
                         f.SetValue(p_to, Copy(f.GetValue(p_from), p_map));
         }

@@ -93,6 +93,7 @@ namespace UnityEngine
     public class AnimationCurve
     {
         public List<Keyframe> m_keys = new List<Keyframe>();
+        public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] p_keys) { m_keys.AddRange(p_keys); }
         public Keyframe[] keys { get => m_keys.ToArray(); set { m_keys = new List<Keyframe>(value); } }
         public int length => m_keys.Count;

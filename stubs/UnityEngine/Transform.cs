@@ -31,10 +31,11 @@ namespace UnityEngine
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
-        public Transform Find(string p_name)
+        public Transform Find(string p_path)
         {
-            foreach (Transform c in m_children) if (c.gameObject.name == p_name) return c;
-            return null;
+            Transform t = this;
+            foreach (string part in p_path.Split('/')) { t = t.m_children.Find(c => c.gameObject.name == part); if (t == null) break; }
+            return t;
         }
         public bool IsChildOf(Transform p_parent) { for (Transform t = this; t != null; t = t.m_parent) if (t == p_parent) return true; return false; }
 

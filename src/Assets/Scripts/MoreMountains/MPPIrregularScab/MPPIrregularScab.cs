@@ -23,11 +23,11 @@ public class MPPIrregularScab : MPPScab {
             return;
         }
 
-		if (m_currentStage == ScabStage.Stage0)
+		if (m_currentStage == ScabStage.Stage1)
 		{
 			if (m_scabColliders[0].OverlapPoint(m_currentPoint))
 			{
-				SwitchStages(ScabStage.Stage1);
+				SwitchStages(ScabStage.Stage2);
 				m_hurtCircles.Add(m_scabColliders[0]);
 			}
 		}
@@ -82,7 +82,7 @@ public class MPPIrregularScab : MPPScab {
 
     protected override bool CheckIfTouchingPeelPoints(Vector2 p_currentPoint)
     {
-        if(m_currentStage == ScabStage.Stage0)
+        if(m_currentStage == ScabStage.Stage1)
         {
             Debug.DrawLine(m_scabColliders[0].transform.position, p_currentPoint, Color.magenta, 10f);
             if(m_scabColliders[0].OverlapPoint(p_currentPoint))
