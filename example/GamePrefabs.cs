@@ -126,6 +126,12 @@ public static class GamePrefabs
         box.size = new Vector2(18f, 36f);
         box.offset = new Vector2(0f, -4f);
         Animator animator = root.AddComponent<Animator>();
+        // The emote clips end with the event OnAnimationDone; the idle emote is entered when EmoteTimer falls below 0.
+        foreach ((string state, float seconds) in new[] { ("OnEyePoked", 1f), ("OnEyePokedMad", 1.5f), ("OnHappy", 1.5f), ("OnFailed", 1.5f),
+            ("OnComplete", 2f), ("EmoteTimer<0", 3.5f) })
+        {
+            animator.AddEvent(state, seconds, "OnAnimationDone");
+        }
         FaceController face = back ? root.AddComponent<BackFaceController>() : side ? root.AddComponent<SideFaceController>() : root.AddComponent<FaceController>();
         if (p_view == HeadView.SideR)
         {

@@ -4,7 +4,9 @@
 //   view buttons:  LeftButton (SwitchToPrevView), RightButton (SwitchToNextView), FrontButton (SwitchView(2)),
 //                  ZoomOutButton (MPPCameraManager.ZoomOut(true))
 //   game menu:     MenuButton, OptionsButton, ScreenshotButton, HelpButton
-//   options:       OptionsBGMToggle, OptionsSFXToggle, OptionsCloseButton, OptionsRetryButton, OptionsHomeButton
+//   options:       OptionsBGMToggle, OptionsSFXToggle, OptionsCloseButton, OptionsRetryButton, OptionsHomeButton,
+//                  OptionsScreenshotButton (OnScreenshotBtnPressed)
+//   debug bottom:  SkipLevelButton (OnSkipLevelBtnClicked), ResetLevelButton (OnResetLevelPressed)
 //   fail / post-level / share / end: RetryButton, FailHomeButton, NextLevelButton, PostLevelHomeButton,
 //                  ShareButton, ShareCloseButton, EndShareButton, EndCloseButton
 //   onboarding:    SkipCancelButton, SkipConfirmButton, PrevHintButton, NextHintButton, HintCloseButton
@@ -106,6 +108,7 @@ public static class GameScene
         SceneKit.Wire("OptionsCloseButton", s, overlays.HideOptionsOverlay);
         SceneKit.Wire("OptionsRetryButton", s, () => game.StartCoroutine(game.RetryCurrentLevel()));
         SceneKit.Wire("OptionsHomeButton", s, game.OnHomeBtnClicked);
+        SceneKit.Wire("OptionsScreenshotButton", s, game.OnScreenshotBtnPressed);
 
         OnboardingDialogOverlay dialog = SceneKit.Ui<OnboardingDialogOverlay>("OnboardingDialog", o, false);
         Transform d = dialog.transform;
@@ -125,8 +128,12 @@ public static class GameScene
         SceneKit.Set(notification, "m_popup", SceneKit.Ui<CanvasGroup>("Popup", notification.transform),
             "m_textDesc", SceneKit.Ui<TextMeshProUGUI>("Description", notification.transform));
 
+        RectTransform debugBottom = SceneKit.Ui<RectTransform>("DebugBottomCanvas", ui);
+        SceneKit.Wire("SkipLevelButton", debugBottom, game.OnSkipLevelBtnClicked);
+        SceneKit.Wire("ResetLevelButton", debugBottom, game.OnResetLevelPressed);
         SceneKit.Set(game, "m_viewController", views, "m_meterController", meter, "m_overlayManager", overlays, "m_cameraManager", cameraManager,
-            "m_menuController", menu, "m_bottomCanvasRect", bottom, "m_debugBotCanvasRect", SceneKit.Ui<RectTransform>("DebugBottomCanvas", ui),
+            "m_menuController", menu, "m_bottomCanvasRect", bottom, "m_debugBotCanvasRect", debugBottom,
             "m_shareImageManager", share);
+        DebugTools.Build(ui, game);
     }
 }

@@ -6,8 +6,11 @@
 //   drag X1 Y1 X2 Y2 S      finger 0 down at (X1,Y1), moved to (X2,Y2) over S seconds, up
 //   pinch CX CY R1 R2 S     fingers 0 and 1 either side of (CX,CY), their distance from it going R1 -> R2 over S seconds, up
 //   click NAME              a Button on the active object NAME (interactable): onClick, then one frame
+//                           (else the active button whose label reads NAME, e.g. the debug spawn panel's)
 //   toggle NAME             flips the Toggle on the active object NAME, then one frame
 //   show                    prints each active pimple, eye and hair strand with its screen position
+//   gui LABEL               presses the OnGUI button LABEL (GUILayout.Button), then one frame
+//   debug [WHAT]            prints the state of the debug and test tools (example/DebugTools.cs)
 //   quit                    quits as the player does (OnApplicationQuit, PlayerPrefs saved) and stops
 using System;
 using System.Globalization;
@@ -49,7 +52,7 @@ public static class Start
                     Fingers(new[] { 0, 1 }, new[] { c - r1, c + r1 }, new[] { c - r2, c + r2 }, F(a, 5));
                     break;
                 case "click":
-                    Button button = Find<Button>(a[1]);
+                    Button button = Find<Button>(a[1]) ?? DebugTools.Labelled(a[1]);
                     if (button != null && button.interactable && (button.GetComponentInParent<CanvasGroup>() == null || button.GetComponentInParent<CanvasGroup>().interactable)) { button.onClick.Invoke(); EngineHost.Step(); }
                     else Console.WriteLine("click: no active, interactable button named " + a[1]);
                     break;
@@ -59,6 +62,13 @@ public static class Start
                     else Console.WriteLine("toggle: no active, interactable toggle named " + a[1]);
                     break;
                 case "show": Show(); break;
+                case "gui":
+                    EngineHost.PressedGUIButton = p_line.Trim().Substring(3).Trim();
+                    EngineHost.Step();
+                    if (EngineHost.PressedGUIButton != null) Console.WriteLine("gui: no OnGUI button labelled " + EngineHost.PressedGUIButton);
+                    EngineHost.PressedGUIButton = null;
+                    break;
+                case "debug": DebugTools.Print(a.Length > 1 ? a[1] : ""); break;
                 default: Console.WriteLine("unknown command: " + a[0]); break;
             }
         }

@@ -6,7 +6,8 @@
 //   AchievementsScreen: BackButton (OnClickBack)
 // The screens and the loading overlay (Canvas + Animator) sit under the ScreenManager object, all screens inactive
 // until the screen manager loads one; the achievement item template is the list's first item (AchievementScreen
-// clones it beside itself).
+// clones it beside itself). The singletons share one Managers object: the MonoSingletons keep it through scene loads
+// (a reloaded TitleScene's copy destroys itself), so the AdsManager stand-in, no MonoSingleton, stays one too.
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -64,11 +65,12 @@ public static class TitleScenes
         SceneKit.Set(manager, "m_screens", new APlayableScreen[] { gdpr, splash, menu, settings, achievements, game },
             "m_loadingOverlay", overlay);
 
-        SceneKit.Add<MPPInputManager>("InputManager");
-        SceneKit.Add<MPPAudioManager>("AudioManager");
-        SceneKit.Add<AdsManager>("AdsManager");
-        SceneKit.Add<GlobalVars>("GlobalVars");
-        SceneKit.Add<MPPAchievementsTracker>("AchievementsTracker");
+        GameObject managers = SceneKit.Obj("Managers");
+        managers.AddComponent<MPPInputManager>();
+        managers.AddComponent<MPPAudioManager>();
+        managers.AddComponent<AdsManager>();
+        managers.AddComponent<GlobalVars>();
+        managers.AddComponent<MPPAchievementsTracker>();
         SceneKit.Add<EventSystem>("EventSystem");
     }
 

@@ -91,7 +91,7 @@ namespace DG.Tweening
             {
                 m_started = true;
                 Begin();
-                m_onStart?.Invoke();
+                Call(m_onStart);
             }
             float t = p_time - m_delay;
             float n = 1f;
@@ -112,8 +112,15 @@ namespace DG.Tweening
             else if (!m_complete)
             {
                 m_complete = true;
-                m_onComplete?.Invoke();
+                Call(m_onComplete);
             }
+        }
+
+        // As DOTween does, an exception in a callback is logged and the tweens go on.
+        private static void Call(TweenCallback p_callback)
+        {
+            try { p_callback?.Invoke(); }
+            catch (Exception ex) { Debug.LogException(ex); }
         }
 
         private float Evaluate(float p_t)

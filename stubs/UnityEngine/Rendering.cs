@@ -181,7 +181,8 @@ namespace UnityEngine
         public void SetTrigger(string p_name) { m_params[p_name] = true; lastTrigger = p_name; Fire(p_name); }
         public void ResetTrigger(string p_name) { m_params.Remove(p_name); }
         public void SetBool(string p_name, bool p_value) => m_params[p_name] = p_value;
-        public void SetFloat(string p_name, float p_value) => m_params[p_name] = p_value;
+        /// <summary>A float falling below 0 also fires "name<0" (a state entered on that condition, e.g. "EmoteTimer<0").</summary>
+        public void SetFloat(string p_name, float p_value) { if (p_value < 0f && GetFloat(p_name) >= 0f) Fire(p_name + "<0"); m_params[p_name] = p_value; }
         public void SetInteger(string p_name, int p_value) => m_params[p_name] = p_value;
         public bool GetBool(string p_name) => m_params.TryGetValue(p_name, out object v) && v is bool b && b;
         public float GetFloat(string p_name) => m_params.TryGetValue(p_name, out object v) && v is float f ? f : 0f;

@@ -11,34 +11,16 @@ public class GameSceneTests
 {
     public GameSceneTests()
     {
-        Environment.SetEnvironmentVariable("MPP_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "mpp-game-" + Guid.NewGuid() + ".json"));
-        EngineHost.Reset();
-        PlayerPrefs.SetInt("AcceptGPDR", 1);
-        PlayerPrefs.SetInt("Intro", 1);
+        Play.NewPrefs();
     }
 
-    static void Run(params string[] p_lines)
-    {
-        foreach (string line in p_lines) Start.Command(line);
-    }
-
-    static MPPGameManager StartGame(params string[] p_then)
-    {
-        Start.Setup();
-        Run("wait 3.5", "click StartButton");
-        Run(p_then.Length > 0 ? p_then : new[] { "wait 2" });
-        return EngineHost.SceneObjects<MPPGameManager>().Single();
-    }
-
+    static void Run(params string[] p_lines) => Play.Run(p_lines);
+    static MPPGameManager StartGame(params string[] p_then) => Play.StartGame(p_then);
     static MPPCameraViewController Views => Camera.main.GetComponent<MPPCameraViewController>();
     static MPPCameraManager Zoom => Camera.main.GetComponent<MPPCameraManager>();
-    static T Named<T>(string p_name) where T : Component => EngineHost.SceneObjects<T>().First(c => c.name == p_name);
+    static T Named<T>(string p_name) where T : Component => Play.Named<T>(p_name);
     static FaceController[] Faces => EngineHost.SceneObjects<FaceController>().ToArray();
-    static string Tap(Vector3 p_world)
-    {
-        Vector3 s = Camera.main.WorldToScreenPoint(p_world);
-        return FormattableString.Invariant($"tap {s.x} {s.y}");
-    }
+    static string Tap(Vector3 p_world) => Play.Tap(p_world);
 
     [Fact]
     public void StartSetsUpLevel1_Level6KeepsItsDrawnAccessoryAndHair()

@@ -1,0 +1,58 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+public class FaceScratch
+{
+    readonly ITestOutputHelper o;
+    public FaceScratch(ITestOutputHelper p_o) { o = p_o; Play.NewPrefs(); }
+    static FaceController Face => Camera.main.GetComponent<MPPCameraViewController>().CurrentView;
+    static string Trigger => Face.GetComponent<Animator>().lastTrigger;
+    static string Voice => MonoSingleton<MPPAudioManager>.instance.GetComponents<AudioSource>()[1].lastOneShot?.name ?? "";
+    static Vector3 At(string p_path) => Face.transform.Find(p_path).position;
+    static string Finger(string p_verb, Vector3 p_world)
+    {
+        Vector3 s = Camera.main.WorldToScreenPoint(p_world);
+        return FormattableString.Invariant($"{p_verb} 0 {s.x} {s.y}");
+    }
+    void S(string w) { o.WriteLine(w + ": zoom " + Camera.main.GetComponent<MPPCameraManager>().CurrentZoom + " voice " + Voice + " trig " + Trigger + " t " + Time.time + " pokes " + typeof(MPPGameManager).GetField("m_eyePokes", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(EngineHost.SceneObjects<MPPGameManager>()[0])); }
+
+    [Fact]
+    public void Strand()
+    {
+        Play.StartGame();
+        MPPHairStrandController strand = Face.GetComponentInChildren<MPPHairStrandController>();
+        Transform a = strand.transform.Find("StrandColliderA"), b = strand.transform.Find("StrandColliderB");
+        o.WriteLine(Finger("down", a.position) + " " + a.position + " " + Physics2D.OverlapPoint(a.position)?.name);
+        Play.Run(Finger("down", a.position), "wait 0.1", Finger("move", a.position + Vector3.right * 0.4f));
+        S("held"); o.WriteLine(strand.CurrentStrandPos + " " + typeof(MPPCameraManager).GetField("m_hairIsEngaged", System.Reflection.BindingFlags.NonPublic|System.Reflection.BindingFlags.Instance).GetValue(Camera.main.GetComponent<MPPCameraManager>()));
+        Play.Run(Finger("move", a.position + Vector3.right * 1f));
+        S("swiped"); o.WriteLine(strand.CurrentStrandPos + " " + a.gameObject.activeSelf + b.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void Happy()
+    {
+        MPPGameManager game = Play.StartGame("wait 4.5");
+        Play.Run(Play.Tap(new Vector3(4f, 20.48f, 0f)), "wait 0.5");
+        o.WriteLine(Play.Tap(At("EyeL") + Vector3.down * 3f));
+        Play.Run(Play.Tap(At("EyeL") + Vector3.down * 3f), "wait 1"); S("zoomed");
+        game.StartCoroutine(game.OnPimpleSuccess(Pimple.Whitehead, false));
+        for (int i = 0; i < 8; i++) { Play.Run("wait 0.5"); var z = EngineHost.SceneObjects<UnityEngine.UI.Button>().First(b => b.name == "ZoomOutButton"); S("w " + z.gameObject.activeInHierarchy + z.interactable); }
+        Play.Run("click ZoomOutButton", "wait 1"); S("out");
+    }
+
+    [Fact]
+    public void Poke()
+    {
+        Play.StartGame();
+        Play.Run(Play.Tap(At("EyeL"))); S("p1");
+        Play.Run("wait 1", Play.Tap((At("EyeL") + At("EyeR")) / 2f), "wait 1"); S("z");
+        o.WriteLine(Play.Tap(At("EyeL")) + " " + Play.Tap(At("EyeR")));
+        Play.Run(Play.Tap(At("EyeL"))); S("p2");
+        Play.Run(Play.Tap(At("EyeR"))); S("p3");
+        Play.Run(Play.Tap(At("EyeL"))); S("p4");
+    }
+}

@@ -1,0 +1,182 @@
+// The whitehead and scab pops (issue 6), each run through the start: Start.Setup() builds and boots the game with GDPR
+// accepted, the intro done and the level saved in game_data; Start.Command runs the commands of example/scripts/pimple-*.txt,
+// aimed at the live objects. A pop is read from the game's log: MPPGameManager.OnPimpleSuccess prints "Popped a debug
+// <kind>" for a required pimple (its label is inverted) and the overlay prints "Show good/well done overlay!".
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class WhiteheadTests : IDisposable
+{
+    readonly TextWriter m_stdout = Console.Out;
+    readonly StringWriter m_log = new StringWriter();
+
+    public WhiteheadTests()
+    {
+        Environment.SetEnvironmentVariable("MPP_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "mpp-wh-" + Guid.NewGuid() + ".json"));
+        EngineHost.Reset();
+        PlayerPrefs.SetInt("AcceptGPDR", 1);
+        PlayerPrefs.SetInt("Intro", 1);
+        Console.SetOut(m_log);
+    }
+
+    public void Dispose()
+    {
+        Console.SetOut(m_stdout);
+    }
+
+    static void Run(params string[] p_lines)
+    {
+        foreach (string line in p_lines) Start.Command(line);
+    }
+
+    static void StartLevel(int p_level)
+    {
+        PlayerPrefs.SetString("game_data", "{\"currentLevel\":" + p_level + ",\"hairIndex\":-1,\"hasAccessory\":-1}");
+        Start.Setup();
+        Run("wait 3.5", "click StartButton", "wait 2");
+    }
+
+    static float Px => Screen.height / (2f * Camera.main.orthographicSize);
+
+    static string Xy(Vector3 p_world)
+    {
+        Vector3 s = Camera.main.WorldToScreenPoint(p_world);
+        return FormattableString.Invariant($"{s.x} {s.y}");
+    }
+
+    static string At(string p_verb, Vector3 p_world, string p_rest = "") => p_verb + " " + Xy(p_world) + " " + p_rest;
+
+    /// <summary>Shows the view of the first pimple of exactly type p_type, taps it at the first and at the second zoom.</summary>
+    static PimpleImpl Engage(Type p_type)
+    {
+        PimpleImpl pimple = EngineHost.SceneObjects<PimpleImpl>().First(p => p.GetType() == p_type);
+        MPPCameraViewController views = Camera.main.GetComponent<MPPCameraViewController>();
+        for (int i = 0; i < 3 && views.CurrentView.gameObject != pimple.transform.parent.gameObject; i++) Run("click RightButton", "wait 1.5");
+        for (int i = 0; i < 2; i++) Run(At("tap", pimple.transform.position), "wait 1");
+        return pimple;
+    }
+
+    static T Engage<T>() where T : PimpleImpl => (T)Engage(typeof(T));
+
+    /// <summary>p_times pinches around p_center (fingers 0.12 -> 0.045 world units from it in 0.1 s), a second apart.</summary>
+    static void Pinch(Transform p_center, int p_times)
+    {
+        for (int i = 0; i < p_times; i++) Run(At("pinch", p_center.position, FormattableString.Invariant($"{0.12f * Px} {0.045f * Px} 0.1")), "wait 1");
+    }
+
+    /// <summary>Two fingers held p_radius world units either side of p_center for p_seconds.</summary>
+    static void Hold(Transform p_center, float p_radius, float p_seconds)
+    {
+        Vector3 r = Vector3.right * p_radius;
+        Run(At("down 0", p_center.position - r), At("down 1", p_center.position + r), "wait " + p_seconds.ToString(System.Globalization.CultureInfo.InvariantCulture), "up 0", "up 1");
+    }
+
+    void AssertPopped(Pimple p_kind, string p_overlay = "good")
+    {
+        Run("wait 1.5");
+        Assert.Contains("Popped a debug " + p_kind + "\n", m_log.ToString().Replace("\r", ""));
+        Assert.Contains("Show " + p_overlay + " overlay!", m_log.ToString());
+    }
+
+    [Fact]
+    public void WhiteheadPopsAfterThreePinches()
+    {
+        StartLevel(0);
+        MPPWhitehead whitehead = Engage<MPPWhitehead>();
+        Pinch(whitehead.transform, 3);
+        Assert.True(whitehead.transform.Find("WhiteHead4").gameObject.activeSelf);
+        AssertPopped(Pimple.Whitehead);
+    }
+
+    [Fact]
+    public void WhiteheadFailsAfterFiveHurts()
+    {
+        StartLevel(0);
+        MPPWhitehead whitehead = Engage<MPPWhitehead>();
+        for (int i = 0; i < 5; i++) Run(At("tap", whitehead.transform.position), "wait 1");
+        Run("wait 5");
+        Assert.True(EngineHost.SceneObjects<RectTransform>().Single(r => r.name == "FailOverlay").gameObject.activeSelf);
+        Assert.DoesNotContain("Popped a debug", m_log.ToString());
+    }
+
+    [Fact]
+    public void NuttyCenterPopsItsKernel_WhichIsDragged()
+    {
+        StartLevel(2);
+        MPPNuttyCenterWH nutty = Engage<MPPNuttyCenterWH>();
+        Draggable kernel = nutty.GetComponentInChildren<Draggable>();
+        Assert.False(kernel.enabled);
+        Pinch(nutty.transform, 6);
+        AssertPopped(Pimple.Whitehead_NuttyCenter);
+        Assert.True(kernel.enabled);
+        Run(At("drag", kernel.transform.position, "540 1900 0.3"), "wait 0.1");
+        Assert.True(kernel == null);
+    }
+
+    [Fact]
+    public void EasyCheesePopsAfterPinchesAndAHeldSqueeze()
+    {
+        StartLevel(4);
+        MPPEasyCheeseWH cheese = Engage<MPPEasyCheeseWH>();
+        Pinch(cheese.transform, 4);
+        Hold(cheese.transform, 0.037f, 7f);
+        Assert.True(cheese.GetComponentInChildren<LineRenderer>().positionCount > 100);
+        AssertPopped(Pimple.Whitehead_EasyCheese);
+    }
+
+    [Fact]
+    public void ConjoinedTwinsPopSmallFirstThenBig()
+    {
+        StartLevel(3);
+        MPPConjoinedTwinsWH twins = Engage<MPPConjoinedTwinsWH>();
+        Transform big = twins.transform.Find("BigTwinBase/BigInner"), small = twins.transform.Find("SmallTwinBase/SmallInner");
+        Pinch(big, 1);
+        Assert.True(EngineHost.SceneObjects<UnityEngine.UI.Image>().Single(i => i.name == "SqueezeSmallFirstOverlay").gameObject.activeSelf);
+        Pinch(small, 2);
+        Pinch(big, 5);
+        AssertPopped(Pimple.Whitehead_ConjoinedTwins);
+        Assert.True(twins.GetComponentInChildren<Draggable>().enabled);
+    }
+
+    [Fact]
+    public void MegaWhiteheadComesAfterFourPopsAndPopsHeldInTheSweetSpot()
+    {
+        StartLevel(0);
+        for (int i = 0; i < 4; i++)
+        {
+            Pinch(Engage<MPPWhitehead>().transform, 3);
+            Run("wait 4", i < 3 ? "click ZoomOutButton" : "wait 4", "wait 1");
+        }
+        MPPMegaWhiteHead mega = Engage<MPPMegaWhiteHead>();
+        for (int stage = 0; stage < 6; stage++)
+        {
+            Run("wait 4");
+            Hold(mega.transform, 0.08f, 3.7f);
+            for (int i = 0; i < 3; i++)
+            {
+                Run("wait 1.5");
+                Hold(mega.transform, 0.08f, 0.75f);
+            }
+        }
+        AssertPopped(Pimple.Whitehead_Mega, "well done");
+    }
+
+    [Theory]
+    [InlineData(typeof(MPPRegularScab), 1, Pimple.Scab_Regular)]
+    [InlineData(typeof(MPPToastedScab), 3, Pimple.Scab_Toasted)]
+    [InlineData(typeof(MPPIrregularScab), 4, Pimple.Scab_Irregular)]
+    public void ScabPeelsOneStageASwipe(Type p_type, int p_level, Pimple p_kind)
+    {
+        StartLevel(p_level);
+        MPPScab scab = (MPPScab)Engage(p_type);
+        Vector3 up = scab.transform.TransformVector(Vector3.up * 0.03f); // SideR is mirrored
+        foreach (CircleCollider2D peel in scab.GetComponentsInChildren<CircleCollider2D>().Skip(1))
+        {
+            Run(At("drag", peel.transform.position + up, Xy(peel.transform.position - up) + " 0.2"), "wait 0.5");
+        }
+        AssertPopped(p_kind);
+    }
+}
