@@ -50,7 +50,7 @@ namespace UnityEngine
 
         internal static void Finger(int p_id, Vector2 p_pos, bool p_down)
         {
-            FingerState f = s_fingers.Find(x => x.id == p_id && !x.m_ended);
+            FingerState f = s_fingers.Find(x => x.id == p_id);
             if (f == null) { if (!p_down) return; s_fingers.Add(f = new FingerState { id = p_id, framePos = p_pos }); }
             if (p_down) f.pos = p_pos; else f.down = false;
         }

@@ -28,7 +28,8 @@ public class BlackheadTests : IDisposable
     {
         MPPGameManager game = Play.StartGame("wait 2.5");
         T pimple = game.SpawnDebugPimple(p_prefab).GetComponent<T>();
-        Play.Run("wait 0.5", Play.Tap(pimple.transform.position), "wait 1", Play.Tap(pimple.transform.position), "wait 1");
+        Play.Run("wait 0.5", Play.Tap(pimple.transform.position), "wait 1");
+        Play.Run(Play.Tap(pimple.transform.position), "wait 1");
         return pimple;
     }
 
@@ -50,7 +51,6 @@ public class BlackheadTests : IDisposable
     void AssertPopped(Pimple p_kind)
     {
         Play.Run("wait 1");
-        File.WriteAllText("/tmp/bh/log-" + p_kind + ".txt", m_log.ToString());
         Assert.Contains("MPPGameManager: Popped a non-debug " + p_kind + "\n", m_log.ToString().Replace("\r", ""));
     }
 

@@ -82,7 +82,7 @@ public class DebugToolTests
         Console.SetOut(log);
         try
         {
-            Run(Play.Tap(new Vector3(7.5f, 43.5f)), Play.Tap(new Vector3(9.5f, 43.5f)));
+            Run(Play.Tap(new Vector3(7.5f, 43.5f)), "wait 0.1", Play.Tap(new Vector3(9.5f, 43.5f)));
         }
         finally
         {

@@ -9,6 +9,7 @@ public class FaceScratch
     readonly ITestOutputHelper o;
     public FaceScratch(ITestOutputHelper p_o) { o = p_o; Play.NewPrefs(); }
     static FaceController Face => Camera.main.GetComponent<MPPCameraViewController>().CurrentView;
+    static void Run(params string[] p_lines) => Play.Run(p_lines);
     static string Trigger => Face.GetComponent<Animator>().lastTrigger;
     static string Voice => MonoSingleton<MPPAudioManager>.instance.GetComponents<AudioSource>()[1].lastOneShot?.name ?? "";
     static Vector3 At(string p_path) => Face.transform.Find(p_path).position;
@@ -42,6 +43,55 @@ public class FaceScratch
         game.StartCoroutine(game.OnPimpleSuccess(Pimple.Whitehead, false));
         for (int i = 0; i < 8; i++) { Play.Run("wait 0.5"); var z = EngineHost.SceneObjects<UnityEngine.UI.Button>().First(b => b.name == "ZoomOutButton"); S("w " + z.gameObject.activeInHierarchy + z.interactable); }
         Play.Run("click ZoomOutButton", "wait 1"); S("out");
+        Transform pimple = Face.GetComponentsInChildren<PimpleImpl>().First(p => p.GetComponent<LinkedPimpleGuide>() == null).transform;
+        Console.WriteLine("XX tap1"); Play.Run("wait 2", Play.Tap(pimple.position), "wait 1"); S("t1 " + pimple.name);
+        Console.WriteLine("XX tap2"); Play.Run(Play.Tap(pimple.position), "wait 1"); S("t2");
+        game.StartCoroutine(game.OnPimpleFail());
+        Console.WriteLine("XX fail"); Play.Run("wait 6"); S("f");
+        Console.WriteLine("XX retry"); Play.Run("click RetryButton"); S("r " + EngineHost.SceneObjects<UnityEngine.UI.Button>().First(b => b.name == "ZoomOutButton").interactable);
+        Play.Run("click ZoomOutButton", "wait 1"); S("zo");
+    }
+
+    [Fact]
+    public void Moles()
+    {
+        PlayerPrefs.SetString("game_data", "{\"currentLevel\":2,\"hairIndex\":-1,\"hasAccessory\":-1}");
+        MPPGameManager game = Play.StartGame();
+        for (int seed = 1; seed < 100; seed++)
+        {
+            UnityEngine.Random.InitState(seed);
+            Play.Run("click OptionsButton", "wait 0.6", "click OptionsRetryButton", "wait 3");
+            float[] cheeks = EngineHost.SceneObjects<SpriteRenderer>().Where(r => r.name.StartsWith("CheekFreckles")).Select(r => r.color.a).Distinct().ToArray();
+            int spawned = EngineHost.SceneObjects<Transform>().Count(t => t.name == "Freckle(Clone)" || t.name == "Mole(Clone)");
+            int moles = EngineHost.SceneObjects<Transform>().Count(t => t.name == "Mole(Clone)");
+            o.WriteLine(seed + ": " + string.Join(",", cheeks) + " spawned " + spawned + " moles " + moles + " faces " + EngineHost.SceneObjects<FaceController>().Count);
+        }
+    }
+
+    [Fact]
+    public void T2_LooksAround_FollowsATouch_AndReactsToTheGame()
+    {
+        MPPGameManager game = Play.StartGame("wait 4.5");
+        Assert.EndsWith("HumanSigh", Voice);
+        Transform iris = Face.transform.Find("EyeL/Iris");
+        float[] looks = Enumerable.Range(0, 8).Select(i => { Run("wait 1"); return iris.position.x - At("EyeL").x; }).ToArray();
+        Assert.Contains(looks, x => Mathf.Abs(x) > 0.1f);
+        Run(Play.Tap(new Vector3(4f, 20.48f, 0f)), "wait 0.5");
+        Assert.True(iris.position.x < At("EyeL").x - 0.5f);
+
+        Run(Play.Tap(At("EyeL") + Vector3.down * 3f), "wait 1");
+        game.StartCoroutine(game.OnPimpleSuccess(Pimple.Whitehead, false));
+        Run("wait 4", "click ZoomOutButton", "wait 1");
+        Assert.Equal("OnHappy", Trigger);
+        Transform pimple = Face.GetComponentsInChildren<PimpleImpl>().First(p => p.GetComponent<LinkedPimpleGuide>() == null).transform;
+        S(pimple.name + pimple.position); Run("wait 2", Play.Tap(pimple.position), "wait 1", Play.Tap(pimple.position), "wait 1");
+        S("before fail"); game.StartCoroutine(game.OnPimpleFail());
+        Run("wait 6", "click RetryButton", "click ZoomOutButton", "wait 1");
+        S("fail");
+        Run("wait 2", Play.Tap(At("EyeL") + Vector3.down * 3f), "wait 1");
+        game.StartCoroutine(game.OnLevelComplete());
+        Run("wait 1");
+        Assert.Equal("OnComplete", Trigger);
     }
 
     [Fact]

@@ -57,6 +57,11 @@ public class FaceTests
         game.StartCoroutine(game.OnPimpleSuccess(Pimple.Whitehead, false));
         Run("wait 4", "click ZoomOutButton", "wait 1");
         Assert.Equal("OnHappy", Trigger);
+        Transform pimple = Face.GetComponentsInChildren<PimpleImpl>().First(p => p.GetComponent<LinkedPimpleGuide>() == null).transform;
+        Run("wait 2", Play.Tap(pimple.position), "wait 1", Play.Tap(pimple.position), "wait 1");
+        game.StartCoroutine(game.OnPimpleFail());
+        Run("wait 6", "click RetryButton", "click ZoomOutButton", "wait 1");
+        Assert.Equal("OnFailed", Trigger);
         Run("wait 2", Play.Tap(At("EyeL") + Vector3.down * 3f), "wait 1");
         game.StartCoroutine(game.OnLevelComplete());
         Run("wait 1");

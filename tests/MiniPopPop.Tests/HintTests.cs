@@ -100,13 +100,13 @@ public class HintTests
         Assert.True(Shown("TapIcon") && Shown("NextHintButton") && !Shown("PrevHintButton") && Shown("HintCloseButton"));
         Run("click NextHintButton", "wait 0.5", "click NextHintButton", "wait 0.5");
         Assert.Equal(Hint("Basics", "ZOOMIN", 2), Text);
-        Assert.True(Shown("PrevHintButton")); Assert.False(Shown("NextHintButton")); Assert.False(Shown("TapIcon"));
+        Assert.True(Shown("PrevHintButton") && !Shown("NextHintButton") && !Shown("TapIcon"));
         Run("click PrevHintButton", "wait 0.5");
         Assert.Equal(Hint("Basics", "ZOOMIN", 1), Text);
         Run("click HintCloseButton", "wait 1");
         Assert.False(Dialog.gameObject.activeSelf);
 
-        Run("tap 713 929", "wait 1", "click HelpButton", "wait 0.5", "click NextHintButton");
+        Run("tap 713 929", "wait 1", "click HelpButton", "wait 0.5", "click NextHintButton", "wait 0.5");
         Assert.Equal(Hint("Basics", "FINDPIMPLE", 1), Text);
         Assert.True(Shown("DragIcon"));
         Run("click HintCloseButton", "wait 1", "tap 540 960", "wait 1.5", "click HelpButton", "wait 0.5");

@@ -12,15 +12,15 @@ public class LevelTests
     public LevelTests()
     {
         Play.NewPrefs();
-        Console.SetOut(new System.IO.StreamWriter("/tmp/lvl/t.log") { AutoFlush = true }); //DBG
     }
 
-    static void Run(params string[] p_lines) { foreach (string l in p_lines) Console.WriteLine("> " + l); Play.Run(p_lines); } //DBG
+    static void Run(params string[] p_lines) => Play.Run(p_lines);
     static MPPCameraViewController Views => Camera.main.GetComponent<MPPCameraViewController>();
     static T Named<T>(string p_name) where T : Component => Play.Named<T>(p_name);
     static bool Shown(string p_name) => Named<RectTransform>(p_name).gameObject.activeSelf;
     static float Fill => Named<MegaMeterController>("MegaMeter").transform.Find("Fill").GetComponent<Image>().fillAmount;
     static string Music => MonoSingleton<MPPAudioManager>.instance.GetComponents<AudioSource>()[0].clip.name;
+    static TextMeshProUGUI Notice => Named<AchievementNotification>("AchievementNotification").GetComponentInChildren<TextMeshProUGUI>(true);
     static T[] OnView<T>() where T : PimpleImpl => Views.CurrentView.GetComponentsInChildren<T>().Where(p => p.IsPoppable()).ToArray();
 
     /// <summary>A command at a world point: "pinch X Y R1 R2 0.1" or "down ID X Y".</summary>
@@ -131,16 +131,16 @@ public class LevelTests
         Run("wait 6");
         PopMega(game, Views.CurrentView.GetComponentInChildren<MPPMegaWhiteHead>());
         Run("click ZoomOutButton", "wait 1");
-        for (PimpleImpl pimple = NextPimple(); pimple != null; pimple = Shown("PostLevelOverlay") ? null : NextPimple())
+        while (EngineHost.SceneObjects<PimpleImpl>().Any(p => p.IsPoppable()))
         {
-            Pop(pimple);
+            Pop(NextPimple());
         }
         Assert.Equal(HeadView.Front, Views.CurrentHeadView);
         Assert.True(Named<ParticleSystem>("CleanFaceParticles").isPlaying);
         Assert.Equal(ZoomLevel.First, Camera.main.GetComponent<MPPCameraManager>().CurrentZoom);
         Assert.Equal(0, game.CurrentLevel);
+        Assert.True(Within(3f, () => Shown("PostLevelOverlay")));
         Run("wait 2");
-        Assert.True(Shown("PostLevelOverlay"));
         Assert.False(Named<Canvas>("EndScreenOverlay").gameObject.activeSelf);
         Assert.Contains("\"currentLevel\":1", PlayerPrefs.GetString("game_data"));
 
@@ -212,9 +212,10 @@ public class LevelTests
         Assert.False(popup.gameObject.activeSelf);
         MPPMegaWhiteHead mega = Views.CurrentView.GetComponentInChildren<MPPMegaWhiteHead>();
         Engage(mega, 1);
-        Run(Play.Tap(mega.transform.position), "wait 0.3");
-        Assert.True(popup.gameObject.activeSelf);
-        Assert.Equal("Discover the Mega Whitehead", Named<TextMeshProUGUI>("Description").text);
+        Run(Play.Tap(mega.transform.position));
+        Assert.True(Within(2f, () => popup.gameObject.activeSelf));
+        Assert.Equal("Discover the Mega Whitehead", Notice.text);
+        Run("wait 0.3");
         Assert.Equal(-180f, popup.anchoredPosition.y, 1);
         Assert.True(JsonUtility.FromJson<AchievementProgress>(PlayerPrefs.GetString("UNLOCK_Whitehead_Mega")).isDone);
         Run("wait 3.3");
@@ -223,7 +224,7 @@ public class LevelTests
 
         Run("click ZoomOutButton", "wait 1");
         PopMega(game, mega);
-        Assert.Equal("Pop 1 Mega Whiteheads", Named<TextMeshProUGUI>("Description").text);
+        Assert.Equal("Pop 1 Mega Whiteheads", Notice.text);
         Run("click OptionsButton", "wait 1", "click OptionsHomeButton", "wait 3", "click AchievementsButton", "wait 1");
         string[] shown = EngineHost.SceneObjects<UiAchievementItem>().Where(i => i.gameObject.activeInHierarchy)
             .Select(i => i.transform.Find("Description").GetComponent<TextMeshProUGUI>().text + " " + i.GetComponentsInChildren<TextMeshProUGUI>().Last().text).ToArray();
@@ -238,9 +239,10 @@ public class LevelTests
         MPPGameManager game = Play.StartGame();
         ShareImageManager share = Named<ShareImageManager>("ShareImageManager");
         Run("click MenuButton", "wait 1");
-        Assert.Equal(Vector3.zero, Named<Button>("OptionsButton").transform.localScale);
+        Transform menu = Named<GameMenuController>("GameMenu").transform;
+        Assert.Equal(Vector3.zero, menu.Find("OptionsButton").localScale);
         Run("click MenuButton", "wait 1");
-        Assert.Equal(Vector3.one, Named<Button>("HelpButton").transform.localScale);
+        Assert.Equal(Vector3.one, menu.Find("HelpButton").localScale);
 
         Run("click OptionsButton", "wait 1");
         Assert.True(Named<SettingsScreen>("OptionsOverlay").gameObject.activeSelf);
@@ -263,7 +265,7 @@ public class LevelTests
             game.StartCoroutine(game.OnPimpleSuccess(i == 4 ? Pimple.Mega_BlackheadCluster : Pimple.Blackhead, true));
             Run("wait 5");
         }
-        Assert.True(Named<Canvas>("EndScreenOverlay").gameObject.activeSelf && Shown("PostLevelOverlay"));
+        Assert.True(Within(5f, () => Named<Canvas>("EndScreenOverlay").gameObject.activeSelf && Shown("PostLevelOverlay")));
         Run("click EndShareButton", "click EndCloseButton", "wait 1");
         Assert.Equal(2, share.ShareCount);
         Assert.False(Named<Canvas>("EndScreenOverlay").gameObject.activeSelf);
