@@ -5,14 +5,16 @@
 //                  pimple prefab, clicked by its label (`click BlackheadPrefab`): a pimple of that kind on the current
 //                  view, not required to pop
 //   DebugSqueezeButton (MPPGameManager.OnDebugSqueezePressed), ResetOnboardingButton (ResetOnboarding),
-//   CycleHairButton (CycleHairColors), `gui Activate Pus` (MPPWhiteHeadPus' OnGUI button), FadePusButton (FadeOutPus)
+//   CycleHairButton (CycleHairColors), `gui Activate Pus` (MPPWhiteHeadPus' OnGUI button), FadePusButton (FadeOutPus),
+//   TexturePickButton and MegaAnimButton (GameObject.SetActive(true) on TexturePick / MegaAnimTest, as the inspector
+//                  wires it: both wake on the click, so the game's random draws at the scene's load stay as they were)
 // World objects, away from the head (level 1's first zoom sees x 3.33..37.63, y -10.01..50.97):
 //   ColorPick (TestColorPick): an 8x8-pixel sprite at 2 pixels a unit from (6.5, 41.5): left half red, right half
 //                  blue (there, a tap at screen 131 1685 is on a red pixel, at 194 1685 on a blue one)
-//   TexturePick (TestTexturePick): a 128x128 texture opaque on a disc of radius 48 around (64, 64); its dots land at
-//                  pixel * 0.01 in world units, as the code places them
+//   TexturePick (TestTexturePick, inactive): a 128x128 texture opaque on a disc of radius 48 around (64, 64); its
+//                  dots land at pixel * 0.01 in world units, as the code places them
 //   DebugRotator (Rotator, 90 degrees a second about z) at (33, 44); DebugPus (MPPWhiteHeadPus, LineRenderer) at (33, 40)
-//   MegaAnimTest (UI): four mega images and three title images, tweened from the scene's load
+//   MegaAnimTest (UI, inactive): four mega images and three title images, tweened from its Awake
 // `debug [spawn|pimple|hair|tools]` prints the state of the tools, a line each.
 using System;
 using System.Collections.Generic;
@@ -57,7 +59,9 @@ public static class DebugTools
         Texture2D disc = new Texture2D(128, 128);
         for (int x = 0; x < 128; x++) for (int y = 0; y < 128; y++) disc.SetPixel(x, y, Opaque(x, y) ? Color.white : Color.clear);
         GameObject dot = EngineHost.Prefab(() => SceneKit.Add<SpriteRenderer>("PickDot").gameObject);
-        SceneKit.Set(SceneKit.Add<TestTexturePick>("TexturePick"), "m_texture", disc, "m_spawnable", dot);
+        TestTexturePick texturePick = SceneKit.Add<TestTexturePick>("TexturePick", null, false);
+        SceneKit.Set(texturePick, "m_texture", disc, "m_spawnable", dot);
+        SceneKit.Wire("TexturePickButton", bottom, () => texturePick.gameObject.SetActive(true));
 
         Rotator rotator = SceneKit.Add<Rotator>("DebugRotator");
         rotator.gameObject.AddComponent<SpriteRenderer>();
@@ -70,7 +74,8 @@ public static class DebugTools
         MPPWhiteHeadPus pus = line.gameObject.AddComponent<MPPWhiteHeadPus>();
         SceneKit.Wire("FadePusButton", bottom, pus.FadeOutPus);
 
-        MegaAnimTest anim = SceneKit.Ui<MegaAnimTest>("MegaAnimTest", bottom);
+        MegaAnimTest anim = SceneKit.Ui<MegaAnimTest>("MegaAnimTest", bottom, false);
+        SceneKit.Wire("MegaAnimButton", bottom, () => anim.gameObject.SetActive(true));
         SceneKit.Set(anim, "m_imagesMega", Enumerable.Range(0, 4).Select(i => SceneKit.Ui<Image>("Mega" + i, anim.transform)).ToArray(),
             "m_imagesTitle", Enumerable.Range(0, 3).Select(i => SceneKit.Ui<Image>("Title" + i, anim.transform)).ToArray());
     }
@@ -120,10 +125,10 @@ public static class DebugTools
             lines.Add("colour pick " + Find<TestColorPick>("ColorPick").m_color);
             TestTexturePick texturePick = Find<TestTexturePick>("TexturePick");
             Transform[] dots = texturePick.GetComponentsInChildren<Transform>().Where(t => t != texturePick.transform).ToArray();
-            lines.Add("texture pick " + dots.Length + " dots, " + dots.Count(t => Opaque(Mathf.RoundToInt(t.position.x * 100f), Mathf.RoundToInt(t.position.y * 100f))) + " on opaque pixels");
+            lines.Add(!texturePick.gameObject.activeSelf ? "texture pick not woken" : "texture pick " + dots.Length + " dots, " + dots.Count(t => Opaque(Mathf.RoundToInt(t.position.x * 100f), Mathf.RoundToInt(t.position.y * 100f))) + " on opaque pixels");
             lines.Add("rotator at " + Mathf.RoundToInt(Find<Rotator>("DebugRotator").transform.eulerAngles.z) + " degrees");
             Image mega = Find<Image>("Mega3"), title = Find<Image>("Title0");
-            lines.Add("mega anim mega3 alpha " + mega.color.a.ToString("F2") + " scale " + mega.transform.localScale.x.ToString("F2")
+            lines.Add(!Find<MegaAnimTest>("MegaAnimTest").gameObject.activeSelf ? "mega anim not woken" : "mega anim mega3 alpha " + mega.color.a.ToString("F2") + " scale " + mega.transform.localScale.x.ToString("F2")
                 + ", title0 alpha " + title.color.a.ToString("F2") + " scale " + title.transform.localScale.x.ToString("F2") + ", title2 alpha " + Find<Image>("Title2").color.a.ToString("F2"));
             LineRenderer line = Find<LineRenderer>("DebugPus");
             lines.Add("pus " + (line.enabled ? "shown" : "hidden") + ", " + line.positionCount + " points, alpha " + line.startColor.a.ToString("F2"));

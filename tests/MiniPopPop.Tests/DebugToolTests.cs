@@ -70,7 +70,8 @@ public class DebugToolTests
         Run("wait 1");
         Assert.True(EngineHost.SceneObjects<GDPRScreen>().Single().gameObject.activeInHierarchy);
         Run("click AcceptButton", "wait 3.5", "click StartButton");
-        Assert.NotNull(EngineHost.SceneObjects<MPPGameManager>().Single().GetComponent<OnboardingService>());
+        game = EngineHost.SceneObjects<MPPGameManager>().Single();
+        Assert.True(game.GetComponent<OnboardingService>() != null && game.IsFirstRun());
     }
 
     [Fact]
@@ -90,6 +91,9 @@ public class DebugToolTests
         }
         Assert.Equal(new[] { "COLOR: " + Color.red, "COLOR: " + Color.blue }, log.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries));
 
+        Run("click TexturePickButton", "click MegaAnimButton");
+        Image[] anim = Named<MegaAnimTest>("MegaAnimTest").GetComponentsInChildren<Image>();
+        Assert.All(anim, i => Assert.True(i.color.a < 0.1f));
         Transform pick = Named<TestTexturePick>("TexturePick").transform;
         Vector2[] dots = pick.GetComponentsInChildren<Transform>().Where(t => t != pick).Select(t => (Vector2)t.position).ToArray();
         Assert.True(dots.Length >= 10);
@@ -106,7 +110,9 @@ public class DebugToolTests
         Assert.Equal(0f, pus.startColor.a);
         Assert.Equal(0f, pus.endColor.a);
 
-        Assert.All(Named<MegaAnimTest>("MegaAnimTest").GetComponentsInChildren<Image>(), i => Assert.Equal(1f, i.color.a));
+        Run("wait 1.5");
+
+        Assert.All(anim, i => Assert.Equal(1f, i.color.a));
         Assert.All(new[] { "Title0", "Title1" }, t => Assert.Equal(Vector3.one, Named<Image>(t).transform.localScale));
         Assert.All(new[] { "Mega0", "Mega3" }, m => Assert.InRange(Named<Image>(m).transform.localScale.x, 0.52f, 0.56f));
     }

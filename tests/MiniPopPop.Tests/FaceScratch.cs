@@ -84,8 +84,8 @@ public class FaceScratch
         Run("wait 4", "click ZoomOutButton", "wait 1");
         Assert.Equal("OnHappy", Trigger);
         Transform pimple = Face.GetComponentsInChildren<PimpleImpl>().First(p => p.GetComponent<LinkedPimpleGuide>() == null).transform;
-        S(pimple.name + pimple.position); Run("wait 2", Play.Tap(pimple.position), "wait 1", Play.Tap(pimple.position), "wait 1");
-        S("before fail"); game.StartCoroutine(game.OnPimpleFail());
+        S(pimple.name + pimple.position + Camera.main.transform.position + Camera.main.orthographicSize); Run("wait 2"); S("a" + pimple.position + Camera.main.transform.position+ Camera.main.orthographicSize); Run(Play.Tap(pimple.position), "wait 1"); S("b" + pimple.position + Camera.main.transform.position); Run(Play.Tap(pimple.position), "wait 1");
+        S("before fail " + Physics2D.OverlapPoint(pimple.position)?.name + " cam " + Camera.main.transform.position + " " + Camera.main.WorldToScreenPoint(pimple.position) + " " + string.Join(";", EngineHost.SceneObjects<Collider2D>().Where(c => c.gameObject.activeInHierarchy && c.enabled && c.OverlapPoint(pimple.position)).Select(c => c.name + c.transform.position.z))); game.StartCoroutine(game.OnPimpleFail());
         Run("wait 6", "click RetryButton", "click ZoomOutButton", "wait 1");
         S("fail");
         Run("wait 2", Play.Tap(At("EyeL") + Vector3.down * 3f), "wait 1");

@@ -227,7 +227,7 @@ public class LevelTests
         Assert.Equal("Pop 1 Mega Whiteheads", Notice.text);
         Run("click OptionsButton", "wait 1", "click OptionsHomeButton", "wait 3", "click AchievementsButton", "wait 1");
         string[] shown = EngineHost.SceneObjects<UiAchievementItem>().Where(i => i.gameObject.activeInHierarchy)
-            .Select(i => i.transform.Find("Description").GetComponent<TextMeshProUGUI>().text + " " + i.GetComponentsInChildren<TextMeshProUGUI>().Last().text).ToArray();
+            .Select(i => i.transform.Find("Description").GetComponent<TextMeshProUGUI>().text + " " + i.transform.Find("Bar/Count").GetComponent<TextMeshProUGUI>().text).ToArray();
         Assert.Contains("Pop 10 Whiteheads 4 / 10", shown);
         Assert.Contains("Pop 5 Mega Whiteheads 0 / 5", shown);
     }
