@@ -15,7 +15,8 @@ public class FaceTests
 
     static void Run(params string[] p_lines) => Play.Run(p_lines);
     static FaceController Face => Camera.main.GetComponent<MPPCameraViewController>().CurrentView;
-    static string Trigger => Face.GetComponent<Animator>().lastTrigger;
+    static Animator Anim => Face.GetComponent<Animator>();
+    static string Trigger => Anim.lastTrigger;
     static string Voice => MonoSingleton<MPPAudioManager>.instance.GetComponents<AudioSource>()[1].lastOneShot?.name ?? "";
     static Vector3 At(string p_path) => Face.transform.Find(p_path).position;
 
@@ -48,8 +49,9 @@ public class FaceTests
         MPPGameManager game = Play.StartGame("wait 4.5");
         Assert.EndsWith("HumanSigh", Voice);
         Transform iris = Face.transform.Find("EyeL/Iris");
-        float[] looks = Enumerable.Range(0, 8).Select(i => { Run("wait 1"); return iris.position.x - At("EyeL").x; }).ToArray();
-        Assert.Contains(looks, x => Mathf.Abs(x) > 0.1f);
+        var looks = Enumerable.Range(0, 8).Select(i => { Run("wait 1"); return (x: iris.position.x - At("EyeL").x, blink: Anim.GetFloat("WillBlink")); }).ToArray();
+        Assert.Contains(looks, l => Mathf.Abs(l.x) > 0.1f);
+        Assert.Contains(looks.Zip(looks.Skip(1), (a, b) => b.blink > a.blink), reset => reset);
         Run(Play.Tap(new Vector3(4f, 20.48f, 0f)), "wait 0.5");
         Assert.True(iris.position.x < At("EyeL").x - 0.5f);
 
@@ -58,7 +60,8 @@ public class FaceTests
         Run("wait 4", "click ZoomOutButton", "wait 1");
         Assert.Equal("OnHappy", Trigger);
         Transform pimple = Face.GetComponentsInChildren<PimpleImpl>().First(p => p.GetComponent<LinkedPimpleGuide>() == null).transform;
-        Run("wait 2", Play.Tap(pimple.position), "wait 1", Play.Tap(pimple.position), "wait 1");
+        Run("wait 2", Play.Tap(pimple.position), "wait 1");
+        Run(Play.Tap(pimple.position), "wait 1");
         game.StartCoroutine(game.OnPimpleFail());
         Run("wait 6", "click RetryButton", "click ZoomOutButton", "wait 1");
         Assert.Equal("OnFailed", Trigger);
@@ -101,12 +104,12 @@ public class FaceTests
     public void OneRollPerLevelShowsCheekFrecklesAndSpawnsFreckles_MolesFromLevel3AtMostThree()
     {
         PlayerPrefs.SetString("game_data", "{\"currentLevel\":2,\"hairIndex\":-1,\"hasAccessory\":-1}");
-        MPPGameManager game = Play.StartGame();
+        Play.StartGame();
         int moles = 0;
         for (int seed = 1; seed < 100 && moles == 0; seed++)
         {
             UnityEngine.Random.InitState(seed);
-            Run("click OptionsButton", "wait 0.6", "click OptionsRetryButton", "wait 3");
+            Run("click OptionsButton", "click OptionsRetryButton", "wait 2.5");
             float[] cheeks = EngineHost.SceneObjects<SpriteRenderer>().Where(r => r.name.StartsWith("CheekFreckles")).Select(r => r.color.a).Distinct().ToArray();
             int spawned = EngineHost.SceneObjects<Transform>().Count(t => t.name == "Freckle(Clone)" || t.name == "Mole(Clone)");
             moles = EngineHost.SceneObjects<Transform>().Count(t => t.name == "Mole(Clone)");

@@ -179,13 +179,13 @@ public class LevelTests
     [Fact]
     public void HomeReturnsToTheMenuWithOneOfEachSingleton_ResetReloadsTheSameLevel()
     {
-        PlayerPrefs.SetString("game_data", "{\"currentLevel\":1,\"hairIndex\":-1,\"hasAccessory\":-1}");
         MPPGameManager game = Play.StartGame();
         Pop(OnView<MPPWhitehead>()[0]);
+        Assert.Equal(0.25f, Fill);
         Run("click ResetLevelButton", "wait 3");
         Assert.True(game == null);
         game = EngineHost.SceneObjects<MPPGameManager>().Single();
-        Assert.Equal(1, game.CurrentLevel);
+        Assert.Equal(0, game.CurrentLevel);
         Assert.Equal(0f, Fill);
         Assert.Equal(8, EngineHost.SceneObjects<PimpleImpl>().Count(p => p.IsPoppable()));
 
@@ -198,7 +198,7 @@ public class LevelTests
         Assert.Single(EngineHost.SceneObjects<MPPScreenManager>());
         Assert.Single(EngineHost.SceneObjects<MPPGameLoopManager>());
         Run("click StartButton", "wait 2");
-        Assert.Equal(1, EngineHost.SceneObjects<MPPGameManager>().Single().CurrentLevel);
+        Assert.Equal(0, EngineHost.SceneObjects<MPPGameManager>().Single().CurrentLevel);
     }
 
     [Fact]
