@@ -6,7 +6,8 @@
 //   game menu:     MenuButton, OptionsButton, ScreenshotButton, HelpButton
 //   options:       OptionsBGMToggle, OptionsSFXToggle, OptionsCloseButton, OptionsRetryButton, OptionsHomeButton,
 //                  OptionsScreenshotButton (OnScreenshotBtnPressed)
-//   debug bottom:  SkipLevelButton (OnSkipLevelBtnClicked), ResetLevelButton (OnResetLevelPressed)
+//   debug bottom:  SkipLevelButton (OnSkipLevelBtnClicked), ResetLevelButton (OnResetLevelPressed); the debug and
+//                  test tools' buttons and objects: see example/DebugTools.cs
 //   fail / post-level / share / end: RetryButton, FailHomeButton, NextLevelButton, PostLevelHomeButton,
 //                  ShareButton, ShareCloseButton, EndShareButton, EndCloseButton
 //   onboarding:    SkipCancelButton, SkipConfirmButton, PrevHintButton, NextHintButton, HintCloseButton
