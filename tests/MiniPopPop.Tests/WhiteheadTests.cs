@@ -1,5 +1,5 @@
-// The whitehead and scab pops (issue 6), each run through the start: Start.Setup() builds and boots the game with GDPR
-// accepted, the intro done and the level saved in game_data; Start.Command runs the commands of example/scripts/pimple-*.txt,
+// The whitehead and scab pops (issue 6), each run through the start (Play): the game boots with GDPR accepted, the intro
+// done and the level saved in game_data; Start.Command runs the commands of example/scripts/pimple-*.txt,
 // aimed at the live objects. A pop is read from the game's log: MPPGameManager.OnPimpleSuccess prints "Popped a debug
 // <kind>" for a required pimple (its label is inverted) and the overlay prints "Show good/well done overlay!".
 using System;
@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 public class WhiteheadTests : IDisposable
 {
@@ -15,10 +16,7 @@ public class WhiteheadTests : IDisposable
 
     public WhiteheadTests()
     {
-        Environment.SetEnvironmentVariable("MPP_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "mpp-wh-" + Guid.NewGuid() + ".json"));
-        EngineHost.Reset();
-        PlayerPrefs.SetInt("AcceptGPDR", 1);
-        PlayerPrefs.SetInt("Intro", 1);
+        NewPrefs();
         Console.SetOut(m_log);
     }
 
@@ -27,16 +25,10 @@ public class WhiteheadTests : IDisposable
         Console.SetOut(m_stdout);
     }
 
-    static void Run(params string[] p_lines)
-    {
-        foreach (string line in p_lines) Start.Command(line);
-    }
-
     static void StartLevel(int p_level)
     {
         PlayerPrefs.SetString("game_data", "{\"currentLevel\":" + p_level + ",\"hairIndex\":-1,\"hasAccessory\":-1}");
-        Start.Setup();
-        Run("wait 3.5", "click StartButton", "wait 2");
+        StartGame();
     }
 
     static float Px => Screen.height / (2f * Camera.main.orthographicSize);
@@ -55,7 +47,7 @@ public class WhiteheadTests : IDisposable
         PimpleImpl pimple = EngineHost.SceneObjects<PimpleImpl>().First(p => p.GetType() == p_type);
         MPPCameraViewController views = Camera.main.GetComponent<MPPCameraViewController>();
         for (int i = 0; i < 3 && views.CurrentView.gameObject != pimple.transform.parent.gameObject; i++) Run("click RightButton", "wait 1.5");
-        for (int i = 0; i < 2; i++) Run(At("tap", pimple.transform.position), "wait 1");
+        for (int i = 0; i < 2; i++) Run(Tap(pimple.transform.position), "wait 1");
         return pimple;
     }
 
@@ -71,7 +63,7 @@ public class WhiteheadTests : IDisposable
     static void Hold(Transform p_center, float p_radius, float p_seconds)
     {
         Vector3 r = Vector3.right * p_radius;
-        Run(At("down 0", p_center.position - r), At("down 1", p_center.position + r), "wait " + p_seconds.ToString(System.Globalization.CultureInfo.InvariantCulture), "up 0", "up 1");
+        Run(At("down 0", p_center.position - r), At("down 1", p_center.position + r), FormattableString.Invariant($"wait {p_seconds}"), "up 0", "up 1");
     }
 
     void AssertPopped(Pimple p_kind, string p_overlay = "good")
@@ -96,9 +88,9 @@ public class WhiteheadTests : IDisposable
     {
         StartLevel(0);
         MPPWhitehead whitehead = Engage<MPPWhitehead>();
-        for (int i = 0; i < 5; i++) Run(At("tap", whitehead.transform.position), "wait 1");
+        for (int i = 0; i < 5; i++) Run(Tap(whitehead.transform.position), "wait 1");
         Run("wait 5");
-        Assert.True(EngineHost.SceneObjects<RectTransform>().Single(r => r.name == "FailOverlay").gameObject.activeSelf);
+        Assert.True(Named<RectTransform>("FailOverlay").gameObject.activeSelf);
         Assert.DoesNotContain("Popped a debug", m_log.ToString());
     }
 
@@ -134,7 +126,7 @@ public class WhiteheadTests : IDisposable
         MPPConjoinedTwinsWH twins = Engage<MPPConjoinedTwinsWH>();
         Transform big = twins.transform.Find("BigTwinBase/BigInner"), small = twins.transform.Find("SmallTwinBase/SmallInner");
         Pinch(big, 1);
-        Assert.True(EngineHost.SceneObjects<UnityEngine.UI.Image>().Single(i => i.name == "SqueezeSmallFirstOverlay").gameObject.activeSelf);
+        Assert.True(Named<UnityEngine.UI.Image>("SqueezeSmallFirstOverlay").gameObject.activeSelf);
         Pinch(small, 2);
         Pinch(big, 5);
         AssertPopped(Pimple.Whitehead_ConjoinedTwins);
