@@ -16,11 +16,6 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime => deltaTime;
-        public static float unscaledTime => time;
-        public static float realtimeSinceStartup => time;
-        public static float timeSinceLevelLoad => time;
-        public static float timeScale = 1f;
         public static int frameCount { get; private set; }
         internal static void Advance(float p_dt) { deltaTime = p_dt; time += p_dt; frameCount++; }
         internal static void Reset() { time = 0; deltaTime = 0; frameCount = 0; }
@@ -45,8 +40,6 @@ namespace UnityEngine
         static readonly List<FingerState> s_fingers = new List<FingerState>();
         static Touch[] s_touches = new Touch[0];
         public static bool multiTouchEnabled = true;
-        public static bool simulateMouseWithTouches = true;
-        public static bool touchSupported => true;
 
         internal static void Finger(int p_id, Vector2 p_pos, bool p_down)
         {
@@ -72,18 +65,13 @@ namespace UnityEngine
 
         public static Touch[] touches => (Touch[])s_touches.Clone();
         public static int touchCount => s_touches.Length;
-        public static Touch GetTouch(int p_index) => s_touches[p_index];
         public static Vector3 mousePosition => s_touches.Length > 0 ? (Vector3)s_touches[0].position : s_lastMouse;
         static Vector3 s_lastMouse => s_fingers.Count > 0 ? (Vector3)s_fingers[0].pos : Vector3.zero;
         static bool First(TouchPhase p_phase) => s_touches.Length > 0 && s_touches[0].phase == p_phase;
         public static bool GetMouseButtonDown(int p_button) => p_button == 0 && First(TouchPhase.Began);
         public static bool GetMouseButtonUp(int p_button) => p_button == 0 && (First(TouchPhase.Ended) || First(TouchPhase.Canceled));
-        public static bool GetMouseButton(int p_button) => p_button == 0 && s_touches.Length > 0 && s_touches[0].phase != TouchPhase.Ended && s_touches[0].phase != TouchPhase.Canceled;
-        public static bool GetKeyDown(KeyCode p_key) => false;
-        public static bool GetKey(KeyCode p_key) => false;
     }
 
-    public enum KeyCode { None, Space, Escape, Return }
 
     public static class Screen
     {
@@ -92,15 +80,12 @@ namespace UnityEngine
         public static Rect safeArea => new Rect(0, 0, width, height);
     }
 
-    public enum RuntimePlatform { LinuxPlayer, Android, IPhonePlayer }
 
     public static class Application
     {
         public static bool isEditor => false;
         public static bool isPlaying => true;
         public static int targetFrameRate = -1;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static string persistentDataPath => Path.GetDirectoryName(PlayerPrefs.FilePath);
         public static void OpenURL(string p_url) => Console.WriteLine("OpenURL: " + p_url);
         public static void Quit() => EngineHost.Quit();
     }
@@ -113,7 +98,6 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static int systemMemorySize = 4096;
-        public static string deviceModel => "Stand-in";
     }
 
     public static class Debug
@@ -125,7 +109,6 @@ namespace UnityEngine
         public static void LogError(object p_message) => Console.WriteLine("Error: " + p_message);
         public static void LogError(object p_message, Object p_context) => LogError(p_message);
         public static void LogException(Exception p_ex) => Console.WriteLine("Exception: " + p_ex);
-        public static void LogFormat(string p_format, params object[] p_args) => Log(string.Format(p_format, p_args));
         public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0, bool t = true) { }
         public static void DrawRay(Vector3 a, Vector3 b, Color c = default, float d = 0, bool t = true) { }
         public static void Assert(bool p_condition, object p_message = null) { if (!p_condition) LogError("Assertion failed " + p_message); }
@@ -161,8 +144,6 @@ namespace UnityEngine
         public static int GetInt(string p_key, int p_default = 0) => Values.TryGetValue(p_key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? (e.TryGetInt32(out int i) ? i : (int)e.GetDouble()) : p_default;
         public static float GetFloat(string p_key, float p_default = 0) => Values.TryGetValue(p_key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? (float)e.GetDouble() : p_default;
         public static string GetString(string p_key, string p_default = "") => Values.TryGetValue(p_key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : p_default;
-        public static bool HasKey(string p_key) => Values.ContainsKey(p_key);
-        public static void DeleteKey(string p_key) { Values.Remove(p_key); Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
     }
 
@@ -324,7 +305,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public bool isLoaded => true;
     }
 
     public enum LoadSceneMode { Single, Additive }

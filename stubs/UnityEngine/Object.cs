@@ -19,7 +19,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent(Type p_t) { } }
     [AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
 
-    public enum HideFlags { None = 0 }
     public enum Space { World, Self }
 
     public class Object
@@ -28,9 +27,7 @@ namespace UnityEngine
         readonly int m_id = s_nextId++;
         internal bool m_destroyed;
         public virtual string name { get; set; }
-        public HideFlags hideFlags;
 
-        public int GetInstanceID() => m_id;
         public override string ToString() => name + " (" + GetType().Name + ")";
         public override bool Equals(object o) => ReferenceEquals(this, o) || (o == null && m_destroyed);
         public override int GetHashCode() => m_id;
@@ -41,7 +38,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !IsNull(o);
 
         public static void Destroy(Object p_obj, float p_delay = 0f) { if (!IsNull(p_obj)) Player.DestroyLater(p_obj, p_delay); }
-        public static void DestroyImmediate(Object p_obj) { if (!IsNull(p_obj)) Player.DestroyNow(p_obj); }
         public static void DontDestroyOnLoad(Object p_obj)
         {
             GameObject go = p_obj as GameObject ?? (p_obj as Component)?.gameObject;
@@ -155,12 +151,6 @@ namespace UnityEngine
             foreach (GameObject go in Player.Live()) if (go.tag == p_tag && go.activeInHierarchy) return go;
             return null;
         }
-        public static GameObject[] FindGameObjectsWithTag(string p_tag)
-        {
-            List<GameObject> l = new List<GameObject>();
-            foreach (GameObject go in Player.Live()) if (go.tag == p_tag && go.activeInHierarchy) l.Add(go);
-            return l.ToArray();
-        }
         public static GameObject Find(string p_name)
         {
             foreach (GameObject go in Player.Live()) if (go.name == p_name && go.activeInHierarchy) return go;
@@ -218,7 +208,6 @@ namespace UnityEngine
         internal bool m_awoken, m_started, m_onEnabled;
         internal readonly List<Coroutine> m_coroutines = new List<Coroutine>();
 
-        public bool useGUILayout = true;
 
         public Coroutine StartCoroutine(IEnumerator p_routine) => Player.StartCoroutine(this, p_routine);
         public Coroutine StartCoroutine(string p_method) => Player.StartCoroutine(this, (IEnumerator)Call(p_method));
@@ -230,10 +219,7 @@ namespace UnityEngine
         public void InvokeRepeating(string p_method, float p_time, float p_rate) => Player.AddInvoke(this, p_method, p_time, p_rate);
         public void CancelInvoke() => Player.CancelInvoke(this, null);
         public void CancelInvoke(string p_method) => Player.CancelInvoke(this, p_method);
-        public bool IsInvoking(string p_method) => Player.IsInvoking(this, p_method);
-        public bool IsInvoking() => Player.IsInvoking(this, null);
 
-        public static void print(object p_message) => Debug.Log(p_message);
     }
 
     public class ScriptableObject : Object
@@ -276,7 +262,6 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation = true;
         public event Action<AsyncOperation> completed;
         internal void Finish() { isDone = true; completed?.Invoke(this); }
     }

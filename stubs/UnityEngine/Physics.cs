@@ -10,7 +10,6 @@ namespace UnityEngine
         public int value;
         static readonly string[] s_layers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Face" };
         public static int NameToLayer(string p_name) => System.Array.IndexOf(s_layers, p_name);
-        public static string LayerToName(int p_layer) => p_layer >= 0 && p_layer < s_layers.Length ? s_layers[p_layer] : "";
         public static int GetMask(params string[] p_names)
         {
             int m = 0;
@@ -34,7 +33,6 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         public Vector2 offset;
-        public bool isTrigger;
         internal bool Live => enabled && gameObject.activeInHierarchy && !m_destroyed;
         public abstract bool OverlapPoint(Vector2 p_point);
         internal abstract float? Hit(Vector2 p_a, Vector2 p_b);
@@ -122,7 +120,6 @@ namespace UnityEngine
     public class EdgeCollider2D : Collider2D
     {
         public Vector2[] points = { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) };
-        public int pointCount => points.Length;
         public override bool OverlapPoint(Vector2 p_point) => false;
         internal override float? Hit(Vector2 a, Vector2 b)
         {
@@ -135,7 +132,6 @@ namespace UnityEngine
     public static class Physics2D
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = -1;
 
         static IEnumerable<Collider2D> Colliders(int p_mask)
         {
@@ -152,13 +148,6 @@ namespace UnityEngine
             return best;
         }
 
-        public static Collider2D[] OverlapPointAll(Vector2 p_point, int p_layerMask = DefaultRaycastLayers)
-        {
-            List<Collider2D> l = new List<Collider2D>();
-            foreach (Collider2D c in Colliders(p_layerMask)) if (c.OverlapPoint(p_point)) l.Add(c);
-            l.Sort((a, b) => a.transform.position.z.CompareTo(b.transform.position.z));
-            return l.ToArray();
-        }
 
         public static RaycastHit2D Linecast(Vector2 p_start, Vector2 p_end, int p_layerMask = DefaultRaycastLayers)
         {

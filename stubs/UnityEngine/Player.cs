@@ -301,8 +301,6 @@ namespace UnityEngine
             s_invokes.Add(new Invocation { owner = p_owner, method = p_method, at = Time.time + p_time, rate = p_rate });
         internal static void CancelInvoke(MonoBehaviour p_owner, string p_method) =>
             s_invokes.RemoveAll(i => i.owner == p_owner && (p_method == null || i.method == p_method));
-        internal static bool IsInvoking(MonoBehaviour p_owner, string p_method) =>
-            s_invokes.Exists(i => i.owner == p_owner && (p_method == null || i.method == p_method));
 
         static void RunInvokes()
         {

@@ -11,11 +11,7 @@ namespace UnityEngine
         public bool orthographic = true;
         public float orthographicSize = 5f;
         public float nearClipPlane = 0.3f, farClipPlane = 1000f;
-        public Color backgroundColor = Color.black;
-        public int cullingMask = -1;
         public float aspect => (float)Screen.width / Screen.height;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
         public int scaledPixelWidth => Screen.width;
         public int scaledPixelHeight => Screen.height;
         public static Camera main => GameObject.FindGameObjectWithTag("MainCamera")?.GetComponent<Camera>();
@@ -30,8 +26,6 @@ namespace UnityEngine
             Vector3 c = transform.position;
             return new Vector3(((p.x - c.x) / (2f * orthographicSize * aspect) + 0.5f) * Screen.width, ((p.y - c.y) / (2f * orthographicSize) + 0.5f) * Screen.height, p.z - c.z);
         }
-        public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
-        public Vector3 WorldToViewportPoint(Vector3 p) => ScreenToViewportPoint(WorldToScreenPoint(p));
         public Ray ScreenPointToRay(Vector3 p) => new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane)), Vector3.forward);
     }
 
@@ -46,10 +40,7 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
         public Material material = new Material();
-        public Material sharedMaterial;
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
     }
 
     public enum SpriteMaskInteraction { None, VisibleInsideMask, VisibleOutsideMask }
@@ -77,9 +68,7 @@ namespace UnityEngine
         public AnimationCurve widthCurve = new AnimationCurve();
         public int positionCount { get => m_positions.Length; set => Array.Resize(ref m_positions, value); }
         public void SetPosition(int p_index, Vector3 p_position) => m_positions[p_index] = p_position;
-        public Vector3 GetPosition(int p_index) => m_positions[p_index];
         public void SetPositions(Vector3[] p_positions) { positionCount = Mathf.Max(positionCount, p_positions.Length); Array.Copy(p_positions, m_positions, p_positions.Length); }
-        public int GetPositions(Vector3[] p_positions) { Array.Copy(m_positions, p_positions, Math.Min(p_positions.Length, m_positions.Length)); return m_positions.Length; }
     }
 
     [Serializable]
@@ -116,7 +105,6 @@ namespace UnityEngine
             return m_keys[m_keys.Count - 1].value;
         }
         public static AnimationCurve Linear(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
-        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => Linear(t0, v0, t1, v1);
     }
 
     public class Texture : Object
@@ -138,8 +126,6 @@ namespace UnityEngine
         public Color GetPixel(int x, int y) => x >= 0 && y >= 0 && x < width && y < height ? m_pixels[y * width + x] : Color.clear;
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) m_pixels[y * width + x] = c; }
         public Color[] GetPixels() => (Color[])m_pixels.Clone();
-        public void SetPixels(Color[] p_colors) { Array.Copy(p_colors, m_pixels, Math.Min(p_colors.Length, m_pixels.Length)); }
-        public void Apply() { }
     }
 
     public class Sprite : Object
@@ -179,7 +165,6 @@ namespace UnityEngine
         }
 
         public void SetTrigger(string p_name) { m_params[p_name] = true; lastTrigger = p_name; Fire(p_name); }
-        public void ResetTrigger(string p_name) { m_params.Remove(p_name); }
         public void SetBool(string p_name, bool p_value) => m_params[p_name] = p_value;
         /// <summary>A float falling below 0 also fires "name<0" (a state entered on that condition, e.g. "EmoteTimer<0").</summary>
         public void SetFloat(string p_name, float p_value) { if (p_value < 0f && GetFloat(p_name) >= 0f) Fire(p_name + "<0"); m_params[p_name] = p_value; }
@@ -188,13 +173,11 @@ namespace UnityEngine
         public float GetFloat(string p_name) => m_params.TryGetValue(p_name, out object v) && v is float f ? f : 0f;
         public int GetInteger(string p_name) => m_params.TryGetValue(p_name, out object v) && v is int i ? i : 0;
         public void Play(string p_state, int p_layer = -1, float p_time = 0f) { currentState = p_state; Fire(p_state); }
-        public void Rebind() { m_params.Clear(); m_due.Clear(); }
     }
 
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public bool isStopped => !isPlaying;
         public bool playOnAwake = true;
         public MainModule main => new MainModule(this);
         public Color m_startColor = Color.white;
@@ -203,7 +186,6 @@ namespace UnityEngine
         public void Stop() { isPlaying = false; foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) p.isPlaying = false; }
         public void Stop(bool p_withChildren) => Stop();
         public void Clear() { }
-        public void Emit(int p_count) { }
 
         public struct MainModule
         {
@@ -234,7 +216,6 @@ namespace UnityEngine
         public AudioClip lastOneShot { get; private set; }
         public void Play() { isPlaying = clip != null; }
         public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
         public void PlayOneShot(AudioClip p_clip, float p_volume = 1f) { lastOneShot = p_clip; }
     }
 

@@ -26,10 +26,7 @@ namespace UnityEngine
         public Transform root => m_parent == null ? this : m_parent.root;
         public int childCount => m_children.Count;
         public Transform GetChild(int p_index) => m_children[p_index];
-        public int GetSiblingIndex() => m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
         public void SetSiblingIndex(int p_index) { if (m_parent == null) return; m_parent.m_children.Remove(this); m_parent.m_children.Insert(Mathf.Clamp(p_index, 0, m_parent.m_children.Count), this); }
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
         public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
         public Transform Find(string p_path)
         {
@@ -37,7 +34,6 @@ namespace UnityEngine
             foreach (string part in p_path.Split('/')) { t = t.m_children.Find(c => c.gameObject.name == part); if (t == null) break; }
             return t;
         }
-        public bool IsChildOf(Transform p_parent) { for (Transform t = this; t != null; t = t.m_parent) if (t == p_parent) return true; return false; }
 
         public void SetParent(Transform p_parent) => SetParent(p_parent, true);
         public void SetParent(Transform p_parent, bool p_worldPositionStays)
@@ -90,11 +86,8 @@ namespace UnityEngine
             return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
         }
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
 
-        public void Translate(Vector3 p_delta, Space p_space = Space.Self) => position += p_space == Space.World ? p_delta : TransformDirection(p_delta);
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
         public void Rotate(Vector3 p_euler, Space p_space = Space.Self)
         {
             Quaternion q = Quaternion.Euler(p_euler);
@@ -103,12 +96,6 @@ namespace UnityEngine
         }
         public void Rotate(float x, float y, float z, Space p_space = Space.Self) => Rotate(new Vector3(x, y, z), p_space);
         public void Rotate(Vector3 p_axis, float p_angle, Space p_space = Space.Self) => Rotate((Quaternion.AngleAxis(p_angle, p_axis)).eulerAngles, p_space);
-        public void RotateAround(Vector3 p_point, Vector3 p_axis, float p_angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(p_angle, p_axis);
-            position = p_point + q * (position - p_point);
-            rotation = q * rotation;
-        }
         public void LookAt(Vector3 p_target) => LookAt(p_target, Vector3.up);
         public void LookAt(Vector3 p_target, Vector3 p_up) { Vector3 f = p_target - position; if (f.sqrMagnitude > 0) rotation = Quaternion.LookRotation(f, p_up); }
         public void LookAt(Transform p_target) => LookAt(p_target.position);

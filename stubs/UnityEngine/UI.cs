@@ -6,13 +6,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
     public class Canvas : Behaviour
     {
         public int sortingOrder;
-        public RenderMode renderMode;
-        public Camera worldCamera;
         public float scaleFactor = 1f;
     }
 
@@ -33,8 +30,6 @@ namespace UnityEngine.Events
     {
         UnityAction m_calls;
         public void AddListener(UnityAction p_call) => m_calls += p_call;
-        public void RemoveListener(UnityAction p_call) => m_calls -= p_call;
-        public void RemoveAllListeners() => m_calls = null;
         public void Invoke() => m_calls?.Invoke();
     }
 
@@ -43,8 +38,6 @@ namespace UnityEngine.Events
     {
         UnityAction<T0> m_calls;
         public void AddListener(UnityAction<T0> p_call) => m_calls += p_call;
-        public void RemoveListener(UnityAction<T0> p_call) => m_calls -= p_call;
-        public void RemoveAllListeners() => m_calls = null;
         public void Invoke(T0 p_arg0) => m_calls?.Invoke(p_arg0);
     }
 }
@@ -76,7 +69,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public Vector2 position;
-        public int pointerId;
         public PointerEventData(EventSystem p_eventSystem) : base(p_eventSystem) { }
     }
 
@@ -108,9 +100,7 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
         public Material material;
-        public RectTransform rectTransform => transform as RectTransform;
     }
 
     public class MaskableGraphic : Graphic { }
@@ -123,8 +113,6 @@ namespace UnityEngine.UI
         Sprite m_override;
         public float fillAmount = 1f;
         public Type type;
-        public bool preserveAspect;
-        public void SetNativeSize() { }
     }
 
     public class Text : MaskableGraphic
@@ -151,7 +139,6 @@ namespace UnityEngine.UI
         public ToggleEvent onValueChanged = new ToggleEvent();
         bool m_isOn;
         public bool isOn { get => m_isOn; set { if (m_isOn == value) return; m_isOn = value; onValueChanged.Invoke(value); } }
-        public void SetIsOnWithoutNotify(bool p_value) => m_isOn = p_value;
     }
 }
 
@@ -166,7 +153,6 @@ namespace TMPro
         public float fontSize = 36f;
         public Bounds textBounds => new Bounds(Vector3.zero, new Vector3(text.Length * fontSize * 0.5f, fontSize, 0));
         public void ForceMeshUpdate() { }
-        public void SetText(string p_text) => text = p_text;
     }
 
     public class TextMeshProUGUI : TMP_Text { }
