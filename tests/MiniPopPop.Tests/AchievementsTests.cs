@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -8,8 +6,7 @@ public class AchievementsTests
     [Fact]
     public void PopsRankAPopAchievementUpAndSaveIt()
     {
-        Environment.SetEnvironmentVariable("MPP_PLAYERPREFS", Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json"));
-        EngineHost.Reset();
+        Play.NewPrefs(false);
         MPPAchievementsTracker tracker = MonoSingleton<MPPAchievementsTracker>.instance;
         tracker.LoadAchievements();
         string unlocked = null;

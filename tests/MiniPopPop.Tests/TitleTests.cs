@@ -14,8 +14,8 @@ public class TitleTests
 {
     public TitleTests()
     {
-        Environment.SetEnvironmentVariable("MPP_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "mpp-title-" + Guid.NewGuid() + ".json"));
-        NewRun();
+        Play.NewPrefs(false);
+        Start.Setup();
     }
 
     static void NewRun()
@@ -24,10 +24,7 @@ public class TitleTests
         Start.Setup();
     }
 
-    static void Run(params string[] p_lines)
-    {
-        foreach (string line in p_lines) Start.Command(line);
-    }
+    static void Run(params string[] p_lines) => Play.Run(p_lines);
 
     static bool Shown<T>() where T : APlayableScreen => EngineHost.SceneObjects<T>().Any(s => s.gameObject.activeInHierarchy);
 
