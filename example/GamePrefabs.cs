@@ -160,9 +160,9 @@ public static class GamePrefabs
 
         if (!back)
         {
-            MPPDistractionController distractions = SceneKit.Add<MPPDistractionController>("Distractions", root.transform);
-            SpriteRenderer[] freckles = { Art("CheekFrecklesL", distractions.transform, -4.5f, 0f).GetComponent<SpriteRenderer>(),
-                Art("CheekFrecklesR", distractions.transform, 4.5f, 0f).GetComponent<SpriteRenderer>() };
+            MPPDistractionController distractions = root.AddComponent<MPPDistractionController>();
+            SpriteRenderer[] freckles = { Art("CheekFrecklesL", root.transform, -4.5f, 0f).GetComponent<SpriteRenderer>(),
+                Art("CheekFrecklesR", root.transform, 4.5f, 0f).GetComponent<SpriteRenderer>() };
             SceneKit.Set(distractions, "m_cheekFreckles", freckles, "m_freckleObject", p_freckle, "m_moleObject", p_mole);
         }
         if (p_accessory != "")

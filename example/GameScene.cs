@@ -113,12 +113,15 @@ public static class GameScene
 
         OnboardingDialogOverlay dialog = SceneKit.Ui<OnboardingDialogOverlay>("OnboardingDialog", o, false);
         Transform d = dialog.transform;
+        Button prev = SceneKit.Wire("PrevHintButton", d, game.OnPrevHintPressed), next = SceneKit.Wire("NextHintButton", d, game.OnNextHintPressed);
+        prev.gameObject.SetActive(false);
+        next.gameObject.SetActive(false);
         SceneKit.Set(dialog, "m_window", SceneKit.Ui<RectTransform>("Window", d), "m_text", SceneKit.Ui<TextMeshProUGUI>("Text", d),
             "m_minBoxSize", new Vector2(400f, 200f), "m_tapIcon", SceneKit.Ui<Image>("TapIcon", d).gameObject,
             "m_dragIcon", SceneKit.Ui<Image>("DragIcon", d).gameObject, "m_squeezeIcon", SceneKit.Ui<Image>("SqueezeIcon", d, false).gameObject,
             "m_leftViewChangerPos", left.transform, "m_rightViewChangerPos", right.transform, "m_zoomButton", zoomOut.transform,
             "m_skipCancelBtn", SceneKit.Wire("SkipCancelButton", d, game.OnSkipCancelled), "m_skipConfirmBtn", SceneKit.Wire("SkipConfirmButton", d, game.OnSkipConfirmed),
-            "m_prevBtn", SceneKit.Wire("PrevHintButton", d, game.OnPrevHintPressed), "m_nextBtn", SceneKit.Wire("NextHintButton", d, game.OnNextHintPressed),
+            "m_prevBtn", prev, "m_nextBtn", next,
             "m_closeBtn", SceneKit.Wire("HintCloseButton", d, game.OnHintClosePressed));
 
         SceneKit.Set(overlays, "m_failOverlay", fail, "m_postLevelOverlay", postLevel, "m_dimOverlay", dim, "m_helpButton", help.gameObject,

@@ -4,7 +4,6 @@
 public enum ScabStage
 {
     None = -2,
-    Stage0 = -1,
     Stage1 = 0,
     Stage2,
     Stage3,

@@ -157,16 +157,6 @@ namespace DG.Tweening
             }
         }
 
-        /// <summary>Kills the tween; p_complete first sends it to its end (not for infinite loops).</summary>
-        public void Kill(bool p_complete = false)
-        {
-            if (m_killed)
-                return;
-            if (p_complete && m_loops >= 0)
-                Goto(float.MaxValue);
-            m_killed = true;
-        }
-
         /// <summary>Back to the start values, paused.</summary>
         internal void Rewind()
         {
@@ -283,6 +273,19 @@ namespace DG.Tweening
                 Tween item = m_items[back ? m_items.Count - 1 - i : i];
                 item.Goto(time - item.m_at);
             }
+        }
+    }
+
+    public static class TweenExtensions
+    {
+        /// <summary>Kills the tween (nothing when it is null); p_complete first sends it to its end (not for infinite loops).</summary>
+        public static void Kill(this Tween p_tween, bool p_complete = false)
+        {
+            if (p_tween == null || p_tween.m_killed)
+                return;
+            if (p_complete && p_tween.m_loops >= 0)
+                p_tween.Goto(float.MaxValue);
+            p_tween.m_killed = true;
         }
     }
 

@@ -138,12 +138,12 @@ namespace UnityEngine
             return default;
         }
 
-        internal void Collect<T>(List<T> p_list, bool p_children, bool p_includeInactive)
+        internal void Collect<T>(List<T> p_list, bool p_children, bool p_includeInactive, bool p_self = true)
         {
-            if (!p_includeInactive && !activeInHierarchy) return;
+            if (!p_includeInactive && !activeInHierarchy && !p_self) return;
             if (transform is T tt) p_list.Add(tt);
             foreach (Component c in m_components) if (c is T t && !c.m_destroyed) p_list.Add(t);
-            if (p_children) foreach (Transform ch in transform.m_children.ToArray()) ch.gameObject.Collect(p_list, true, p_includeInactive);
+            if (p_children) foreach (Transform ch in transform.m_children.ToArray()) ch.gameObject.Collect(p_list, true, p_includeInactive, false);
         }
 
         public static GameObject FindGameObjectWithTag(string p_tag)

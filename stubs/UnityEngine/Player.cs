@@ -134,7 +134,7 @@ namespace UnityEngine
 
         internal static void LoadScene(string p_name)
         {
-            foreach (GameObject go in Live()) if (!go.transform.root.gameObject.m_dontDestroy && go.transform.parent == null) DestroyNow(go);
+            foreach (GameObject go in Live()) if (!go.m_destroyed && !go.transform.root.gameObject.m_dontDestroy && go.transform.parent == null) DestroyNow(go);
             ActiveSceneName = p_name;
             if (!Scenes.TryGetValue(p_name, out Action build)) { Debug.LogError("Scene '" + p_name + "' couldn't be loaded: it is not registered"); return; }
             WakeAll(Build(build));

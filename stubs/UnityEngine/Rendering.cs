@@ -153,6 +153,7 @@ namespace UnityEngine
 
         void Fire(string p_name)
         {
+            if (m_events.Exists(e => e.on == p_name)) m_due.Clear();
             foreach (var e in m_events) if (e.on == p_name) m_due.Add((Time.time + e.seconds, e.method));
         }
 

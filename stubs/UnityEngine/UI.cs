@@ -1,6 +1,6 @@
 // Stand-in for Unity's UI: Canvas, CanvasGroup, UnityEngine.UI (Graphic, Image, Button, Toggle),
 // UnityEngine.Events and UnityEngine.EventSystems, TextMeshPro's text and Anima2D's SpriteMeshInstance.
-// They hold their values; no touch is over UI unless the start says so (EngineHost.PointerOverUI).
+// They hold their values. Nothing is rendered and `click` presses a button without a touch, so no touch is ever over UI.
 using System;
 using System.Collections.Generic;
 
@@ -52,13 +52,9 @@ namespace UnityEngine.EventSystems
         public static EventSystem current { get => s_current != null && s_current ? s_current : (s_current = FindObjectOfType<EventSystem>()); set => s_current = value; }
         public GameObject currentSelectedGameObject { get; private set; }
         public void SetSelectedGameObject(GameObject p_go) => currentSelectedGameObject = p_go;
-        public bool IsPointerOverGameObject() => EngineHost.PointerOverUI;
-        public bool IsPointerOverGameObject(int p_pointerId) => EngineHost.PointerOverUI;
-        public void RaycastAll(PointerEventData p_data, List<RaycastResult> p_results)
-        {
-            p_results.Clear();
-            if (EngineHost.PointerOverUI) p_results.Add(new RaycastResult { gameObject = gameObject });
-        }
+        public bool IsPointerOverGameObject() => false;
+        public bool IsPointerOverGameObject(int p_pointerId) => false;
+        public void RaycastAll(PointerEventData p_data, List<RaycastResult> p_results) => p_results.Clear();
     }
 
     public class BaseEventData

@@ -46,7 +46,7 @@ public class DebugToolTests
     }
 
     [Fact]
-    public void DebugSqueezeAdvancesEngagedPimple_CycleHairStepsEveryFace_ResetOnboardingBringsBackGdprAndTutorial()
+    public void DebugSqueezeAdvancesEngagedPimple_CycleHairStepsTheShownFace_ResetOnboardingBringsBackGdprAndTutorial()
     {
         MPPGameManager game = Play.StartGame();
         PimpleImpl pimple = Views.CurrentView.GetComponentsInChildren<PimpleImpl>().First();
@@ -57,12 +57,14 @@ public class DebugToolTests
         Assert.Equal(1, game.GetCurrentPimpleProgress());
 
         Color[] colors = Resources.Load<LevelData>("LevelData/Level1").HairColorSet.Colors;
+        SpriteRenderer[] hairs = EngineHost.SceneObjects<FaceController>().Select(f => f.GetComponentsInChildren<SpriteRenderer>(true).First(r => r.name == "HairTop")).ToArray();
+        Color[] before = hairs.Select(h => h.color).ToArray();
         for (int i = 0; i < 2; i++)
         {
             Run("click CycleHairButton");
-            Assert.All(EngineHost.SceneObjects<FaceController>(), f =>
-                Assert.Equal(colors[i], f.GetComponentsInChildren<SpriteRenderer>(true).First(r => r.name == "HairTop").color));
+            Assert.All(Enumerable.Range(0, hairs.Length), k => Assert.Equal(hairs[k].gameObject.activeInHierarchy ? colors[i] : before[k], hairs[k].color));
         }
+        Assert.Single(hairs, h => h.gameObject.activeInHierarchy);
 
         Run("click ResetOnboardingButton", "quit");
         EngineHost.Reset();

@@ -39,8 +39,10 @@ public class FaceTests
         Assert.True(Voice.EndsWith("HumanAnnoyed") && Trigger == "OnEyePoked");
         Run(Play.Tap(At("EyeL")));
         Assert.True(Voice.EndsWith("HumanBad") && Trigger == "OnEyePokedMad");
+        float blink = Anim.GetFloat("WillBlink");
         Run("wait 1");
         Assert.Equal(ZoomLevel.First, camera.CurrentZoom);
+        Assert.Equal(blink, Anim.GetFloat("WillBlink"));   // still mad: the cut-off pokes' clip events never fire
     }
 
     [Fact]

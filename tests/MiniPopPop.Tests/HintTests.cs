@@ -33,6 +33,7 @@ public class HintTests
         Assert.Equal(new Vector2(540f, 960f), (Vector2)Camera.main.WorldToScreenPoint(tutorial.transform.position));
         Assert.Equal(Hint("Intro", "INTRO"), Text);
         Assert.True(Shown("SkipConfirmButton") && Shown("SkipCancelButton") && !Shown("HintCloseButton"));
+        Assert.False(Shown("NextHintButton") || Shown("PrevHintButton"));
         return game;
     }
 

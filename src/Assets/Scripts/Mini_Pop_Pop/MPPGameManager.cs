@@ -314,7 +314,7 @@ public class MPPGameManager: MonoBehaviour
 
 			//	Check if this has distractions
 			var tDistrController = m_viewRoots [(HeadView)i].
-			                               gameObject.GetComponentInChildren<MPPDistractionController> (true);
+			                               gameObject.GetComponentInChildren<MPPDistractionController> ();
 
 			if (tDistrController) {
 				if (tDistrController.ShowCheekFreckles (tDistractionRand)) {
@@ -973,7 +973,7 @@ public class MPPGameManager: MonoBehaviour
 		m_debugHairIndex = (m_debugHairIndex + 1) % m_debugHairColors.Length;
 		for (int i = 1; i <= m_viewRoots.Count; i++) {
 			GameObject tFront = m_viewRoots [(HeadView)i];
-			var tHairColorer = tFront.GetComponentInChildren<MPPHairColorer> (true);
+			var tHairColorer = tFront.GetComponentInChildren<MPPHairColorer> ();
 			if (tHairColorer) {
 				tHairColorer.ColorHairs (m_debugHairColors [m_debugHairIndex]);
 			}

@@ -123,7 +123,7 @@ public class GameMenuController : MonoBehaviour {
     }
 
     public void RemoveHelpPulse(bool p_fromToggleHUD = false) {
-        if (m_seq != null) m_seq.Kill(false);
+        m_seq.Kill(false);
 
         m_helpBtn.transform.DOScale(MonoSingleton<GlobalVars>.instance.VEC3_ONE, 0.0f).SetEase(Ease.OutSine);
         m_menuBtn.transform.DOScale(MonoSingleton<GlobalVars>.instance.VEC3_ONE, 0.0f).SetEase(Ease.OutSine);

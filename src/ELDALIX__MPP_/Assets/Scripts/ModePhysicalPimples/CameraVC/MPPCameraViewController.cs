@@ -355,7 +355,7 @@ public class MPPCameraViewController : MonoBehaviour
 
     public void RemoveZoomOutPulse()
     {
-        if (m_seq != null) m_seq.Kill();
+        m_seq.Kill();
         m_zoomOutButton.transform.DOScale(GlobalVars.instance.VEC3_ONE * 0.9f, 0.25f).SetEase(Ease.InOutSine);
     }
 
