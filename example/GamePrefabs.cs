@@ -1,11 +1,9 @@
-// The prefabs MainScene's game loads, built in code (blank placeholders for art) and registered under the paths the
-// level data names: the four faces (Prefabs/Faces/SideL|Front|SideR|Back, and the _Glasses/_Moustache variants of
-// all but Back) and the pimples (Prefabs/Pimples/<Name>Prefab, as OnboardingService asks for "WhiteheadPrefab").
+// The face prefabs MainScene's game loads, built in code (blank placeholders for art) and registered under the paths the
+// level data names: Prefabs/Faces/SideL|Front|SideR|Back, and the _Glasses/_Moustache variants of all but Back (the
+// pimples are in WhiteheadPrefabs.cs and BlackheadPrefabs.cs).
 // A face is centred on its own origin: outline (edge collider, layer Face) at x -7..7 on every view, so a linecast
 // that meets another face's outline still finds the same profile, with the neck below -13.5, eyes at y 3.5, a hair strand
 // at the top; SideR is SideL mirrored (scale x -1), its profile on the left of SideL's frame.
-using System;
-using System.Reflection;
 using Anima2D;
 using UnityEngine;
 
@@ -29,83 +27,6 @@ public static class GamePrefabs
                 EngineHost.RegisterPrefab("Prefabs/Faces/" + name, EngineHost.Prefab(() => Face(name, view, accessory, freckle, mole)));
             }
         }
-
-        GameObject linked = EngineHost.Prefab(() => PimpleRoot("LinkedPimple", 0.3f));
-        GameObject node = EngineHost.Prefab(() => BuildPimple<BlackheadClusterNode>("BlackheadClusterNode", Pimple.Blackhead_Cluster, 0.1f, null, "Untagged"));
-        PimplePrefab<MPPWhitehead>("Whitehead", Pimple.Whitehead, 0.8f, linked);
-        PimplePrefab<Blackhead>("Blackhead", Pimple.Blackhead, 0.8f, linked);
-        SceneKit.Set(PimplePrefab<BlackheadCluster>("BlackheadCluster", Pimple.Blackhead_Cluster, 1f, linked), "m_blackheadNodePrefab", node, "m_innerSpawnRadius", 0.15f);
-        PimplePrefab<MPPRegularScab>("ScabRegular", Pimple.Scab_Regular, 1f, linked);
-        PimplePrefab<MPPNuttyCenterWH>("NuttyCenter", Pimple.Whitehead_NuttyCenter, 0.8f, linked);
-        PimplePrefab<MPPConjoinedTwinsWH>("ConjoinedTwins", Pimple.Whitehead_ConjoinedTwins, 1f, linked);
-        PimplePrefab<MPPToastedScab>("ScabToasted", Pimple.Scab_Toasted, 1f, linked);
-        PimplePrefab<MPPOldMegaTarToothpaste>("TarToothpaste", Pimple.TarToothpaste, 1f, linked);
-        PimplePrefab<MPPIrregularScab>("ScabIrregular", Pimple.Scab_Irregular, 1f, linked);
-        PimplePrefab<MPPEasyCheeseWH>("EasyCheese", Pimple.Whitehead_EasyCheese, 0.8f, linked);
-        PimplePrefab<MPPMegaWhiteHead>("MegaWhitehead", Pimple.Whitehead_Mega, 2f, linked);
-        PimplePrefab<MPPMegaTarToothpaste>("MegaTarToothpaste", Pimple.Mega_TarToothpaste, 2f, linked);
-        PimplePrefab<MPPMegaUltimateCrater>("MegaUltimateCrater", Pimple.Mega_UltimateCrater, 2f, linked);
-        PimplePrefab<MegaIceberg>("MegaIceberg", Pimple.Mega_Iceberg, 2f, linked);
-        SceneKit.Set(PimplePrefab<MPPMegaBlackheadCluster>("MegaBlackheadCluster", Pimple.Mega_BlackheadCluster, 2f, linked), "m_blackheadNodePrefab", node, "m_innerSpawnRadius", 0.3f);
-    }
-
-    /// <summary>A pimple prefab of class T registered as Prefabs/Pimples/<p_name>Prefab; its component returned.</summary>
-    static T PimplePrefab<T>(string p_name, Pimple p_kind, float p_allowableDistance, GameObject p_linked) where T : PimpleImpl
-    {
-        GameObject prefab = EngineHost.Prefab(() => BuildPimple<T>(p_name, p_kind, p_allowableDistance, p_linked, "Pimple"));
-        EngineHost.RegisterPrefab("Prefabs/Pimples/" + p_name + "Prefab", prefab);
-        return prefab.GetComponent<T>();
-    }
-
-    /// <summary>Root sprite and collider tagged p_tag, the class with its kind, allowable distance and linked prefab;
-    /// every other serialized art or collider reference the class holds gets a blank child (the first of an array shown).</summary>
-    static GameObject BuildPimple<T>(string p_name, Pimple p_kind, float p_allowableDistance, GameObject p_linked, string p_tag) where T : PimpleImpl
-    {
-        GameObject root = PimpleRoot(p_name, 0.25f);
-        root.tag = p_tag;
-        T pimple = root.AddComponent<T>();
-        pimple.m_pimpleType = p_kind;
-        pimple.m_allowableDistance = p_allowableDistance;
-        SceneKit.Set(pimple, "m_linkedPimplePrefab", p_linked);
-        for (Type t = typeof(T); t != typeof(PimpleImpl); t = t.BaseType)
-        {
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                Type e = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-                bool art = e == typeof(GameObject) || e == typeof(Transform) || e == typeof(SpriteRenderer) || e == typeof(CircleCollider2D);
-                if (!art || f.GetValue(pimple) != null || (!f.IsPublic && !f.IsDefined(typeof(SerializeField))) || f.Name.EndsWith("Prefab"))
-                {
-                    continue;
-                }
-                if (e == typeof(CircleCollider2D) && !f.FieldType.IsArray && (f.Name.Contains("outer") || f.Name.Contains("primary") || f.Name.Contains("cluster")))
-                {
-                    f.SetValue(pimple, root.GetComponent<CircleCollider2D>());
-                    continue;
-                }
-                Array items = Array.CreateInstance(e, f.FieldType.IsArray ? 8 : 1);
-                for (int i = 0; i < items.Length; i++)
-                {
-                    GameObject child = Art(f.Name.Substring(2) + i, root.transform);
-                    child.transform.localPosition = new Vector3(0f, 0f, 0.01f);
-                    if (e == typeof(CircleCollider2D))
-                    {
-                        child.AddComponent<CircleCollider2D>().radius = 0.1f;
-                    }
-                    child.SetActive(i == 0 && e != typeof(CircleCollider2D));
-                    items.SetValue(e == typeof(GameObject) ? child : e == typeof(Transform) ? child.transform : (object)child.GetComponent(e), i);
-                }
-                f.SetValue(pimple, f.FieldType.IsArray ? items : items.GetValue(0));
-            }
-        }
-        return root;
-    }
-
-    static GameObject PimpleRoot(string p_name, float p_radius)
-    {
-        GameObject root = Art(p_name, null);
-        root.tag = "Pimple";
-        root.AddComponent<CircleCollider2D>().radius = p_radius;
-        return root;
     }
 
     static GameObject Art(string p_name, Transform p_parent, float p_x = 0f, float p_y = 0f)

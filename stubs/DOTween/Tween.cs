@@ -13,7 +13,7 @@ namespace DG.Tweening
 
     public enum RotateMode { Fast }
 
-    public enum LogBehaviour { Default, Verbose, ErrorsOnly }
+    public enum LogBehaviour { Default }
 
     /// <summary>A pair of colours (a LineRenderer's start and end colour).</summary>
     public struct Color2

@@ -72,7 +72,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int p_button) => p_button == 0 && (First(TouchPhase.Ended) || First(TouchPhase.Canceled));
     }
 
-
     public static class Screen
     {
         public static int width = 1080, height = 1920;
@@ -80,14 +79,11 @@ namespace UnityEngine
         public static Rect safeArea => new Rect(0, 0, width, height);
     }
 
-
     public static class Application
     {
         public static bool isEditor => false;
-        public static bool isPlaying => true;
         public static int targetFrameRate = -1;
         public static void OpenURL(string p_url) => Console.WriteLine("OpenURL: " + p_url);
-        public static void Quit() => EngineHost.Quit();
     }
 
     public static class QualitySettings
@@ -103,15 +99,11 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object p_message) => Console.WriteLine(p_message);
-        public static void Log(object p_message, Object p_context) => Log(p_message);
         public static void LogWarning(object p_message) => Console.WriteLine("Warning: " + p_message);
-        public static void LogWarning(object p_message, Object p_context) => LogWarning(p_message);
         public static void LogError(object p_message) => Console.WriteLine("Error: " + p_message);
-        public static void LogError(object p_message, Object p_context) => LogError(p_message);
         public static void LogException(Exception p_ex) => Console.WriteLine("Exception: " + p_ex);
         public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0, bool t = true) { }
         public static void DrawRay(Vector3 a, Vector3 b, Color c = default, float d = 0, bool t = true) { }
-        public static void Assert(bool p_condition, object p_message = null) { if (!p_condition) LogError("Assertion failed " + p_message); }
     }
 
     public static class PlayerPrefs
@@ -139,10 +131,8 @@ namespace UnityEngine
         }
 
         public static void SetInt(string p_key, int p_value) => Put(p_key, p_value);
-        public static void SetFloat(string p_key, float p_value) => Put(p_key, p_value);
         public static void SetString(string p_key, string p_value) => Put(p_key, p_value);
         public static int GetInt(string p_key, int p_default = 0) => Values.TryGetValue(p_key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? (e.TryGetInt32(out int i) ? i : (int)e.GetDouble()) : p_default;
-        public static float GetFloat(string p_key, float p_default = 0) => Values.TryGetValue(p_key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? (float)e.GetDouble() : p_default;
         public static string GetString(string p_key, string p_default = "") => Values.TryGetValue(p_key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : p_default;
         public static void DeleteAll() { Values.Clear(); Save(); }
     }
@@ -307,14 +297,9 @@ namespace UnityEngine.SceneManagement
         public string name { get; internal set; }
     }
 
-    public enum LoadSceneMode { Single, Additive }
-
     public static class SceneManager
     {
         public static Scene GetActiveScene() => new Scene { name = Player.ActiveSceneName };
-        public static void LoadScene(string p_name) => Player.LoadSceneAsync(p_name);
-        public static void LoadScene(int p_index) { }
         public static AsyncOperation LoadSceneAsync(string p_name) => Player.LoadSceneAsync(p_name);
-        public static AsyncOperation LoadSceneAsync(string p_name, LoadSceneMode p_mode) => Player.LoadSceneAsync(p_name);
     }
 }

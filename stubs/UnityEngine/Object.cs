@@ -10,14 +10,8 @@ namespace UnityEngine
 {
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string p_h) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string p_t) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float p_min, float p_max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class SpaceAttribute : Attribute { public SpaceAttribute(float p_h = 8) { } }
     [AttributeUsage(AttributeTargets.Method)] public class ContextMenu : Attribute { public ContextMenu(string p_name) { } }
     [AttributeUsage(AttributeTargets.Class)] public class CreateAssetMenu : Attribute { public string fileName, menuName; public int order; }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent(Type p_t) { } }
-    [AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
 
     public enum Space { World, Self }
 
@@ -44,13 +38,9 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.m_dontDestroy = true;
         }
 
-        public static T Instantiate<T>(T p_original) where T : Object => (T)Player.Clone(p_original, null, null, null);
         public static T Instantiate<T>(T p_original, Transform p_parent) where T : Object => (T)Player.Clone(p_original, p_parent, null, null);
-        public static T Instantiate<T>(T p_original, Transform p_parent, bool p_worldStays) where T : Object => (T)Player.Clone(p_original, p_parent, null, null);
         public static T Instantiate<T>(T p_original, Vector3 p_pos, Quaternion p_rot) where T : Object => (T)Player.Clone(p_original, null, p_pos, p_rot);
         public static T Instantiate<T>(T p_original, Vector3 p_pos, Quaternion p_rot, Transform p_parent) where T : Object => (T)Player.Clone(p_original, p_parent, p_pos, p_rot);
-        public static Object Instantiate(Object p_original) => Player.Clone(p_original, null, null, null);
-        public static Object Instantiate(Object p_original, Vector3 p_pos, Quaternion p_rot) => Player.Clone(p_original, null, p_pos, p_rot);
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type p_type)
@@ -58,7 +48,6 @@ namespace UnityEngine
             foreach (Object o in FindObjectsOfType(p_type)) return o;
             return null;
         }
-        public static T[] FindObjectsOfType<T>() where T : Object { List<T> l = new List<T>(); foreach (Object o in FindObjectsOfType(typeof(T))) l.Add((T)o); return l.ToArray(); }
         public static Object[] FindObjectsOfType(Type p_type)
         {
             List<Object> l = new List<Object>();
@@ -82,7 +71,6 @@ namespace UnityEngine
         public int layer;
         public GameObject gameObject => this;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string p_name, params Type[] p_components)
         {
             name = p_name;
@@ -151,11 +139,6 @@ namespace UnityEngine
             foreach (GameObject go in Player.Live()) if (go.tag == p_tag && go.activeInHierarchy) return go;
             return null;
         }
-        public static GameObject Find(string p_name)
-        {
-            foreach (GameObject go in Player.Live()) if (go.name == p_name && go.activeInHierarchy) return go;
-            return null;
-        }
 
         public void SendMessage(string p_method, object p_arg = null) { foreach (Component c in m_components.ToArray()) c.Call(p_method, p_arg); }
     }
@@ -167,10 +150,7 @@ namespace UnityEngine
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject != null ? gameObject.name : base.name; set { if (gameObject != null) gameObject.name = value; else base.name = value; } }
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
-        public bool CompareTag(string p_tag) => gameObject.tag == p_tag;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type p_type) => gameObject.GetComponent(p_type);
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool p_includeInactive = false) => gameObject.GetComponentInChildren<T>(p_includeInactive);
         public T[] GetComponentsInChildren<T>(bool p_includeInactive = false) => gameObject.GetComponentsInChildren<T>(p_includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
@@ -208,23 +188,18 @@ namespace UnityEngine
         internal bool m_awoken, m_started, m_onEnabled;
         internal readonly List<Coroutine> m_coroutines = new List<Coroutine>();
 
-
         public Coroutine StartCoroutine(IEnumerator p_routine) => Player.StartCoroutine(this, p_routine);
-        public Coroutine StartCoroutine(string p_method) => Player.StartCoroutine(this, (IEnumerator)Call(p_method));
         public void StopCoroutine(Coroutine p_routine) { if (p_routine != null) p_routine.m_done = true; }
-        public void StopCoroutine(IEnumerator p_routine) { foreach (Coroutine c in m_coroutines) if (c.m_root == p_routine) c.m_done = true; }
         public void StopAllCoroutines() { foreach (Coroutine c in m_coroutines) c.m_done = true; m_coroutines.Clear(); }
 
         public void Invoke(string p_method, float p_time) => Player.AddInvoke(this, p_method, p_time, -1);
         public void InvokeRepeating(string p_method, float p_time, float p_rate) => Player.AddInvoke(this, p_method, p_time, p_rate);
         public void CancelInvoke() => Player.CancelInvoke(this, null);
-        public void CancelInvoke(string p_method) => Player.CancelInvoke(this, p_method);
 
     }
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
         public static ScriptableObject CreateInstance(Type p_type)
         {
             ScriptableObject so = (ScriptableObject)Activator.CreateInstance(p_type, true);
@@ -236,8 +211,6 @@ namespace UnityEngine
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal float m_seconds; public WaitForSeconds(float p_seconds) { m_seconds = p_seconds; } }
     public sealed class WaitForSecondsRealtime : YieldInstruction { internal float m_seconds; public WaitForSecondsRealtime(float p_seconds) { m_seconds = p_seconds; } }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public abstract class CustomYieldInstruction : YieldInstruction, IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -261,8 +234,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0f;
-        public event Action<AsyncOperation> completed;
-        internal void Finish() { isDone = true; completed?.Invoke(this); }
+        internal void Finish() { isDone = true; }
     }
 }

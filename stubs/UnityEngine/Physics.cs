@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public struct LayerMask
     {
-        public int value;
         static readonly string[] s_layers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Face" };
         public static int NameToLayer(string p_name) => System.Array.IndexOf(s_layers, p_name);
         public static int GetMask(params string[] p_names)
@@ -16,8 +15,6 @@ namespace UnityEngine
             foreach (string n in p_names) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
             return m;
         }
-        public static implicit operator int(LayerMask p_mask) => p_mask.value;
-        public static implicit operator LayerMask(int p_value) => new LayerMask { value = p_value };
     }
 
     public struct RaycastHit2D
@@ -26,8 +23,6 @@ namespace UnityEngine
         public Vector2 point { get; internal set; }
         public float distance { get; internal set; }
         public float fraction { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
-        public static implicit operator bool(RaycastHit2D p_hit) => p_hit.collider != null;
     }
 
     public abstract class Collider2D : Behaviour
@@ -97,25 +92,6 @@ namespace UnityEngine
         }
     }
 
-    public class PolygonCollider2D : Collider2D
-    {
-        public Vector2[] points = new Vector2[0];
-        public override bool OverlapPoint(Vector2 p_point)
-        {
-            Vector2 p = (Vector2)transform.InverseTransformPoint(p_point) - offset;
-            bool inside = false;
-            for (int i = 0, j = points.Length - 1; i < points.Length; j = i++)
-                if ((points[i].y > p.y) != (points[j].y > p.y) && p.x < (points[j].x - points[i].x) * (p.y - points[i].y) / (points[j].y - points[i].y) + points[i].x) inside = !inside;
-            return inside;
-        }
-        internal override float? Hit(Vector2 a, Vector2 b)
-        {
-            List<Vector2> c = new List<Vector2>();
-            foreach (Vector2 k in points) c.Add(transform.TransformPoint(k + offset));
-            return Polygon(a, b, c, true);
-        }
-    }
-
     /// <summary>An edge collider has no area: it never overlaps a point, lines meet its segments.</summary>
     public class EdgeCollider2D : Collider2D
     {
@@ -147,7 +123,6 @@ namespace UnityEngine
                 if (c.OverlapPoint(p_point) && (best == null || c.transform.position.z < best.transform.position.z)) best = c;
             return best;
         }
-
 
         public static RaycastHit2D Linecast(Vector2 p_start, Vector2 p_end, int p_layerMask = DefaultRaycastLayers)
         {

@@ -29,18 +29,10 @@ namespace UnityEngine
         public Ray ScreenPointToRay(Vector3 p) => new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, nearClipPlane)), Vector3.forward);
     }
 
-    public class Material : Object
-    {
-        public Color color = Color.white;
-        public Material(Material p_source) { if (p_source != null) color = p_source.color; }
-        public Material() { }
-    }
-
     public class Renderer : Component
     {
         public bool enabled = true;
         public int sortingOrder;
-        public Material material = new Material();
     }
 
     public enum SpriteMaskInteraction { None, VisibleInsideMask, VisibleOutsideMask }
@@ -49,25 +41,17 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
         public SpriteMaskInteraction maskInteraction;
-        public Vector2 size = Vector2.one;
     }
 
-    public class SpriteMask : Renderer
-    {
-        public Sprite sprite;
-    }
+    public class SpriteMask : Renderer { }
 
     public class LineRenderer : Renderer
     {
         Vector3[] m_positions = new Vector3[0];
-        public bool useWorldSpace = true, loop;
         public Color startColor = Color.white, endColor = Color.white;
-        public float startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
         public AnimationCurve widthCurve = new AnimationCurve();
         public int positionCount { get => m_positions.Length; set => Array.Resize(ref m_positions, value); }
-        public void SetPosition(int p_index, Vector3 p_position) => m_positions[p_index] = p_position;
         public void SetPositions(Vector3[] p_positions) { positionCount = Mathf.Max(positionCount, p_positions.Length); Array.Copy(p_positions, m_positions, p_positions.Length); }
     }
 
@@ -85,7 +69,6 @@ namespace UnityEngine
         public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] p_keys) { m_keys.AddRange(p_keys); }
         public Keyframe[] keys { get => m_keys.ToArray(); set { m_keys = new List<Keyframe>(value); } }
-        public int length => m_keys.Count;
         public int AddKey(float p_time, float p_value) { return AddKey(new Keyframe(p_time, p_value)); }
         public int AddKey(Keyframe p_key)
         {
@@ -118,12 +101,10 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         Color[] m_pixels;
-        public Texture2D() : this(1, 1) { }
         public Texture2D(int p_width, int p_height, TextureFormat p_format = TextureFormat.RGBA32, bool p_mipChain = false)
         {
             width = p_width; height = p_height; m_pixels = new Color[p_width * p_height];
         }
-        public Color GetPixel(int x, int y) => x >= 0 && y >= 0 && x < width && y < height ? m_pixels[y * width + x] : Color.clear;
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) m_pixels[y * width + x] = c; }
         public Color[] GetPixels() => (Color[])m_pixels.Clone();
     }
@@ -139,15 +120,13 @@ namespace UnityEngine
     }
 
     /// <summary>Parameters as Unity keeps them; clips are not played. The start gives a face's Animator its
-    /// animation events as a table: after a trigger (or Play of a state) the named method is sent when its time is up.</summary>
+    /// animation events as a table: after a trigger the named method is sent when its time is up.</summary>
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> m_params = new Dictionary<string, object>();
         readonly List<(string on, float seconds, string method)> m_events = new List<(string, float, string)>();
         readonly List<(float at, string method)> m_due = new List<(float, string)>();
-        public float speed = 1f;
         public string lastTrigger { get; private set; }
-        public string currentState { get; private set; }
 
         public void AddEvent(string p_triggerOrState, float p_seconds, string p_method) => m_events.Add((p_triggerOrState, p_seconds, p_method));
 
@@ -173,46 +152,23 @@ namespace UnityEngine
         public bool GetBool(string p_name) => m_params.TryGetValue(p_name, out object v) && v is bool b && b;
         public float GetFloat(string p_name) => m_params.TryGetValue(p_name, out object v) && v is float f ? f : 0f;
         public int GetInteger(string p_name) => m_params.TryGetValue(p_name, out object v) && v is int i ? i : 0;
-        public void Play(string p_state, int p_layer = -1, float p_time = 0f) { currentState = p_state; Fire(p_state); }
     }
 
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public bool playOnAwake = true;
-        public MainModule main => new MainModule(this);
-        public Color m_startColor = Color.white;
         public void Play() { isPlaying = true; foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) p.isPlaying = true; }
-        public void Play(bool p_withChildren) => Play();
         public void Stop() { isPlaying = false; foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) p.isPlaying = false; }
-        public void Stop(bool p_withChildren) => Stop();
         public void Clear() { }
 
-        public struct MainModule
-        {
-            readonly ParticleSystem m_ps;
-            internal MainModule(ParticleSystem p_ps) { m_ps = p_ps; }
-            public MinMaxGradient startColor { get => m_ps.m_startColor; set => m_ps.m_startColor = value.color; }
-        }
-
-        public struct MinMaxGradient
-        {
-            public Color color;
-            public MinMaxGradient(Color p_color) { color = p_color; }
-            public static implicit operator MinMaxGradient(Color p_color) => new MinMaxGradient(p_color);
-        }
     }
 
-    public class AudioClip : Object
-    {
-        public float length = 1f;
-    }
+    public class AudioClip : Object { }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public bool loop, mute, playOnAwake;
-        public float volume = 1f, pitch = 1f;
         public bool isPlaying { get; private set; }
         public AudioClip lastOneShot { get; private set; }
         public void Play() { isPlaying = clip != null; }
@@ -230,6 +186,5 @@ namespace UnityEngine
         }
         public static void BeginVertical(params object[] p_options) { }
         public static void EndVertical() { }
-        public static void Label(string p_text, params object[] p_options) { }
     }
 }

@@ -26,7 +26,6 @@ namespace UnityEngine
         public Transform root => m_parent == null ? this : m_parent.root;
         public int childCount => m_children.Count;
         public Transform GetChild(int p_index) => m_children[p_index];
-        public void SetSiblingIndex(int p_index) { if (m_parent == null) return; m_parent.m_children.Remove(this); m_parent.m_children.Insert(Mathf.Clamp(p_index, 0, m_parent.m_children.Count), this); }
         public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
         public Transform Find(string p_path)
         {
@@ -35,7 +34,6 @@ namespace UnityEngine
             return t;
         }
 
-        public void SetParent(Transform p_parent) => SetParent(p_parent, true);
         public void SetParent(Transform p_parent, bool p_worldPositionStays)
         {
             Vector3 pos = position; Quaternion rot = rotation; Vector3 scale = lossyScale;
@@ -67,9 +65,6 @@ namespace UnityEngine
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale);
-        public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.LookRotation(Vector3.forward, Vector3.Cross(Vector3.forward, value)); }
-        public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.LookRotation(Vector3.forward, value); }
-        public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
 
         public void SetPositionAndRotation(Vector3 p_pos, Quaternion p_rot) { position = p_pos; rotation = p_rot; }
 
@@ -78,7 +73,6 @@ namespace UnityEngine
             Vector3 v = localPosition + localRotation * Vector3.Scale(localScale, p);
             return m_parent == null ? v : m_parent.TransformPoint(v);
         }
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             if (m_parent != null) p = m_parent.InverseTransformPoint(p);
@@ -86,7 +80,6 @@ namespace UnityEngine
             return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
         }
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
 
         public void Rotate(Vector3 p_euler, Space p_space = Space.Self)
         {
@@ -94,11 +87,9 @@ namespace UnityEngine
             if (p_space == Space.Self) localRotation = localRotation * q;
             else rotation = q * rotation;
         }
-        public void Rotate(float x, float y, float z, Space p_space = Space.Self) => Rotate(new Vector3(x, y, z), p_space);
         public void Rotate(Vector3 p_axis, float p_angle, Space p_space = Space.Self) => Rotate((Quaternion.AngleAxis(p_angle, p_axis)).eulerAngles, p_space);
         public void LookAt(Vector3 p_target) => LookAt(p_target, Vector3.up);
         public void LookAt(Vector3 p_target, Vector3 p_up) { Vector3 f = p_target - position; if (f.sqrMagnitude > 0) rotation = Quaternion.LookRotation(f, p_up); }
-        public void LookAt(Transform p_target) => LookAt(p_target.position);
     }
 
     public class RectTransform : Transform
@@ -107,6 +98,5 @@ namespace UnityEngine
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), pivot = new Vector2(0.5f, 0.5f);
         public Vector2 offsetMin, offsetMax;
         public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
     }
 }

@@ -9,7 +9,6 @@ namespace UnityEngine
 
     public class Canvas : Behaviour
     {
-        public int sortingOrder;
         public float scaleFactor = 1f;
     }
 
@@ -52,7 +51,6 @@ namespace UnityEngine.EventSystems
         public static EventSystem current { get => s_current != null && s_current ? s_current : (s_current = FindObjectOfType<EventSystem>()); set => s_current = value; }
         public GameObject currentSelectedGameObject { get; private set; }
         public void SetSelectedGameObject(GameObject p_go) => currentSelectedGameObject = p_go;
-        public bool IsPointerOverGameObject() => false;
         public bool IsPointerOverGameObject(int p_pointerId) => false;
         public void RaycastAll(PointerEventData p_data, List<RaycastResult> p_results) => p_results.Clear();
     }
@@ -68,24 +66,9 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem p_eventSystem) : base(p_eventSystem) { }
     }
 
-    public struct RaycastResult
-    {
-        public GameObject gameObject;
-    }
+    public struct RaycastResult { }
 
-    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, BeginDrag, EndDrag }
-
-    public class EventTrigger : MonoBehaviour
-    {
-        [Serializable] public class TriggerEvent : Events.UnityEvent<BaseEventData> { }
-        [Serializable]
-        public class Entry
-        {
-            public EventTriggerType eventID = EventTriggerType.PointerClick;
-            public TriggerEvent callback = new TriggerEvent();
-        }
-        public List<Entry> triggers = new List<Entry>();
-    }
+    public class EventTrigger : MonoBehaviour { }
 }
 
 namespace UnityEngine.UI
@@ -96,31 +79,21 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public Material material;
     }
 
     public class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
         public Sprite overrideSprite { get => m_override ?? sprite; set => m_override = value; }
         Sprite m_override;
         public float fillAmount = 1f;
-        public Type type;
-    }
-
-    public class Text : MaskableGraphic
-    {
-        public string text = "";
     }
 
     public class Selectable : UIBehaviour
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
-        public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
     }
 
     public class Button : Selectable
@@ -152,7 +125,6 @@ namespace TMPro
     }
 
     public class TextMeshProUGUI : TMP_Text { }
-    public class TextMeshPro : TMP_Text { }
 }
 
 namespace UnityEngine
@@ -162,9 +134,6 @@ namespace UnityEngine
         public Vector3 center, extents;
         public Bounds(Vector3 p_center, Vector3 p_size) { center = p_center; extents = p_size / 2; }
         public Vector3 size => extents * 2;
-        public Vector3 min => center - extents;
-        public Vector3 max => center + extents;
-        public bool Contains(Vector3 p) => Mathf.Abs(p.x - center.x) <= extents.x && Mathf.Abs(p.y - center.y) <= extents.y && Mathf.Abs(p.z - center.z) <= extents.z;
     }
 }
 
@@ -176,6 +145,5 @@ namespace Anima2D
     public class SpriteMeshInstance : MonoBehaviour
     {
         public Color color = Color.white;
-        public int sortingOrder;
     }
 }

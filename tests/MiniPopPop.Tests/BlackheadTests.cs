@@ -104,7 +104,7 @@ public class BlackheadTests : IDisposable
         for (int i = 0; i < 6; i++)
         {
             Pinch(c, 0.28f, 0.18f, 0.1f, 0.5f);
-            Play.Run(FormattableString.Invariant($"drag {At(c + Vector3.down * 0.25f)} {At(c + Vector3.down * 0.6f)} 0.2"), "wait 1.2");
+            Play.Run(FormattableString.Invariant($"drag {At(c - Vector3.up * 0.25f)} {At(c - Vector3.up * 0.6f)} 0.2"), "wait 1.2");
         }
         AssertPopped(Pimple.Mega_TarToothpaste);
     }
@@ -122,7 +122,7 @@ public class BlackheadTests : IDisposable
         }
         for (int i = 0; i < 3; i++)
         {
-            Pinch(c + Vector3.down * 0.15f, 0.28f, 0.27f, 0.05f, 0.5f);
+            Pinch(c - Vector3.up * 0.15f, 0.28f, 0.27f, 0.05f, 0.5f);
             Vector3 k = crater.GetComponentsInChildren<MPPUltCraterKernel>().First(n => n.IsPullable).transform.position;
             Play.Run("down 0 " + At(k), "move 0 " + At(k + Vector3.up * 0.15f), "wait 0.3", "move 0 " + At(k + Vector3.up * 0.3f), "up 0", "wait 0.5");
         }

@@ -17,7 +17,7 @@ public class FaceTests
     static FaceController Face => Camera.main.GetComponent<MPPCameraViewController>().CurrentView;
     static Animator Anim => Face.GetComponent<Animator>();
     static string Trigger => Anim.lastTrigger;
-    static string Voice => MonoSingleton<MPPAudioManager>.instance.GetComponents<AudioSource>()[1].lastOneShot?.name ?? "";
+    static string Voice => MonoSingleton<MPPAudioManager>.instance.gameObject.GetComponents<AudioSource>()[1].lastOneShot?.name ?? "";
     static Vector3 At(string p_path) => Face.transform.Find(p_path).position;
 
     static string Finger(string p_verb, Vector3 p_world)
@@ -57,7 +57,7 @@ public class FaceTests
         Run(Play.Tap(new Vector3(4f, 20.48f, 0f)), "wait 0.5");
         Assert.True(iris.position.x < At("EyeL").x - 0.5f);
 
-        Run(Play.Tap(At("EyeL") + Vector3.down * 3f), "wait 1");
+        Run(Play.Tap(At("EyeL") - Vector3.up * 3f), "wait 1");
         game.StartCoroutine(game.OnPimpleSuccess(Pimple.Whitehead, false));
         Run("wait 4", "click ZoomOutButton", "wait 1");
         Assert.Equal("OnHappy", Trigger);
@@ -67,7 +67,7 @@ public class FaceTests
         game.StartCoroutine(game.OnPimpleFail());
         Run("wait 6", "click RetryButton", "click ZoomOutButton", "wait 1");
         Assert.Equal("OnFailed", Trigger);
-        Run("wait 2", Play.Tap(At("EyeL") + Vector3.down * 3f), "wait 1");
+        Run("wait 2", Play.Tap(At("EyeL") - Vector3.up * 3f), "wait 1");
         game.StartCoroutine(game.OnLevelComplete());
         Run("wait 1");
         Assert.Equal("OnComplete", Trigger);
@@ -87,7 +87,7 @@ public class FaceTests
         Assert.True(strand.CurrentStrandPos == 1 && Voice.EndsWith("HairSwipe") && !a.gameObject.activeSelf && !b.gameObject.activeSelf);
         Run("wait 0.6");
         Assert.True(b.gameObject.activeSelf);
-        Run("up 0", "wait 0.1", Finger("down", b.position), "wait 0.1", Finger("move", b.position + Vector3.left * 1f), "up 0", "wait 0.6");
+        Run("up 0", "wait 0.1", Finger("down", b.position), "wait 0.1", Finger("move", b.position - Vector3.right * 1f), "up 0", "wait 0.6");
         Assert.True(strand.CurrentStrandPos == 0 && a.gameObject.activeSelf && !b.gameObject.activeSelf);
         Assert.True(Camera.main.transform.position == camera && Camera.main.orthographicSize == size);
     }

@@ -41,7 +41,7 @@ public class GameSceneTests
         Assert.Equal("LVL\n1", Named<TextMeshProUGUI>("LevelText").text);
         Assert.Equal("X1", Named<TextMeshProUGUI>("MegaText").text);
         Assert.Equal(0f, Named<MegaMeterController>("MegaMeter").transform.Find("Fill").GetComponent<UnityEngine.UI.Image>().fillAmount);
-        AudioSource music = MonoSingleton<MPPAudioManager>.instance.GetComponents<AudioSource>()[0];
+        AudioSource music = MonoSingleton<MPPAudioManager>.instance.gameObject.GetComponents<AudioSource>()[0];
         Assert.True(music.isPlaying && music.clip.name.EndsWith("Level1"));
         Assert.Equal("{\"currentLevel\":0,\"hairIndex\":-1,\"hasAccessory\":-1}", PlayerPrefs.GetString("game_data"));
 

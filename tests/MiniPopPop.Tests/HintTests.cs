@@ -39,7 +39,7 @@ public class HintTests
 
     static void AssertTutorialOver(MPPGameManager p_game)
     {
-        Assert.Equal(typeof(HintService), p_game.GetComponents<HintService>().Single().GetType());
+        Assert.Equal(typeof(HintService), p_game.gameObject.GetComponents<HintService>().Single().GetType());
         Assert.True(Active("ViewChanger") && Active("FrontButton") && Active("HelpButton"));
         Assert.False(Dialog.gameObject.activeSelf);
         Assert.Equal(1, PlayerPrefs.GetInt("Intro"));

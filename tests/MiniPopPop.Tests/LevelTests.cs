@@ -19,7 +19,7 @@ public class LevelTests
     static T Named<T>(string p_name) where T : Component => Play.Named<T>(p_name);
     static bool Shown(string p_name) => Named<RectTransform>(p_name).gameObject.activeSelf;
     static float Fill => Named<MegaMeterController>("MegaMeter").transform.Find("Fill").GetComponent<Image>().fillAmount;
-    static string Music => MonoSingleton<MPPAudioManager>.instance.GetComponents<AudioSource>()[0].clip.name;
+    static string Music => MonoSingleton<MPPAudioManager>.instance.gameObject.GetComponents<AudioSource>()[0].clip.name;
     static TextMeshProUGUI Notice => Named<AchievementNotification>("AchievementNotification").GetComponentInChildren<TextMeshProUGUI>(true);
     static T[] OnView<T>() where T : PimpleImpl => Views.CurrentView.GetComponentsInChildren<T>().Where(p => p.IsPoppable()).ToArray();
 

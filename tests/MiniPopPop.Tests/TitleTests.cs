@@ -28,7 +28,7 @@ public class TitleTests
 
     static bool Shown<T>() where T : APlayableScreen => EngineHost.SceneObjects<T>().Any(s => s.gameObject.activeInHierarchy);
 
-    static AudioSource Music => MonoSingleton<MPPAudioManager>.instance.GetComponents<AudioSource>()[0];
+    static AudioSource Music => MonoSingleton<MPPAudioManager>.instance.gameObject.GetComponents<AudioSource>()[0];
 
     [Fact]
     public void FirstRunAcceptsGdprThenSplashThenMenu_SecondRunGoesStraightToSplash()
@@ -84,7 +84,7 @@ public class TitleTests
         Assert.Equal(0, PlayerPrefs.GetInt("sfxIsOn"));
         Assert.False(Music.isPlaying);
         MonoSingleton<MPPAudioManager>.instance.PlayGameSFX(GameSFX.Good);
-        Assert.Null(MonoSingleton<MPPAudioManager>.instance.GetComponents<AudioSource>()[1].lastOneShot);
+        Assert.Null(MonoSingleton<MPPAudioManager>.instance.gameObject.GetComponents<AudioSource>()[1].lastOneShot);
         Run("click CloseButton");
         Assert.True(Shown<MainMenuScreen>() && !Shown<SettingsScreen>());
 

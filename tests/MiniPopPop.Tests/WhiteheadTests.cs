@@ -164,7 +164,7 @@ public class WhiteheadTests : IDisposable
     {
         StartLevel(p_level);
         MPPScab scab = (MPPScab)Engage(p_type);
-        Vector3 up = scab.transform.TransformVector(Vector3.up * 0.03f); // SideR is mirrored
+        Vector3 up = scab.transform.TransformPoint(Vector3.up * 0.03f) - scab.transform.position; // SideR is mirrored
         foreach (CircleCollider2D peel in scab.GetComponentsInChildren<CircleCollider2D>().Skip(1))
         {
             Run(At("drag", peel.transform.position + up, Xy(peel.transform.position - up) + " 0.2"), "wait 0.5");
