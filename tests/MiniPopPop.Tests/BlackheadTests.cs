@@ -69,9 +69,9 @@ public class BlackheadTests : IDisposable
     }
 
     [Theory]
-    [InlineData("BlackheadClusterPrefab", Pimple.Blackhead_Cluster)]
-    [InlineData("MegaBlackheadClusterPrefab", Pimple.Mega_BlackheadCluster)]
-    public void BlackheadCluster_InnerFirstHurts_OuterNodesThenInnerPopIt(string p_prefab, Pimple p_kind)
+    [InlineData("BlackheadClusterPrefab", Pimple.Blackhead_Cluster, "good")]
+    [InlineData("MegaBlackheadClusterPrefab", Pimple.Mega_BlackheadCluster, "well done")]
+    public void BlackheadCluster_InnerFirstHurts_OuterNodesThenInnerPopIt_AMegaIsWellDone(string p_prefab, Pimple p_kind, string p_overlay)
     {
         BlackheadCluster cluster = Engage<BlackheadCluster>(p_prefab);
         BlackheadClusterNode[] nodes = cluster.GetComponentsInChildren<BlackheadClusterNode>();
@@ -83,6 +83,7 @@ public class BlackheadTests : IDisposable
             Pinch(nodes.First(n => !n.IsPopped && n.CanBeTouched).transform.position, 0.044f, 0.016f, 0.05f, 0.7f);
         }
         AssertPopped(p_kind);
+        Assert.Contains("Show " + p_overlay + " overlay!", m_log.ToString());
     }
 
     [Fact]
@@ -90,8 +91,9 @@ public class BlackheadTests : IDisposable
     {
         MegaIceberg iceberg = Engage<MegaIceberg>("MegaIcebergPrefab");
         Play.Run(Play.Tap(iceberg.transform.position), "wait 0.5");
+        Assert.Null(iceberg.GetComponentInChildren<Draggable>());
         for (int i = 0; i < 8; i++) Pinch(iceberg.transform.position, 0.28f, 0.18f, 0.1f, 0.6f);
-        Assert.True(iceberg.GetComponentInChildren<Draggable>().gameObject.activeSelf);
+        Assert.NotNull(iceberg.GetComponentInChildren<Draggable>());
         AssertPopped(Pimple.Mega_Iceberg);
     }
 

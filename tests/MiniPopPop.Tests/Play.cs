@@ -6,10 +6,25 @@ using UnityEngine;
 
 public static class Play
 {
-    /// <summary>A new run on a fresh PlayerPrefs file; p_played: GDPR accepted and the intro done.</summary>
+    static string s_prefsFile;
+
+    static Play()
+    {
+        AppDomain.CurrentDomain.ProcessExit += (p_sender, p_args) => DeletePrefs();
+    }
+
+    static void DeletePrefs()
+    {
+        if (s_prefsFile != null) File.Delete(s_prefsFile);
+    }
+
+    /// <summary>A new run on a fresh PlayerPrefs file (the last test's file is deleted; the run's last one at exit);
+    /// p_played: GDPR accepted and the intro done.</summary>
     public static void NewPrefs(bool p_played = true)
     {
-        Environment.SetEnvironmentVariable("MPP_PLAYERPREFS", Path.Combine(Path.GetTempPath(), "mpp-test-" + Guid.NewGuid() + ".json"));
+        DeletePrefs();
+        s_prefsFile = Path.Combine(Path.GetTempPath(), "mpp-test-" + Guid.NewGuid() + ".json");
+        Environment.SetEnvironmentVariable("MPP_PLAYERPREFS", s_prefsFile);
         EngineHost.Reset();
         if (!p_played) return;
         PlayerPrefs.SetInt("AcceptGPDR", 1);

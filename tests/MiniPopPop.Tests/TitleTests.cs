@@ -83,10 +83,12 @@ public class TitleTests
         Assert.Equal(0, PlayerPrefs.GetInt("bgmIsOn"));
         Assert.Equal(0, PlayerPrefs.GetInt("sfxIsOn"));
         Assert.False(Music.isPlaying);
-        MonoSingleton<MPPAudioManager>.instance.PlayGameSFX(GameSFX.Good);
-        Assert.Null(MonoSingleton<MPPAudioManager>.instance.gameObject.GetComponents<AudioSource>()[1].lastOneShot);
         Run("click CloseButton");
         Assert.True(Shown<MainMenuScreen>() && !Shown<SettingsScreen>());
+        PlayerPrefs.SetInt("Intro", 1);
+        Run("click StartButton", "wait 2", "tap 439 1070");   // an eye poke: its voice is an SFX
+        Assert.Equal("OnEyePoked", Camera.main.GetComponent<MPPCameraViewController>().CurrentView.GetComponent<Animator>().lastTrigger);
+        Assert.Null(MonoSingleton<MPPAudioManager>.instance.gameObject.GetComponents<AudioSource>()[1].lastOneShot);
 
         Run("quit");
         NewRun();

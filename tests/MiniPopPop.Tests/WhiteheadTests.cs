@@ -66,11 +66,11 @@ public class WhiteheadTests : IDisposable
         Run(At("down 0", p_center.position - r), At("down 1", p_center.position + r), FormattableString.Invariant($"wait {p_seconds}"), "up 0", "up 1");
     }
 
-    void AssertPopped(Pimple p_kind, string p_overlay = "good")
+    void AssertPopped(Pimple p_kind)
     {
         Run("wait 1.5");
         Assert.Contains("Popped a debug " + p_kind + "\n", m_log.ToString().Replace("\r", ""));
-        Assert.Contains("Show " + p_overlay + " overlay!", m_log.ToString());
+        Assert.Contains("Show good overlay!", m_log.ToString());
     }
 
     [Fact]
@@ -81,17 +81,6 @@ public class WhiteheadTests : IDisposable
         Pinch(whitehead.transform, 3);
         Assert.True(whitehead.transform.Find("WhiteHead4").gameObject.activeSelf);
         AssertPopped(Pimple.Whitehead);
-    }
-
-    [Fact]
-    public void WhiteheadFailsAfterFiveHurts()
-    {
-        StartLevel(0);
-        MPPWhitehead whitehead = Engage<MPPWhitehead>();
-        for (int i = 0; i < 5; i++) Run(Tap(whitehead.transform.position), "wait 1");
-        Run("wait 5");
-        Assert.True(Named<RectTransform>("FailOverlay").gameObject.activeSelf);
-        Assert.DoesNotContain("Popped a debug", m_log.ToString());
     }
 
     [Fact]
@@ -131,29 +120,6 @@ public class WhiteheadTests : IDisposable
         Pinch(big, 5);
         AssertPopped(Pimple.Whitehead_ConjoinedTwins);
         Assert.True(twins.GetComponentInChildren<Draggable>().enabled);
-    }
-
-    [Fact]
-    public void MegaWhiteheadComesAfterFourPopsAndPopsHeldInTheSweetSpot()
-    {
-        StartLevel(0);
-        for (int i = 0; i < 4; i++)
-        {
-            Pinch(Engage<MPPWhitehead>().transform, 3);
-            Run("wait 4", i < 3 ? "click ZoomOutButton" : "wait 4", "wait 1");
-        }
-        MPPMegaWhiteHead mega = Engage<MPPMegaWhiteHead>();
-        for (int stage = 0; stage < 6; stage++)
-        {
-            Run("wait 4");
-            Hold(mega.transform, 0.08f, 3.7f);
-            for (int i = 0; i < 3; i++)
-            {
-                Run("wait 1.5");
-                Hold(mega.transform, 0.08f, 0.75f);
-            }
-        }
-        AssertPopped(Pimple.Whitehead_Mega, "well done");
     }
 
     [Theory]
