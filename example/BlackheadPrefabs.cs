@@ -1,5 +1,5 @@
-// The blackhead-like pimples' prefabs (issue 7), built in code as Unity would deserialize them (blank placeholder art)
-// and registered under the paths the level data names (they replace GamePrefabs' placeholders of the same path):
+// The blackhead-like pimples' prefabs, built in code as Unity would deserialize them (blank placeholder art)
+// and registered under the paths the level data names:
 //   Prefabs/Pimples/BlackheadPrefab, BlackheadClusterPrefab, TarToothpastePrefab (MPPOldMegaTarToothpaste),
 //   MegaTarToothpastePrefab, MegaUltimateCraterPrefab, MegaIcebergPrefab, MegaBlackheadClusterPrefab.
 // Sizes in world units (root scale 1; the pimple zoom shows 937.5 px a unit, a mega's 520.8): the root holds the

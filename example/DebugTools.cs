@@ -1,4 +1,4 @@
-// The start's debug part of MainScene (issue 10): the code's own debug and test tools, built as a scene file would hold
+// The start's debug part of MainScene: the code's own debug and test tools, built as a scene file would hold
 // them (blank placeholder art; textures made in code). Names for `click NAME` / `gui LABEL` (see example/Start.cs):
 //   DebugSpawnButton (DebugSpawnManager.ToggleDebugSpawn: hides/shows DebugSpawnPanel, shown from the scene's load as the
 //                  manager's Start labels its buttons through GetComponentInChildren), and in the panel one button per

@@ -1,5 +1,5 @@
 // The start: does the Unity player's part. Registers the scenes (boot, TitleScene, MainScene) and boots the
-// game, then runs one command a line (GUIDE.md "The start"), in screen pixels:
+// game, then runs one command a line (README.md, "Start the game"), in screen pixels:
 //   wait S                  run frames for S seconds
 //   tap X Y                 finger 0 down, one frame, up, one frame
 //   down ID X Y / move ID X Y / up ID      one finger, then one frame

@@ -1,5 +1,5 @@
-// The whitehead and scab prefabs (issue 6), built in code (blank placeholders for art) and registered over GamePrefabs'
-// placeholders under the paths the level data names: Prefabs/Pimples/WhiteheadPrefab, NuttyCenterPrefab,
+// The whitehead and scab prefabs, built in code (blank placeholders for art) and registered under the paths the
+// level data names: Prefabs/Pimples/WhiteheadPrefab, NuttyCenterPrefab,
 // EasyCheesePrefab, ConjoinedTwinsPrefab, MegaWhiteheadPrefab, ScabRegularPrefab, ScabToastedPrefab, ScabIrregularPrefab.
 // Sizes are world units (the third zoom shows 2.048 units of height: 937.5 px a unit; a mega's zoom 1.8 times less).
 // Each root is tagged Pimple with a sprite and a circle collider (radius 0.3, the mega 0.5): the tap target, and the

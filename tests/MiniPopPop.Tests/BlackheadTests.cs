@@ -1,4 +1,4 @@
-// Issue 7: each blackhead-like kind pops through the start (Start.Setup / Start.Command): spawned on the front view by
+// The blackhead-like pimples: each kind pops through the start (Start.Setup / Start.Command): spawned on the front view by
 // the game manager's debug spawn (what DebugSpawnManager's buttons call), tapped twice to zoom onto it and engage it,
 // then the kind's gestures, aimed at the objects' screen positions (the pimple sits at the screen centre once engaged).
 using System;

@@ -1,4 +1,4 @@
-// The code's debug and test tools (issue 10), each run through the start as example/scripts/debug-*.txt: Start.Setup()
+// The code's debug and test tools, each run through the start as example/scripts/debug-*.txt: Start.Setup()
 // builds MainScene with its debug part (example/DebugTools.cs), Start.Command runs the same commands.
 using System;
 using System.IO;

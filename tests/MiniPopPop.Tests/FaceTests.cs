@@ -1,4 +1,4 @@
-// The face's jobs (issue 5), each run through the start as example/scripts/face-*.txt: eye pokes, reactions, hair
+// The face's jobs, each run through the start as example/scripts/face-*.txt: eye pokes, reactions, hair
 // strands, hair colour, freckles and moles. Voices are read from the audio manager's SFX source, animations from the
 // face Animator's last trigger.
 using System;

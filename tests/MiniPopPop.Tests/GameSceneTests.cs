@@ -1,5 +1,5 @@
-// The game scene's jobs (issue 4), each run through the start: Start.Setup() builds and boots the game with
-// GDPR accepted and the intro done, Start.Command runs the same commands as example/scripts/game-*.txt.
+// The game scene's jobs (level setup, head views, zoom and pan), each run through the start: Start.Setup() builds
+// and boots the game with GDPR accepted and the intro done, Start.Command runs the commands of example/scripts/game-*.txt.
 using System;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Hints and the first-run tutorial (issue 9), each run through the start (Play.StartGame / Start.Command) as in
+// Hints and the first-run tutorial, each run through the start (Play.StartGame / Start.Command) as in
 // example/scripts/hints-*.txt. The dialog texts are read from the shipped data (OnboardingData/<set>.json) by key.
 using System.Linq;
 using TMPro;

@@ -1,4 +1,4 @@
-// Playing through levels (issue 8), each job run through the start: Start.Setup() boots with GDPR accepted and the
+// Playing through levels, each job run through the start: Start.Setup() boots with GDPR accepted and the
 // intro done, Start.Command runs the commands of example/scripts/level-*.txt (taps, pinches, held fingers, clicks).
 using System;
 using System.Linq;

@@ -1,5 +1,5 @@
-// The title screens' jobs (issue 3), each run through the start: Start.Setup() builds and boots the game,
-// Start.Command runs the same commands as example/scripts/*.txt.
+// The title screens' jobs (first run, links, settings, achievements, start), each run through the start:
+// Start.Setup() builds and boots the game, Start.Command runs the same commands as example/scripts/*.txt.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// The whitehead and scab pops (issue 6), each run through the start (Play): the game boots with GDPR accepted, the intro
+// The whitehead and scab pops, each run through the start (Play): the game boots with GDPR accepted, the intro
 // done and the level saved in game_data; Start.Command runs the commands of example/scripts/pimple-*.txt,
 // aimed at the live objects. A pop is read from the game's log: MPPGameManager.OnPimpleSuccess prints "Popped a debug
 // <kind>" for a required pimple (its label is inverted) and the overlay prints "Show good/well done overlay!".
