@@ -194,7 +194,7 @@ namespace UnityEngine
 
         public void Invoke(string p_method, float p_time) => Player.AddInvoke(this, p_method, p_time, -1);
         public void InvokeRepeating(string p_method, float p_time, float p_rate) => Player.AddInvoke(this, p_method, p_time, p_rate);
-        public void CancelInvoke() => Player.CancelInvoke(this, null);
+        public void CancelInvoke() => Player.CancelInvoke(this);
 
     }
 
@@ -224,7 +224,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_owner;
-        internal IEnumerator m_root;
         internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         internal object m_wait;
         internal float m_resumeAt;

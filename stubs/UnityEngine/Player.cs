@@ -231,7 +231,7 @@ namespace UnityEngine
             if (p_c is MonoBehaviour mb)
             {
                 mb.StopAllCoroutines();
-                CancelInvoke(mb, null);
+                CancelInvoke(mb);
                 if (mb.m_awoken) Lifecycle(mb, "OnDestroy");
             }
             p_c.m_destroyed = true;
@@ -240,7 +240,7 @@ namespace UnityEngine
         // ---- coroutines ----
         internal static Coroutine StartCoroutine(MonoBehaviour p_owner, IEnumerator p_routine)
         {
-            Coroutine co = new Coroutine { m_owner = p_owner, m_root = p_routine };
+            Coroutine co = new Coroutine { m_owner = p_owner };
             if (p_routine == null) { co.m_done = true; return co; }
             co.m_stack.Push(p_routine);
             p_owner.m_coroutines.Add(co);
@@ -299,8 +299,7 @@ namespace UnityEngine
         // ---- Invoke ----
         internal static void AddInvoke(MonoBehaviour p_owner, string p_method, float p_time, float p_rate) =>
             s_invokes.Add(new Invocation { owner = p_owner, method = p_method, at = Time.time + p_time, rate = p_rate });
-        internal static void CancelInvoke(MonoBehaviour p_owner, string p_method) =>
-            s_invokes.RemoveAll(i => i.owner == p_owner && (p_method == null || i.method == p_method));
+        internal static void CancelInvoke(MonoBehaviour p_owner) => s_invokes.RemoveAll(i => i.owner == p_owner);
 
         static void RunInvokes()
         {
