@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -98,6 +99,22 @@ public class TitleTests
         Run("click OptionsButton");
         Assert.False(EngineHost.SceneObjects<Toggle>().Single(t => t.name == "BGMToggle").isOn);
         Assert.False(EngineHost.SceneObjects<Toggle>().Single(t => t.name == "SFXToggle").isOn);
+    }
+
+    [Theory]
+    [InlineData("GDPRScreen", new[] { "wait 1" })]
+    [InlineData("SplashScreen", new[] { "wait 1", "click AcceptButton", "wait 1.5" })]
+    [InlineData("MainMenuScreen", new[] { "wait 1", "click AcceptButton", "wait 3.5" })]
+    [InlineData("SettingsScreen", new[] { "wait 1", "click AcceptButton", "wait 3.5", "click OptionsButton", "wait 1" })]
+    [InlineData("AchievementsScreen", new[] { "wait 1", "click AcceptButton", "wait 3.5", "click AchievementsButton", "wait 1" })]
+    public void AScreenWithNoCanvasGroupAssignedFindsItsOwnAndFadesIn(string p_screen, string[] p_commands)
+    {
+        Action build = (Action)typeof(TitleScenes).GetMethod("BuildTitle", BindingFlags.NonPublic | BindingFlags.Static).CreateDelegate(typeof(Action));
+        EngineHost.RegisterScene("TitleScene", () => { build(); SceneKit.Set(Play.Named<ABasicUIScreen>(p_screen), "m_canvasGroup", null); });
+        Run(p_commands);
+        ABasicUIScreen screen = Play.Named<ABasicUIScreen>(p_screen);
+        Assert.True(screen.gameObject.activeInHierarchy);
+        Assert.Equal(1f, screen.GetComponentInChildren<CanvasGroup>().alpha);
     }
 
     [Fact]

@@ -12,7 +12,6 @@ public class GDPRScreen : ABasicUIScreen
 
     public override void Load()
     {
-        m_canvasGroup.alpha = 0;
         gameObject.SetActive(true);
         if (m_root == null)
         {
@@ -22,6 +21,7 @@ public class GDPRScreen : ABasicUIScreen
         {
             m_canvasGroup = GetComponentInChildren<CanvasGroup>();
         }
+        m_canvasGroup.alpha = 0;
         Display();
     }
 

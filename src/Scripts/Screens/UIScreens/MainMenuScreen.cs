@@ -13,7 +13,6 @@ public class MainMenuScreen : ABasicUIScreen
 
     public override void Load()
     {
-        m_canvasGroup.alpha = 0;
         gameObject.SetActive(true);
         if (m_root == null)
         {
@@ -23,6 +22,7 @@ public class MainMenuScreen : ABasicUIScreen
         {
             m_canvasGroup = GetComponentInChildren<CanvasGroup>();
         }
+        m_canvasGroup.alpha = 0;
         Display();
     }
 

@@ -19,7 +19,6 @@ public class SettingsScreen : ABasicUIScreen
 
     public override void Load()
     {
-        m_canvasGroup.alpha = 0;
         gameObject.SetActive(true);
         if (m_root == null)
         {
@@ -29,6 +28,7 @@ public class SettingsScreen : ABasicUIScreen
         {
             m_canvasGroup = GetComponentInChildren<CanvasGroup>();
         }
+        m_canvasGroup.alpha = 0;
         Display();
     }
 

@@ -16,7 +16,6 @@ public class SplashScreen : ABasicUIScreen
 
     public override void Load()
     {
-        m_canvasGroup.alpha = 0;
         gameObject.SetActive(true);
         if (m_root == null)
         {
@@ -26,6 +25,7 @@ public class SplashScreen : ABasicUIScreen
         {
             m_canvasGroup = GetComponentInChildren<CanvasGroup>();
         }
+        m_canvasGroup.alpha = 0;
 
         MonoSingleton<AdsManager>.instance.InitializeSDKs();
 

@@ -32,6 +32,7 @@ public class AchievementNotification : MonoBehaviour {
 
         m_popup.gameObject.SetActive(true);
 
+        m_rectTransform.DOKill();
         m_rectTransform.anchoredPosition = new Vector3(0, 160, 0);
         
         m_rectTransform.DOAnchorPos(new Vector3(0, -180, 0), 0.25f, false).SetEase(Ease.OutBack).OnComplete ( () => {

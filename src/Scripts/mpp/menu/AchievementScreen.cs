@@ -45,8 +45,6 @@ public class AchievementScreen : ABasicUIScreen {
 
 
     public override void Load() {
-        m_canvasGroup.alpha = 0;
-
         gameObject.SetActive(true);
 
         if (m_root == null) {
@@ -55,6 +53,7 @@ public class AchievementScreen : ABasicUIScreen {
         if (m_canvasGroup == null) {
             m_canvasGroup = GetComponentInChildren<CanvasGroup>();
         }
+        m_canvasGroup.alpha = 0;
 
         if (!m_buttonsHaveAdjusted) {
             AdjustLowerButtons();
