@@ -48,6 +48,8 @@ public class BlackheadTests : IDisposable
         Play.Run(FormattableString.Invariant($"pinch {At(p_world)} {Px(p_from)} {Px(p_to)} {p_seconds}"), FormattableString.Invariant($"wait {p_wait}"));
     }
 
+    static Vector2 Screen2(Vector3 p_world) => Camera.main.WorldToScreenPoint(p_world);
+
     void AssertPopped(Pimple p_kind)
     {
         Play.Run("wait 1");
@@ -66,6 +68,19 @@ public class BlackheadTests : IDisposable
         Vector3 s = Camera.main.WorldToScreenPoint(kernel.transform.position);
         Play.Run(FormattableString.Invariant($"drag {s.x} {s.y} {s.x} {s.y + 500} 0.1"), "wait 1");
         Assert.True(kernel == null);
+    }
+
+    [Fact]
+    public void Blackhead_LastPinchLocksZoomOutWhileTheKernelComesUp()
+    {
+        Blackhead blackhead = Engage<Blackhead>("BlackheadPrefab");
+        Play.Run(Play.Tap(blackhead.transform.position), "wait 0.5");
+        for (int i = 0; i < 2; i++) Pinch(blackhead.transform.position, 0.19f, 0.12f, 0.1f, 0.6f);
+        UnityEngine.UI.Button zoomOut = Play.Named<UnityEngine.UI.Button>("ZoomOutButton");
+        Assert.True(zoomOut.interactable);
+        Pinch(blackhead.transform.position, 0.19f, 0.12f, 0.1f, 0f);
+        Assert.DoesNotContain("Popped", m_log.ToString());
+        Assert.False(zoomOut.interactable);
     }
 
     [Theory]
@@ -112,23 +127,60 @@ public class BlackheadTests : IDisposable
     }
 
     [Fact]
+    public void MegaTarToothpaste_SqueezeLiftOneFingerThenPullWithTheOther_ThePullCounts()
+    {
+        MPPMegaTarToothpaste tar = Engage<MPPMegaTarToothpaste>("MegaTarToothpastePrefab");
+        Vector3 c = tar.transform.position;
+        EngineHost.FingerDown(0, Screen2(c - Vector3.right * 0.28f));
+        EngineHost.FingerDown(1, Screen2(c + Vector3.right * 0.28f));
+        EngineHost.Step();
+        for (float d = 0.26f; d > 0.17f; d -= 0.02f)
+        {
+            EngineHost.FingerMove(0, Screen2(c - Vector3.right * d));
+            EngineHost.FingerMove(1, Screen2(c + Vector3.right * d));
+            EngineHost.Step();
+        }
+        Vector3 f = c - Vector3.right * 0.18f;
+        Play.Run("up 1", "wait 0.6", "move 0 " + At(f - Vector3.up * 0.2f), "move 0 " + At(f - Vector3.up * 0.35f), "up 0", "wait 1.2");
+        Assert.Contains("MPPMegaTarToothpaste: progress is 1/", m_log.ToString());
+    }
+
+    [Fact]
     public void UltimateCrater_PryEveryEdgeThenSqueezeAndPullThreeKernels()
     {
         MPPMegaUltimateCrater crater = Engage<MPPMegaUltimateCrater>("MegaUltimateCraterPrefab");
         Assert.True(Play.Named<UnityEngine.UI.Image>("PullToPryOverlay").gameObject.activeSelf);
-        Vector3 c = crater.transform.position;
-        foreach (Transform edge in crater.GetComponentInChildren<MPPUltCraterEdgeController>().transform)
-        {
-            Vector3 e = edge.position;
-            Play.Run(FormattableString.Invariant($"drag {At(e)} {At(e + (e - c).normalized * 0.05f)} 0.05"), "wait 0.5");
-        }
+        Vector3 c = Pry(crater);
         for (int i = 0; i < 3; i++)
         {
-            Pinch(c - Vector3.up * 0.15f, 0.28f, 0.27f, 0.05f, 0.5f);
+            Pinch(c - Vector3.up * 0.15f, 0.28f, 0.18f, 0.05f, 0.5f);
             Vector3 k = crater.GetComponentsInChildren<MPPUltCraterKernel>().First(n => n.IsPullable).transform.position;
             Play.Run("down 0 " + At(k), "move 0 " + At(k + Vector3.up * 0.15f), "wait 0.3", "move 0 " + At(k + Vector3.up * 0.3f), "up 0", "wait 0.5");
         }
         AssertPopped(Pimple.Mega_UltimateCrater);
+    }
+
+    [Fact]
+    public void UltimateCrater_TwoFingersHeldStillSqueezeNothing_APinchSqueezesAKernelOut()
+    {
+        MPPMegaUltimateCrater crater = Engage<MPPMegaUltimateCrater>("MegaUltimateCraterPrefab");
+        Vector3 c = Pry(crater);
+        Pinch(c - Vector3.up * 0.15f, 0.28f, 0.28f, 0.3f, 0.5f);
+        Assert.DoesNotContain(crater.GetComponentsInChildren<MPPUltCraterKernel>(), k => k.IsPullable);
+        Pinch(c - Vector3.up * 0.15f, 0.28f, 0.18f, 0.05f, 0.5f);
+        Assert.Contains(crater.GetComponentsInChildren<MPPUltCraterKernel>(), k => k.IsPullable);
+    }
+
+    /// <summary>Pries each of the crater's edges open (one finger pulled away from the centre); returns the centre.</summary>
+    static Vector3 Pry(MPPMegaUltimateCrater p_crater)
+    {
+        Vector3 c = p_crater.transform.position;
+        foreach (Transform edge in p_crater.GetComponentInChildren<MPPUltCraterEdgeController>().transform)
+        {
+            Vector3 e = edge.position;
+            Play.Run(FormattableString.Invariant($"drag {At(e)} {At(e + (e - c).normalized * 0.05f)} 0.05"), "wait 0.5");
+        }
+        return c;
     }
 
     [Fact]

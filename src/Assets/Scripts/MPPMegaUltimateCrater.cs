@@ -168,9 +168,11 @@ public class MPPMegaUltimateCrater : Blackhead {
 		if(!m_isPinching)
 		{
 			m_prevTouchLocFinger1 = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
+			m_currentTouchLocFinger1 = m_prevTouchLocFinger1;
 			if(p_touchIndices.Count == 2)
 			{
 				m_prevTouchLocFinger2 = m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+				m_initialDistance = Vector2.Distance(m_prevTouchLocFinger1, m_prevTouchLocFinger2);
 			}
 			m_timeOfFirstTouch = Time.time;
 			m_pimplePinched = false;

@@ -75,6 +75,7 @@ public class MPPMegaTarToothpaste : Blackhead
         this.m_kernelPivotPoint.transform.DOLocalRotate(MonoSingleton<GlobalVars>.instance.VEC3_ZERO, 0f, RotateMode.Fast);
         this.m_kernel.transform.DOLocalMoveY(this.m_kernelBaseYPos, 0f, false);
         this.m_pusIsOut = false;
+        this.m_kernelLengthPulled = TarLength.None;
         this.m_ultKernel.ResetFromStart(true);
     }
 
@@ -490,7 +491,7 @@ public class MPPMegaTarToothpaste : Blackhead
 
     protected float m_squeezedKernelYPos;
 
-    protected int m_hurtFingerID;
+    protected int m_hurtFingerID = -1;
 
     protected TarLength m_kernelLengthPulled;
 

@@ -25,9 +25,10 @@ public class MPPMegaTarToothpasteKernel : MonoBehaviour
             return;
         }
         this.m_kernelIndex++;
-        this.m_kernels[this.m_kernelIndex].DOFade(1f, this.m_fadeTime).OnStart(delegate
+        int kernelIndex = this.m_kernelIndex;
+        this.m_kernels[kernelIndex].DOFade(1f, this.m_fadeTime).OnStart(delegate
         {
-            this.m_kernels[this.m_kernelIndex].gameObject.SetActive(true);
+            this.m_kernels[kernelIndex].gameObject.SetActive(true);
         });
     }
 

@@ -165,13 +165,13 @@ public class Blackhead : PimpleImpl, ITouchReceiver {
 
 		m_pus.color = Vector4.one;
 
+		if (m_popProgress + 1 == m_pinchesReqToPop) {
+			GameManager.OnPimpleSuccessStart();
+		}
+
 		if (m_popProgress > 1) {
 			yield return MoveKernelUp();
 		} else {
-			if (m_popProgress + 1 == m_pinchesReqToPop) {
-				GameManager.OnPimpleSuccessStart();
-			}
-
 			yield return m_pusRoot.transform.DOShakeRotation(m_animDuration, 20, 1, 90, true).WaitForCompletion();
 		}
 
