@@ -82,7 +82,6 @@ public class MPPRegularScab : MPPScab
 			if (m_scabColliders[4].OverlapPoint(m_currentPoint))
 			{
 				SwitchStages(m_currentStage + 2);
-				GameManager.OnHalfwayPulled();
 				m_hurtCircles.Add(m_scabColliders[4]);
 			}
 		}

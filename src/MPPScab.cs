@@ -112,6 +112,7 @@ public class MPPScab : PimpleImpl, ITouchReceiver
         base.Reset();
 
         SwitchStages(ScabStage.Stage1);
+        m_hurtCircles.Clear();
         m_isActive = true;
         m_hurtcount = 0;
     }

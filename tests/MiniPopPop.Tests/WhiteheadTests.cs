@@ -66,6 +66,15 @@ public class WhiteheadTests : IDisposable
         Run(At("down 0", p_center.position - r), At("down 1", p_center.position + r), FormattableString.Invariant($"wait {p_seconds}"), "up 0", "up 1");
     }
 
+    /// <summary>Five taps on p_spot hurt the engaged pimple until it fails; then the fail overlay's RetryButton resets it.</summary>
+    static void FailAndRetry(Vector3 p_spot)
+    {
+        for (int i = 0; i < 5; i++) Run(Tap(p_spot), "wait 1");
+        Run("wait 5", "click RetryButton", "wait 1");
+    }
+
+    static string Sfx => MonoSingleton<MPPAudioManager>.instance.gameObject.GetComponents<AudioSource>()[1].lastOneShot?.name ?? "";
+
     void AssertPopped(Pimple p_kind)
     {
         Run("wait 1.5");
@@ -80,6 +89,18 @@ public class WhiteheadTests : IDisposable
         MPPWhitehead whitehead = Engage<MPPWhitehead>();
         Pinch(whitehead.transform, 3);
         Assert.True(whitehead.transform.Find("WhiteHead4").gameObject.activeSelf);
+        AssertPopped(Pimple.Whitehead);
+    }
+
+    [Fact]
+    public void WhiteheadsLastPinchPlaysTheOutSound_AndStartsTheSuccessAtOnce()
+    {
+        StartLevel(0);
+        MPPWhitehead whitehead = Engage<MPPWhitehead>();
+        Pinch(whitehead.transform, 2);
+        Run(At("pinch", whitehead.transform.position, FormattableString.Invariant($"{0.12f * Px} {0.045f * Px} 0.1")));
+        Assert.EndsWith("WhiteheadOut", Sfx);
+        Assert.False(Named<UnityEngine.UI.Button>("ZoomOutButton").interactable);
         AssertPopped(Pimple.Whitehead);
     }
 
@@ -120,6 +141,32 @@ public class WhiteheadTests : IDisposable
         Pinch(big, 5);
         AssertPopped(Pimple.Whitehead_ConjoinedTwins);
         Assert.True(twins.GetComponentInChildren<Draggable>().enabled);
+    }
+
+    [Fact]
+    public void ConjoinedTwinsRetry_RestoresTheSmallTwinsStageScales()
+    {
+        StartLevel(3);
+        MPPConjoinedTwinsWH twins = Engage<MPPConjoinedTwinsWH>();
+        Transform big = twins.transform.Find("BigTwinBase/BigInner"), small = twins.transform.Find("SmallTwinBase/SmallInner");
+        Pinch(small, 2);
+        Assert.Equal(1.33f, twins.transform.Find("SmallTwinBase/SmallTwin2").localScale.x);
+        FailAndRetry(big.position);
+        Assert.Equal(1f, twins.transform.Find("SmallTwinBase/SmallTwin2").localScale.x);
+        Assert.Equal(1f, twins.transform.Find("SmallTwinBase/SmallTwin3").localScale.x);
+    }
+
+    [Fact]
+    public void ScabRetry_ForgetsThePeeledSpots()
+    {
+        StartLevel(1);
+        MPPScab scab = (MPPScab)Engage(typeof(MPPRegularScab));
+        Vector3 up = scab.transform.TransformPoint(Vector3.up * 0.03f) - scab.transform.position;
+        Vector3[] peels = scab.GetComponentsInChildren<CircleCollider2D>().Skip(1).Select(c => c.transform.position).ToArray();
+        for (int i = 0; i < 2; i++) Run(At("drag", peels[i] + up, Xy(peels[i] - up) + " 0.2"), "wait 0.5");
+        FailAndRetry(peels[0]);
+        Run(Tap(peels[1]));
+        Assert.False(Named<UnityEngine.UI.Image>("HurtOverlay").gameObject.activeSelf);
     }
 
     [Theory]

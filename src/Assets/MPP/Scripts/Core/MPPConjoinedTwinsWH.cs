@@ -123,9 +123,9 @@ public class MPPConjoinedTwinsWH : MPPWhitehead
         {
             // If the end state is medium big twin we didn't scale down
             if(m_currentTwinStage == WhiteHeadStage.Stage3)
-                m_smallTwinSprites[(int)m_currentTwinStage].transform.DOScale(m_smallTwinSprites[(int)m_currentTwinStage].transform.localScale.x * 0.67f, 0);
+                m_smallTwinSprites[(int)m_currentTwinStage].transform.DOScale(m_smallTwinSprites[(int)m_currentTwinStage].transform.localScale.x / 1.33f, 0);
 
-            m_smallTwinSprites[1].transform.DOScale(m_smallTwinSprites[1].transform.localScale.x * 0.67f, 0);
+            m_smallTwinSprites[1].transform.DOScale(m_smallTwinSprites[1].transform.localScale.x / 1.33f, 0);
         }
 
         m_currentTwinStage = WhiteHeadStage.Stage1;

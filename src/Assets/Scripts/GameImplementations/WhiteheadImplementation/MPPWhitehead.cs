@@ -264,7 +264,6 @@ public class MPPWhitehead : PimpleImpl, ITouchReceiver
         });
 
         float nextScale = m_baseScale - ((int)p_nextStage * 0.13f);
-        MonoSingleton<MPPAudioManager>.instance.PlayPimpleSFX(PimpleSFX.WhiteheadMid);
 
         if (m_currentStage == WhiteHeadStage.Stage1)
         {
@@ -274,12 +273,13 @@ public class MPPWhitehead : PimpleImpl, ITouchReceiver
                 m_currentStage = p_nextStage;
                 PlayGoodSFX();
                 m_isActive = true;
+                GameManager.OnHalfwaySqueezed();
             });
         }
         else
         {
             m_whiteHeadSprites[(int)WhiteHeadStage.Stage1].transform.DOScale(new Vector3(nextScale, nextScale, 1), 0.5f);
-            if (m_currentStage == WhiteHeadStage.Stage4)
+            if (p_nextStage == WhiteHeadStage.Stage4)
             {
                 MonoSingleton<MPPAudioManager>.instance.PlayPimpleSFX(PimpleSFX.WhiteheadOut);
                 GameManager.OnPimpleSuccessStart();

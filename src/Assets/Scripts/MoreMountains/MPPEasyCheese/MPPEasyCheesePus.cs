@@ -129,6 +129,10 @@ public class MPPEasyCheesePus : MonoBehaviour {
     #region Public Functions
     public void ResetPus()
     {
+        if (m_currentCoroutine != null)
+        {
+            StopCoroutine(m_currentCoroutine);
+        }
         m_currentCoroutine = null;
         m_vDirection = GlobalVars.instance.VEC_UP;
         m_lineEndPos = m_lineStartPos;
