@@ -67,6 +67,22 @@ public class GameSceneTests
     }
 
     [Fact]
+    public void Level6DrawsEachPimpleByTheSpawnChanceThresholds()
+    {
+        // Level 6 spawns its 10 pimples by percentage thresholds, here whiteheads below 50 and blackheads up to 100.
+        PlayerPrefs.SetString("game_data", "{\"currentLevel\":5,\"hairIndex\":-1,\"hasAccessory\":0}");
+        Start.Setup();
+        PimpleData[] pimples = Resources.Load<LevelData>("LevelData/Level1").Batch.PimpleData;
+        pimples[0].SpawnChance = 50;
+        pimples[1].SpawnChance = 100;
+        Run("wait 3.5", "click StartButton", "wait 2");
+        Pimple[] types = EngineHost.SceneObjects<PimpleImpl>().Select(p => p.m_pimpleType).ToArray();
+        Assert.Equal(10, types.Length);
+        Assert.Contains(Pimple.Whitehead, types);
+        Assert.Contains(Pimple.Blackhead, types);
+    }
+
+    [Fact]
     public void ViewButtonsSwitchTheShownFace_LockedWhileMegaIsActive()
     {
         MPPGameManager game = StartGame();

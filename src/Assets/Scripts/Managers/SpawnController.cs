@@ -114,7 +114,7 @@ public class SpawnController
 			list.Sort();
 			for (short num5 = -1; ++num5 < m_currentLevel.Batch.SpawnAmountSubsequent; )
 			{
-				int num6 = UnityEngine.Random.Range(0, m_currentLevel.Batch.SpawnAmountSubsequent);
+				int num6 = UnityEngine.Random.Range(0, list[list.Count - 1]);
 				for (short num7 = -1; ++num7 < list.Count; )
 				{
 					if (num6 >= list[num7] && num7 != list.Count - 1)

@@ -31,7 +31,7 @@ public class TestColorPick : MonoBehaviour
 		vector -= base.transform.position;
 		int num = Mathf.RoundToInt(vector.x * m_pixelPerUnit);
 		int num2 = Mathf.RoundToInt(vector.y * m_pixelPerUnit);
-		if (num > 0 && num < m_width && num2 > 0 && num2 < m_height)
+		if (num >= 0 && num < m_width && num2 >= 0 && num2 < m_height)
 		{
 			m_color = m_pixelData[num2 * m_width + num];
 			Debug.Log("COLOR: " + m_color);

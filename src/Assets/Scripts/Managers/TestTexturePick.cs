@@ -46,7 +46,7 @@ public partial class TestTexturePick : MonoBehaviour
 				Vector2 p_coordinates = Vector2.zero;
 				if (GetSpawnablePixelDataCoordinates(ref p_coordinates, 0, m_texWidth, 0, m_texHeight))
 				{
-					Vector2 p_pos = GetSpawnPointFromPixelData(p_coordinates);
+					Vector2 p_pos = base.transform.TransformPoint(GetSpawnPointFromPixelData(p_coordinates));
 					if (IsAreaClearForSpawn(ref m_spawns, ref p_pos, 0.2f))
 					{
 						GameObject gameObject = Object.Instantiate(m_spawnable, p_pos, Quaternion.Euler(0f, 0f, Random.value * 360f), base.transform);

@@ -91,6 +91,8 @@ public class MegaMeterController : MonoBehaviour
 		m_megaSprActive.gameObject.SetActive(true);
 		m_megaSprInactive.gameObject.SetActive(false);
 
+		m_megaSprActive.transform.DORewind();
+		m_megaSprActive.transform.DOKill(false);
 		m_megaSprActive.transform.DOShakePosition(1f, 2f, 20, 90, false, true).SetLoops(-1);
 	}
 
@@ -103,6 +105,7 @@ public class MegaMeterController : MonoBehaviour
 
 		if(ActiveMegas == 0f)
 		{
+			m_megaSprActive.transform.DORewind();
 			m_megaSprActive.transform.DOKill(false);
 
 			m_megaSprActive.gameObject.SetActive(false);

@@ -33,7 +33,7 @@ public class Eye : MonoBehaviour {
 
 	private void Awake () {
 		SetValues();//base variables for this class
-		RIGHT = transform.TransformDirection (Quaternion.Euler (0, 90, 0) * FORWARD);//make it 90 degrees clockwise
+		RIGHT = Quaternion.Euler (0, 90, 0) * FORWARD;//make it 90 degrees clockwise
 
 		m_targetCurrent = transform.position + FORWARD;
 		m_targetPrevious = m_targetCurrent;
@@ -109,8 +109,9 @@ public class Eye : MonoBehaviour {
 
 		if (p_bInstant) {
 			m_targetCurrent = transform.position + FORWARD;
+		} else {
+			StartCoroutine (LerpPos (m_targetPrevious, transform.position + FORWARD, 0.15f));
 		}
-		StartCoroutine (LerpPos (m_targetPrevious, transform.position + FORWARD, 0.15f));
 	}
 
 	//Gradually move the target toward the intended end position
