@@ -51,6 +51,7 @@ public static class DebugTools
 
         Texture2D colors = new Texture2D(8, 8);
         for (int x = 0; x < 8; x++) for (int y = 0; y < 8; y++) colors.SetPixel(x, y, x < 4 ? Color.red : Color.blue);
+        colors.Apply();
         SpriteRenderer pick = SceneKit.Add<SpriteRenderer>("ColorPick");
         pick.sprite = Sprite.Create(colors, new Rect(0, 0, 8, 8), Vector2.zero, 2f);
         pick.transform.position = new Vector3(6.5f, 41.5f, 1f);

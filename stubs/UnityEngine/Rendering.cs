@@ -107,6 +107,8 @@ namespace UnityEngine
         }
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) m_pixels[y * width + x] = c; }
         public Color[] GetPixels() => (Color[])m_pixels.Clone();
+        /// <summary>Uploads the set pixels to the GPU copy that a sprite shows; nothing is rendered here.</summary>
+        public void Apply() { }
     }
 
     public class Sprite : Object
