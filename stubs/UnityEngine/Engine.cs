@@ -36,7 +36,7 @@ namespace UnityEngine
 
     public static class Input
     {
-        class FingerState { public int id; public Vector2 pos, framePos; public bool down = true, began = true, m_ended; }
+        class FingerState { public int id; public Vector2 pos, framePos; public bool down = true, began = true, canceled, m_ended; }
         static readonly List<FingerState> s_fingers = new List<FingerState>();
         static Touch[] s_touches = new Touch[0];
         public static bool multiTouchEnabled = true;
@@ -48,13 +48,19 @@ namespace UnityEngine
             if (p_down) f.pos = p_pos; else f.down = false;
         }
 
+        internal static void Cancel(int p_id)
+        {
+            FingerState f = s_fingers.Find(x => x.id == p_id);
+            if (f != null) { f.down = false; f.canceled = true; }
+        }
+
         internal static void NextFrame()
         {
             s_fingers.RemoveAll(f => f.m_ended);
             List<Touch> l = new List<Touch>();
             foreach (FingerState f in s_fingers)
             {
-                TouchPhase ph = f.began ? TouchPhase.Began : !f.down ? TouchPhase.Ended : f.pos != f.framePos ? TouchPhase.Moved : TouchPhase.Stationary;
+                TouchPhase ph = f.began ? TouchPhase.Began : !f.down ? (f.canceled ? TouchPhase.Canceled : TouchPhase.Ended) : f.pos != f.framePos ? TouchPhase.Moved : TouchPhase.Stationary;
                 l.Add(new Touch { fingerId = f.id, position = f.pos, rawPosition = f.pos, deltaPosition = f.began ? Vector2.zero : f.pos - f.framePos, deltaTime = Time.deltaTime, tapCount = 1, phase = ph });
                 if (!f.down && !f.began) f.m_ended = true;
                 f.began = false; f.framePos = f.pos;

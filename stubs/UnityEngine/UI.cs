@@ -1,6 +1,7 @@
 // Stand-in for Unity's UI: Canvas, CanvasGroup, UnityEngine.UI (Graphic, Image, Button, Toggle),
 // UnityEngine.Events and UnityEngine.EventSystems, TextMeshPro's text and Anima2D's SpriteMeshInstance.
-// They hold their values. Nothing is rendered and `click` presses a button without a touch, so no touch is ever over UI.
+// They hold their values. Nothing is rendered and `click` presses a button without a touch, so no pointer is over UI
+// unless the start or a test says so (EngineHost.PointerOverUI).
 using System;
 using System.Collections.Generic;
 
@@ -51,7 +52,8 @@ namespace UnityEngine.EventSystems
         public static EventSystem current { get => s_current != null && s_current ? s_current : (s_current = FindObjectOfType<EventSystem>()); set => s_current = value; }
         public GameObject currentSelectedGameObject { get; private set; }
         public void SetSelectedGameObject(GameObject p_go) => currentSelectedGameObject = p_go;
-        public bool IsPointerOverGameObject(int p_pointerId) => false;
+        internal static readonly HashSet<int> s_pointersOverUI = new HashSet<int>();
+        public bool IsPointerOverGameObject(int p_pointerId) => s_pointersOverUI.Contains(p_pointerId);
         public void RaycastAll(PointerEventData p_data, List<RaycastResult> p_results) => p_results.Clear();
     }
 

@@ -1,6 +1,7 @@
 // The game scene's jobs (level setup, head views, zoom and pan), each run through the start: Start.Setup() builds
 // and boots the game with GDPR accepted and the intro done, Start.Command runs the commands of example/scripts/game-*.txt.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TMPro;
@@ -130,5 +131,64 @@ public class GameSceneTests
         Run("click FrontButton", "wait 1", Tap(new Vector3(20.48f, 20.48f)), "wait 1", Tap(pimple.transform.position), "wait 0.2");
         Assert.True(Named<UnityEngine.UI.Image>("NotMegaOverlay").gameObject.activeSelf);
         Assert.Equal(ZoomLevel.Second, Zoom.CurrentZoom);
+    }
+
+    [Fact]
+    public void TouchLiftedOverUIOrCancelledIsReleased_NextTapOnPimpleEngagesIt()
+    {
+        StartGame();
+        PimpleImpl pimple = Views.CurrentView.GetComponentsInChildren<PimpleImpl>().First();
+        // Zoomed towards the pimple, a finger on the face slides onto a button and is lifted there.
+        Run(Tap(pimple.transform.position), "wait 1", "down 0 300 600");
+        EngineHost.PointerOverUI(0, true);
+        Run("up 0");
+        EngineHost.PointerOverUI(0, false);
+        Run("wait 0.1", Tap(pimple.transform.position), "wait 1");
+        Assert.Equal(ZoomLevel.Third, Zoom.CurrentZoom);
+
+        // The system cancels the finger's touch (a call comes in).
+        Run("click ZoomOutButton", "wait 1", Tap(pimple.transform.position), "wait 1", "down 0 300 600");
+        EngineHost.FingerCancel(0);
+        Run("wait 0.1", Tap(pimple.transform.position), "wait 1");
+        Assert.Equal(ZoomLevel.Third, Zoom.CurrentZoom);
+    }
+
+    /// <summary>Notes what the input manager dispatches of the mouse's touch (ID -1).</summary>
+    class MouseTouches : ITouchReceiver
+    {
+        public string Log = "";
+        public bool OnTouchesBegan(List<TouchEvent> p_touches) { Note("began", p_touches); return true; }
+        public void OnTouchesHeld(List<TouchEvent> p_touches) => Note("held", p_touches);
+        public void OnTouchesReleased(List<TouchEvent> p_touches) => Note("released", p_touches);
+        void Note(string p_what, List<TouchEvent> p_touches) { if (p_touches.Exists(t => t.TouchID == -1)) Log += p_what + " "; }
+    }
+
+    [Fact]
+    public void MouseOverUIIsIgnored_PressLiftedOverUIIsReleased()
+    {
+        StartGame();
+        MPPInputManager input = MonoSingleton<MPPInputManager>.instance;
+        MouseInputHandler mouse = new MouseInputHandler(input);
+        MouseTouches seen = new MouseTouches();
+        input.AddReceiver(seen);
+        // The mouse follows the only finger, finger 1 (so, as with a mouse, there is no pointer 0); the handler
+        // updates after each command, as the input manager would.
+        Action<string, bool> frame = (p_line, p_overUI) =>
+        {
+            EngineHost.PointerOverUI(1, p_overUI);
+            EngineHost.PointerOverUI(-1, p_overUI);
+            Run(p_line);
+            mouse.OnUpdate();
+        };
+        frame("down 1 300 600", true);
+        frame("up 1", true);
+        Assert.Equal("", seen.Log);
+
+        frame("wait 0.1", false);
+        frame("down 1 300 600", false);
+        frame("up 1", true);
+        frame("wait 0.1", false);
+        frame("wait 0.1", false);
+        Assert.Equal("began held released ", seen.Log);
     }
 }

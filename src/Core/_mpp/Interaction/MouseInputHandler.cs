@@ -12,7 +12,7 @@ public class MouseInputHandler : InputHandler {
 	}
 
 	public override void OnUpdate() {
-		if(EventSystem.current.IsPointerOverGameObject(0)) {
+		if(!Input.GetMouseButtonUp(0) && EventSystem.current.IsPointerOverGameObject(-1)) {
 			Debug.LogWarning("Touched a UI object! Input ignored.");
 			return;
 		}
@@ -28,7 +28,7 @@ public class MouseInputHandler : InputHandler {
 		if(Input.GetMouseButtonDown(0)) {
 			m_hasChange = true;
 
-			m_touchIndex = 0;
+			m_touchIndex = -1;
 			if(HasTouch(ref m_touchIndex)) {
 				m_currentTouches[m_touchIndex] = new TouchEvent(-1, Input.mousePosition);
 			}

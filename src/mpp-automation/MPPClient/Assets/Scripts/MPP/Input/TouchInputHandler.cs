@@ -30,8 +30,8 @@ public class TouchInputHandler : InputHandler {
 
             m_touchIndex = touches[i].fingerId;
             
-            //disable touches located on UI
-            if(EventSystem.current.IsPointerOverGameObject(touches[i].fingerId)) {
+            //disable touches located on UI (a lifted or cancelled touch is still released)
+            if(touches[i].phase != TouchPhase.Ended && touches[i].phase != TouchPhase.Canceled && EventSystem.current.IsPointerOverGameObject(touches[i].fingerId)) {
                 Debug.LogWarning("Touched a UI object! Input ignored.");
                 continue;
             }
@@ -59,7 +59,7 @@ public class TouchInputHandler : InputHandler {
                     m_currentTouches[m_touchIndex] = t;
                 }
             } 
-            else if (touches[i].phase == TouchPhase.Ended) { //this finger was lifted off screen
+            else if (touches[i].phase == TouchPhase.Ended || touches[i].phase == TouchPhase.Canceled) { //this finger was lifted off screen (or the system cancelled its touch)
                 int currentTouchIndex = IndexOfTouch(m_touchIndex);
 
                 if (currentTouchIndex >= m_currentTouches.Count || currentTouchIndex < 0) {
