@@ -219,6 +219,10 @@ public class MPPCameraManager : MonoBehaviour, ITouchReceiver {
     }
 
     public void OnTouchesReleased(List<TouchEvent> p_touchIndices) {
+        if (!m_canMoveOrZoom) {
+            return;
+        }
+
         //Remove all from our list
         foreach (TouchEvent eTEvent in p_touchIndices) {
             m_touchesOnScreen.RemoveAll((item) => { return item.TouchID == eTEvent.TouchID; });
