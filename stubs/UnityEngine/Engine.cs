@@ -41,17 +41,11 @@ namespace UnityEngine
         static Touch[] s_touches = new Touch[0];
         public static bool multiTouchEnabled = true;
 
-        internal static void Finger(int p_id, Vector2 p_pos, bool p_down)
+        internal static void Finger(int p_id, Vector2 p_pos, bool p_down, bool p_canceled = false)
         {
             FingerState f = s_fingers.Find(x => x.id == p_id);
             if (f == null) { if (!p_down) return; s_fingers.Add(f = new FingerState { id = p_id, framePos = p_pos }); }
-            if (p_down) f.pos = p_pos; else f.down = false;
-        }
-
-        internal static void Cancel(int p_id)
-        {
-            FingerState f = s_fingers.Find(x => x.id == p_id);
-            if (f != null) { f.down = false; f.canceled = true; }
+            if (p_down) f.pos = p_pos; else { f.down = false; f.canceled = p_canceled; }
         }
 
         internal static void NextFrame()
