@@ -29,7 +29,7 @@ public class HintService : MonoBehaviour
     protected bool m_isFirstRun;
     public bool IsFirstRun { get { return m_isFirstRun; } }
 
-    const int KERNEL_MASK = (1 << 1) | (1 << 2) | (1 << 5) | (1 << 6) | (1 << 8);
+    const int KERNEL_MASK = (1 << (int)Pimple.Blackhead) | (1 << (int)Pimple.Blackhead_Cluster) | (1 << (int)Pimple.Whitehead_NuttyCenter) | (1 << (int)Pimple.Whitehead_ConjoinedTwins) | (1 << (int)Pimple.TarToothpaste);
 
     public virtual void Initialize(MPPOverlayManager p_overlayManager, MPPCameraViewController p_viewcontroller, MPPCameraManager p_cameraManager, MPPGameManager p_gameManager)
     {
@@ -79,8 +79,8 @@ public class HintService : MonoBehaviour
                 return new Vector2(pos.x, pos.y);
 
             case GestureTarget.RandomHair:
-                GameObject m_randomHair = FindObjectOfType<MPPHairStrandController>().gameObject;
-                return Camera.main.WorldToScreenPoint(m_randomHair.transform.position).ToVector2() / m_canvasRect.GetComponent<Canvas>().scaleFactor;
+                GameObject randomHair = FindObjectOfType<MPPHairStrandController>().gameObject;
+                return Camera.main.WorldToScreenPoint(randomHair.transform.position).ToVector2() / m_canvasRect.GetComponent<Canvas>().scaleFactor;
 
             case GestureTarget.Top:
                 return new Vector2(m_canvasRect.sizeDelta.x * 0.5f, m_canvasRect.sizeDelta.y * 0.8f);

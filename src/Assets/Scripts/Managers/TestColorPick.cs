@@ -14,11 +14,11 @@ public class TestColorPick : MonoBehaviour
 
 	private void Awake()
 	{
-		SpriteRenderer component = GetComponent<SpriteRenderer>();
-		m_pixelData = component.sprite.texture.GetPixels();
-		m_pixelPerUnit = component.sprite.pixelsPerUnit;
-		m_width = component.sprite.texture.width;
-		m_height = component.sprite.texture.height;
+		SpriteRenderer spriteRenderer = GetComponent<SpriteRenderer>();
+		m_pixelData = spriteRenderer.sprite.texture.GetPixels();
+		m_pixelPerUnit = spriteRenderer.sprite.pixelsPerUnit;
+		m_width = spriteRenderer.sprite.texture.width;
+		m_height = spriteRenderer.sprite.texture.height;
 	}
 
 	private void Update()
@@ -27,13 +27,13 @@ public class TestColorPick : MonoBehaviour
 		{
 			return;
 		}
-		Vector3 vector = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-		vector -= base.transform.position;
-		int num = Mathf.RoundToInt(vector.x * m_pixelPerUnit);
-		int num2 = Mathf.RoundToInt(vector.y * m_pixelPerUnit);
-		if (num >= 0 && num < m_width && num2 >= 0 && num2 < m_height)
+		Vector3 localPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+		localPos -= transform.position;
+		int pixelX = Mathf.RoundToInt(localPos.x * m_pixelPerUnit);
+		int pixelY = Mathf.RoundToInt(localPos.y * m_pixelPerUnit);
+		if (pixelX >= 0 && pixelX < m_width && pixelY >= 0 && pixelY < m_height)
 		{
-			m_color = m_pixelData[num2 * m_width + num];
+			m_color = m_pixelData[pixelY * m_width + pixelX];
 			Debug.Log("COLOR: " + m_color);
 		}
 	}

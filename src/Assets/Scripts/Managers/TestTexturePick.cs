@@ -38,25 +38,25 @@ public partial class TestTexturePick : MonoBehaviour
 	private void SpawnArea()
 	{
 		RemoveAllSpawns();
-		for (int i = 0; i < 100; i++)
+		for (int i = 0; i < COUNT_PIMPLE; i++)
 		{
-			int num = 0;
+			int attempts = 0;
 			while (true)
 			{
-				Vector2 p_coordinates = Vector2.zero;
-				if (GetSpawnablePixelDataCoordinates(ref p_coordinates, 0, m_texWidth, 0, m_texHeight))
+				Vector2 coordinates = Vector2.zero;
+				if (GetSpawnablePixelDataCoordinates(ref coordinates, 0, m_texWidth, 0, m_texHeight))
 				{
-					Vector2 p_pos = base.transform.TransformPoint(GetSpawnPointFromPixelData(p_coordinates));
-					if (IsAreaClearForSpawn(ref m_spawns, ref p_pos, 0.2f))
+					Vector2 spawnPos = transform.TransformPoint(GetSpawnPointFromPixelData(coordinates));
+					if (IsAreaClearForSpawn(ref m_spawns, ref spawnPos, DIST_ALLOWABLE))
 					{
-						GameObject gameObject = Object.Instantiate(m_spawnable, p_pos, Quaternion.Euler(0f, 0f, Random.value * 360f), base.transform);
-						gameObject.transform.localScale = Vector3.one * UnityEngine.Random.Range(0.15f, 0.3f);
-						m_spawns.Add(gameObject);
+						GameObject spawn = Instantiate(m_spawnable, spawnPos, Quaternion.Euler(0f, 0f, Random.value * 360f), transform);
+						spawn.transform.localScale = Vector3.one * Random.Range(0.15f, 0.3f);
+						m_spawns.Add(spawn);
 						break;
 					}
 				}
-				num++;
-				if (num > 99)
+				attempts++;
+				if (attempts > CYCLES_MAX)
 				{
 					break;
 				}
@@ -66,11 +66,11 @@ public partial class TestTexturePick : MonoBehaviour
 
 	private void RemoveAllSpawns()
 	{
-		int num = 0;
-		while (num < m_spawns.Count)
+		int i = 0;
+		while (i < m_spawns.Count)
 		{
-			UnityEngine.Object.Destroy(m_spawns[num]);
-			num++;
+			Destroy(m_spawns[i]);
+			i++;
 		}
 		m_spawns.Clear();
 	}
@@ -87,16 +87,16 @@ public partial class TestTexturePick : MonoBehaviour
 
 	private int GetSpawnablePixelDataIndex()
 	{
-		int num = 0;
+		int attempts = 0;
 		while (true)
 		{
-			int num2 = UnityEngine.Random.Range(0, m_pixelDataLength);
-			if (m_pixelData[num2].a > 0f)
+			int index = Random.Range(0, m_pixelDataLength);
+			if (m_pixelData[index].a > 0f)
 			{
-				return num2;
+				return index;
 			}
-			num++;
-			if (num > 99)
+			attempts++;
+			if (attempts > CYCLES_MAX)
 			{
 				break;
 			}
