@@ -47,8 +47,7 @@ public class BlackheadCluster : PimpleImpl
           {
             for (int index = 0; index < m_clusterNodes.Count; ++index)
             {
-              BlackheadClusterNode bNode = m_clusterNodes[index];
-              bNode.ActivateNode();
+              m_clusterNodes[index].ActivateNode();
             }            
             UpdateProgress();
           }
@@ -250,7 +249,6 @@ public class BlackheadCluster : PimpleImpl
         pos = Random.insideUnitCircle * m_innerSpawnRadius;
         if (IsAreaAvailable(transform.position + pos, true))
         {
-          Vector3 rot = m_blackheadNodePrefab.transform.rotation.eulerAngles;
           m_clusterNodes.Add(Instantiate(m_blackheadNodePrefab, transform.position + pos, Quaternion.identity).GetComponent<BlackheadClusterNode>());
           m_clusterNodes[m_clusterNodes.Count - 1].transform.localScale *= m_innerNodeBaseScale + (Random.Range(-m_innerNodeScaleVariance, m_innerNodeScaleVariance));
           m_clusterNodes[m_clusterNodes.Count - 1].transform.parent = transform;

@@ -39,7 +39,7 @@ public class MPPOldMegaTarToothpaste : Blackhead
 
     public override void Start()
     {
-        m_pinchesReqToPop = (byte)Random.Range(6, 9);
+        m_pinchesReqToPop = Random.Range(6, 9);
         m_pointsPerActivate = Mathf.CeilToInt(48f / m_pinchesReqToPop);
 
         // needed for input
@@ -86,8 +86,8 @@ public class MPPOldMegaTarToothpaste : Blackhead
         // pinch logic here
         if (p_touchIndices.Count == 2 && !m_isPinching)
         {
-            m_prevTouchLocFinger1 = (Vector2)m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
-            m_prevTouchLocFinger2 = (Vector2)m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+            m_prevTouchLocFinger1 = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
+            m_prevTouchLocFinger2 = m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
 
             // Get initial distance
             m_initialDistance = Vector2.Distance(m_prevTouchLocFinger1, m_prevTouchLocFinger2);
@@ -120,8 +120,8 @@ public class MPPOldMegaTarToothpaste : Blackhead
                 return;
             }
 
-            m_currentTouchLocFinger1 = (Vector2)m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
-            m_currentTouchLocFinger2 = (Vector2)m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+            m_currentTouchLocFinger1 = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
+            m_currentTouchLocFinger2 = m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
 
             m_currentdistance = Vector2.Distance(m_currentTouchLocFinger1, m_currentTouchLocFinger2);
 

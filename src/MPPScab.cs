@@ -179,13 +179,13 @@ public class MPPScab : PimpleImpl, ITouchReceiver
         m_stageSwitchedAlready = false;
     }
 
-    protected virtual bool CheckIfTouchingPeelPoints(Vector2 m_startingPoint)
+    protected virtual bool CheckIfTouchingPeelPoints(Vector2 p_currentPoint)
     {
         if(m_currentStage == ScabStage.Stage1)
         {
             // Local space
-            Debug.DrawLine(m_scabColliders[0].transform.position, m_startingPoint, Color.magenta, 10.0f);
-            if (m_scabColliders[0].OverlapPoint(m_startingPoint))
+            Debug.DrawLine(m_scabColliders[0].transform.position, p_currentPoint, Color.magenta, 10.0f);
+            if (m_scabColliders[0].OverlapPoint(p_currentPoint))
             {
                 return true;
             }
@@ -195,8 +195,8 @@ public class MPPScab : PimpleImpl, ITouchReceiver
             // Stage2 has untoasted and toasted scabs
             {
                 // Local space
-                Debug.DrawLine(m_scabColliders[1].transform.position, m_startingPoint, Color.magenta, 10.0f);
-                if (m_scabColliders[1].OverlapPoint(m_startingPoint))
+                Debug.DrawLine(m_scabColliders[1].transform.position, p_currentPoint, Color.magenta, 10.0f);
+                if (m_scabColliders[1].OverlapPoint(p_currentPoint))
                 {
                     return true;
                 }
@@ -204,8 +204,8 @@ public class MPPScab : PimpleImpl, ITouchReceiver
 
             {
                 // Local space
-                Debug.DrawLine(m_scabColliders[2].transform.position, m_startingPoint, Color.magenta, 10.0f);
-                if (m_scabColliders[2].OverlapPoint(m_startingPoint))
+                Debug.DrawLine(m_scabColliders[2].transform.position, p_currentPoint, Color.magenta, 10.0f);
+                if (m_scabColliders[2].OverlapPoint(p_currentPoint))
                 {
                     return true;
                 }
@@ -214,8 +214,8 @@ public class MPPScab : PimpleImpl, ITouchReceiver
         else if(m_currentStage == ScabStage.Stage3)
         {
             // Local space
-            Debug.DrawLine(m_scabColliders[2].transform.position, m_startingPoint, Color.magenta, 10.0f);
-            if (m_scabColliders[2].OverlapPoint(m_startingPoint))
+            Debug.DrawLine(m_scabColliders[2].transform.position, p_currentPoint, Color.magenta, 10.0f);
+            if (m_scabColliders[2].OverlapPoint(p_currentPoint))
             {
                 return true;
             }
@@ -223,8 +223,8 @@ public class MPPScab : PimpleImpl, ITouchReceiver
         else if (m_currentStage == ScabStage.Stage4)
         {
             // Local space
-            Debug.DrawLine(m_scabColliders[1].transform.position, m_startingPoint, Color.magenta, 10.0f);
-            if (m_scabColliders[1].OverlapPoint(m_startingPoint))
+            Debug.DrawLine(m_scabColliders[1].transform.position, p_currentPoint, Color.magenta, 10.0f);
+            if (m_scabColliders[1].OverlapPoint(p_currentPoint))
             {
                 return true;
             }
@@ -234,8 +234,8 @@ public class MPPScab : PimpleImpl, ITouchReceiver
             // Stage 5 has toasted or untoasted
             {
                 // Local space
-                Debug.DrawLine(m_scabColliders[3].transform.position, m_startingPoint, Color.magenta, 10.0f);
-                if (m_scabColliders[3].OverlapPoint(m_startingPoint))
+                Debug.DrawLine(m_scabColliders[3].transform.position, p_currentPoint, Color.magenta, 10.0f);
+                if (m_scabColliders[3].OverlapPoint(p_currentPoint))
                 {
                     return true;
                 }
@@ -243,8 +243,8 @@ public class MPPScab : PimpleImpl, ITouchReceiver
 
             {
                 // Local space
-                Debug.DrawLine(m_scabColliders[4].transform.position, m_startingPoint, Color.magenta, 10.0f);
-                if (m_scabColliders[4].OverlapPoint(m_startingPoint))
+                Debug.DrawLine(m_scabColliders[4].transform.position, p_currentPoint, Color.magenta, 10.0f);
+                if (m_scabColliders[4].OverlapPoint(p_currentPoint))
                 {
                     return true;
                 }
@@ -253,8 +253,8 @@ public class MPPScab : PimpleImpl, ITouchReceiver
         else if (m_currentStage == ScabStage.Stage6)
         {
             // Local space
-            Debug.DrawLine(m_scabColliders[4].transform.position, m_startingPoint, Color.magenta, 10.0f);
-            if (m_scabColliders[4].OverlapPoint(m_startingPoint))
+            Debug.DrawLine(m_scabColliders[4].transform.position, p_currentPoint, Color.magenta, 10.0f);
+            if (m_scabColliders[4].OverlapPoint(p_currentPoint))
             {
                 return true;
             }
@@ -262,8 +262,8 @@ public class MPPScab : PimpleImpl, ITouchReceiver
         else if (m_currentStage == ScabStage.Stage7)
         {
             // Local space
-            Debug.DrawLine(m_scabColliders[3].transform.position, m_startingPoint, Color.magenta, 10.0f);
-            if (m_scabColliders[3].OverlapPoint(m_startingPoint))
+            Debug.DrawLine(m_scabColliders[3].transform.position, p_currentPoint, Color.magenta, 10.0f);
+            if (m_scabColliders[3].OverlapPoint(p_currentPoint))
             {
                 return true;
             }
@@ -271,8 +271,8 @@ public class MPPScab : PimpleImpl, ITouchReceiver
         else if (m_currentStage == ScabStage.Stage8)
         {
             // Local space
-            Debug.DrawLine(m_scabColliders[5].transform.position, m_startingPoint, Color.magenta, 10.0f);
-            if (m_scabColliders[5].OverlapPoint(m_startingPoint))
+            Debug.DrawLine(m_scabColliders[5].transform.position, p_currentPoint, Color.magenta, 10.0f);
+            if (m_scabColliders[5].OverlapPoint(p_currentPoint))
             {
                 return true;
             }

@@ -18,7 +18,7 @@ public class MPPToastedScab : MPPScab
         m_currentPoint = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
 
         // When we are swiping downwards
-        if (!IsSwipingDownwardsLocally((Vector3)m_currentPoint))
+        if (!IsSwipingDownwardsLocally(m_currentPoint))
             return;
 
         // Stage 1 --> 2: Peel the first untoasted scab
