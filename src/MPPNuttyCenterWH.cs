@@ -135,8 +135,8 @@ public class MPPNuttyCenterWH : MPPWhitehead
         // pinch logic here
         if (p_touchIndices.Count == 2 && !m_isPinching)
         {
-            m_firstTouchLocation1 = (Vector2)m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
-            m_firstTouchLocation2 = (Vector2)m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+            m_firstTouchLocation1 = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
+            m_firstTouchLocation2 = m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
 
             // Get initial distance
             m_initialDistance = Vector2.Distance(m_firstTouchLocation1, m_firstTouchLocation2);
@@ -165,8 +165,8 @@ public class MPPNuttyCenterWH : MPPWhitehead
         if (p_touchIndices.Count == 2 && !m_pimplePinched)
         {
 
-            Vector2 currentTouchLocation1 = (Vector2)m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
-            Vector2 currentTouchLocation2 = (Vector2)m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+            Vector2 currentTouchLocation1 = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
+            Vector2 currentTouchLocation2 = m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
 
             float distance = Vector2.Distance(currentTouchLocation1, currentTouchLocation2);
 
@@ -199,23 +199,23 @@ public class MPPNuttyCenterWH : MPPWhitehead
             m_innerCollider.radius = tempRadius;
 
             // Determine the distance threshold and which speed metric to use.
-            float pinchDistance = MIN_PINCH_DISTANCE;
-            float pinchSpeed;
+            float minPinchDistance = MIN_PINCH_DISTANCE;
+            float minPinchSpeed;
             if (m_currentStage == WhiteHeadStage.Stage3)
             {
-                pinchSpeed = KER_PINCH_SPEED;
+                minPinchSpeed = KER_PINCH_SPEED;
             }
             else
             {
-                pinchDistance = MIN_PINCH_DISTANCE;
-                pinchSpeed = MIN_PINCH_SPEED;
+                minPinchDistance = MIN_PINCH_DISTANCE;
+                minPinchSpeed = MIN_PINCH_SPEED;
             }
 
             // Calculating pinch distance change.
             float diffInPosition = Mathf.Abs(m_initialDistance - distance);
 
             // Checking that pinch distance change is not too short.
-            if (diffInPosition < pinchDistance)
+            if (diffInPosition < minPinchDistance)
             {
                 Debug.Log("MPPNuttyCenter: Pinch too short: " + diffInPosition);
                 return;
@@ -230,7 +230,7 @@ public class MPPNuttyCenterWH : MPPWhitehead
             Debug.Log("Distance:" + diffInPosition + " , Speed:" + speed);
 
             // Checking that pinch speed is not too slow.
-            if (speed < pinchSpeed)
+            if (speed < minPinchSpeed)
             {
                 Debug.Log("MPPNuttyCenter: Speed too slow: " + speed);
                 return;

@@ -14,7 +14,7 @@ public abstract class APimpleBase : MonoBehaviour
 
     public virtual bool IsMega()
     {
-        return (int)m_pimpleType >= (int)Pimple.Whitehead_Mega;
+        return m_pimpleType >= Pimple.Whitehead_Mega;
     }
 
     public abstract bool IsZoomable();

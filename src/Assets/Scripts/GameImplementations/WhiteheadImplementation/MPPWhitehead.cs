@@ -70,7 +70,7 @@ public class MPPWhitehead : PimpleImpl, ITouchReceiver
         if (m_currentStage == WhiteHeadStage.Stage4)
         {
             GetComponent<SpriteRenderer>().DOFade(0, 0.5f);
-            m_whiteHeadSprites[3].GetComponent<SpriteRenderer>().DOFade(0, 0.5f).OnComplete(DestroySelf);
+            m_whiteHeadSprites[(int)WhiteHeadStage.Stage4].GetComponent<SpriteRenderer>().DOFade(0, 0.5f).OnComplete(DestroySelf);
         }
 
         MonoSingleton<MPPInputManager>.instance.RemoveReceiver(this);

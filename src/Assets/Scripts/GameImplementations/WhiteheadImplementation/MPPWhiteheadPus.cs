@@ -1,3 +1,5 @@
+using System.Collections;
+using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 
@@ -6,7 +8,7 @@ public class MPPWhiteHeadPus : MonoBehaviour
     [SerializeField] private LineRenderer m_renderer;
     [SerializeField] private float m_waitTime = 0.035f;
 
-    private System.Collections.Generic.List<Vector3> m_points;
+    private List<Vector3> m_points;
     private Vector3 m_vDirection;
     private Vector3 m_lineStartPos;
 
@@ -26,11 +28,11 @@ public class MPPWhiteHeadPus : MonoBehaviour
         m_vDirection = MonoSingleton<GlobalVars>.instance.VEC_DOWN;
         m_originPos = MonoSingleton<GlobalVars>.instance.VEC_ZERO;
         m_renderer = GetComponent<LineRenderer>();
-        m_points = new System.Collections.Generic.List<Vector3>();
+        m_points = new List<Vector3>();
         m_lineStartPos = transform.position;
     }
 
-    private void CapArray(ref System.Collections.Generic.List<Vector3> p_points, int p_max)
+    private void CapArray(ref List<Vector3> p_points, int p_max)
     {
         if (p_points.Count > p_max)
         {
@@ -43,7 +45,7 @@ public class MPPWhiteHeadPus : MonoBehaviour
         return Vector3.Distance(m_originPos, p_pos + Quaternion.Euler(0f, 0f, ANGLE_ALLOW * ((p_bRight) ? 1 : -1)) * p_dir * p_magnitude);
     }
 
-    private void SetLineRendererPoints(ref System.Collections.Generic.List<Vector3> p_points)
+    private void SetLineRendererPoints(ref List<Vector3> p_points)
     {
         m_renderer.positionCount = p_points.Count;
         m_renderer.SetPositions(p_points.ToArray());
@@ -62,7 +64,7 @@ public class MPPWhiteHeadPus : MonoBehaviour
         StartCoroutine(GeneratePus());
     }
 
-    private System.Collections.IEnumerator GeneratePus()
+    private IEnumerator GeneratePus()
     {
         while (m_points.Count < 15)
         {
@@ -115,8 +117,8 @@ public class MPPWhiteHeadPus : MonoBehaviour
     public void FadeOutPus()
     {
         Color noAlpha = new Color(1f, 1f, 1f, 0f);
-        m_renderer.DOColor(new DG.Tweening.Color2(m_renderer.startColor, m_renderer.endColor),
-                           new DG.Tweening.Color2(noAlpha, noAlpha), 0.5f);
+        m_renderer.DOColor(new Color2(m_renderer.startColor, m_renderer.endColor),
+                           new Color2(noAlpha, noAlpha), 0.5f);
     }
 
     private void OnGUI()

@@ -84,7 +84,7 @@ public class MPPEasyCheesePus : MonoBehaviour {
 
     private List<Vector3> GetEndBezier(ref List<Vector3> p_points, Vector3 p_pos, Vector3 p_dir, Vector3 p_startPos)
     {
-        float fBvPN = Vector3.Distance(p_pos, m_lineStartPos) * 0.5f;
+        float fHandleLength = Vector3.Distance(p_pos, m_lineStartPos) * 0.5f;
         BezierPath bPath = new BezierPath();
 
         float fDot = Vector3.Dot((m_lineEndPos - m_lineStartPos).normalized, m_vDirection);
@@ -92,8 +92,8 @@ public class MPPEasyCheesePus : MonoBehaviour {
         List<Vector3> tempPoints = new List<Vector3>
         {
             p_pos,
-            p_pos + (p_dir * fBvPN),
-            p_startPos + (p_dir * fBvPN * (fDot < 0 ? 0 : 1)),
+            p_pos + (p_dir * fHandleLength),
+            p_startPos + (p_dir * fHandleLength * (fDot < 0 ? 0 : 1)),
             p_startPos
         };
 
@@ -230,7 +230,6 @@ public class MPPEasyCheesePus : MonoBehaviour {
         for (int i = 1; i <= 8; i++) {
             Vector3 lastPoint = Vector3.MoveTowards(m_lineStartPos, m_lineEndPos, i * movementIncrement);
             List<Vector3> finalPoints = GetEndBezier(ref m_points, m_lineEndPos, m_vDirection, lastPoint);
-            int newPointCount = finalPoints.Count;
             SetLineRendererPoints(ref finalPoints);
             Debug.Log("New point added");
             yield return new WaitForSeconds(0.0021f);

@@ -187,16 +187,16 @@ public class MPPEasyCheeseWH : MPPWhitehead
                 // Restore the radius
                 m_innerCollider.radius = initInnerRadius;
 
-                float distanceMin = Mathf.Abs(m_initialDistance - fDistance);
+                float distanceDelta = Mathf.Abs(m_initialDistance - fDistance);
 
-                if (distanceMin < MIN_PINCH_DISTANCE)
+                if (distanceDelta < MIN_PINCH_DISTANCE)
                 {
-                    Debug.Log("EC MPPWhitehead: Pinch too short: " + distanceMin);
+                    Debug.Log("EC MPPWhitehead: Pinch too short: " + distanceDelta);
                     return;
                 }
 
                 float pinchTime = Time.time - m_timeOfFirstTouch;
-                float pinchSpeed = distanceMin / pinchTime;
+                float pinchSpeed = distanceDelta / pinchTime;
                 
                 if (pinchSpeed < MIN_PINCH_SPEED)
                 {
@@ -261,8 +261,8 @@ public class MPPEasyCheeseWH : MPPWhitehead
                 m_innerCollider.radius = initInnerRadius;
 
                 float pinchTime = Time.time - m_timeOfFirstTouch;
-                float distanceMin = Mathf.Abs(m_initialDistance - fDistance);
-                float pinchSpeed = distanceMin / pinchTime;
+                float distanceDelta = Mathf.Abs(m_initialDistance - fDistance);
+                float pinchSpeed = distanceDelta / pinchTime;
 
 
                 if (m_emittedPoints < m_totalPointsToEmit)
