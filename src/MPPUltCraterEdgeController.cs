@@ -7,7 +7,7 @@ public class MPPUltCraterEdgeController : MonoBehaviour
 {
     protected Collider2D[] m_edgeColliders;
 
-    protected static float FADE_IN_TIME = 0.25f;
+    protected static float FADE_OUT_TIME = 0.25f;
 
     protected bool[] m_edgeIsUsed;
 
@@ -88,7 +88,7 @@ public class MPPUltCraterEdgeController : MonoBehaviour
                 if (m_edgeIsUsed[i] == false)
                 {
                     m_edgeIsUsed[i] = true;
-                    m_edgeSprites[i].DOFade(0.0f, FADE_IN_TIME);
+                    m_edgeSprites[i].DOFade(0.0f, FADE_OUT_TIME);
 
                     return true;
                 }

@@ -24,7 +24,7 @@ public class MPPUltCraterKernel : MonoBehaviour
     {
         m_collider = transform.GetComponentInChildren<Collider2D>();
         m_renderer = transform.GetComponentInChildren<SpriteRenderer>();
-        m_transform = m_renderer.transform.GetComponent<Transform>();
+        m_transform = m_renderer.transform;
         m_startPos = m_transform.localPosition;
         m_hasMovedFully = false;
         m_isOnFocus = false;

@@ -324,16 +324,16 @@ public class MPPMegaUltimateCrater : Blackhead {
 
 				m_centerCollider.radius = realCenterRadius;
 				
-				float distanceBetweenFingers = Mathf.Abs(m_initialDistance - m_currentdistance);
+				float pinchDistance = Mathf.Abs(m_initialDistance - m_currentdistance);
 
-				if(distanceBetweenFingers < m_pinchDistance)
+				if(pinchDistance < m_pinchDistance)
 				{
-					Debug.Log(this.GetType().Name + ": Pinch too short: "+distanceBetweenFingers+" : " + m_initialDistance + " : "+ m_currentdistance);	
+					Debug.Log(this.GetType().Name + ": Pinch too short: "+pinchDistance+" : " + m_initialDistance + " : "+ m_currentdistance);	
 					return;
 				}
 
 				float timePassed = Time.time - m_timeOfFirstTouch;
-				float velocity = distanceBetweenFingers / timePassed;
+				float velocity = pinchDistance / timePassed;
 
 				if( velocity < m_pinchSpeed )
 				{

@@ -11,7 +11,7 @@ public class MPPMegaWhiteHead : MPPWhitehead {
 	[SerializeField] protected MPPMegaWHMeterController m_meterController;
 	[SerializeField] protected SpriteRenderer m_baseSprite;
 
-	protected const float SQUEEZE_SPEED_CEILING = 0.75f;
+	protected const float ROTATE_BACK_DURATION = 0.75f;
 
 	private float m_timeToStayInSweetSpot;
 	private float m_timeInSweetSpot;
@@ -36,7 +36,7 @@ public class MPPMegaWhiteHead : MPPWhitehead {
 	{
 		Debug.Log(this.GetType().Name + ": OnPimpleDisengaged");
 
-		transform.DOLocalRotate(new Vector3(m_origRot.x, m_origRot.y, m_origRot.z), SQUEEZE_SPEED_CEILING).SetEase(Ease.InSine);
+		transform.DOLocalRotate(new Vector3(m_origRot.x, m_origRot.y, m_origRot.z), ROTATE_BACK_DURATION).SetEase(Ease.InSine);
 		GameManager.OnPimpleDisengaged();
 		m_innerCollider.gameObject.SetActive(false);
 		m_isActive = false;
@@ -217,8 +217,8 @@ public class MPPMegaWhiteHead : MPPWhitehead {
 
 
 				float timePassed = Time.time - m_timeOfFirstTouch;
-				float distanceBetweenFingers = Mathf.Abs(m_initialDistance - distance);
-				float velocity = distanceBetweenFingers / timePassed;
+				float pinchDistance = Mathf.Abs(m_initialDistance - distance);
+				float velocity = pinchDistance / timePassed;
 
 
 				if( timePassed > 0f ) // compressing.

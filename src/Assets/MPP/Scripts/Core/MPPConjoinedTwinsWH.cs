@@ -119,7 +119,7 @@ public class MPPConjoinedTwinsWH : MPPWhitehead
         m_smallTwinSprites[(int)m_currentTwinStage].SetActive(false);
 
         // So last time if we finished was a medium bigtw then:
-        if ((int)m_currentTwinStage > 0)
+        if (m_currentTwinStage > WhiteHeadStage.Stage1)
         {
             // If the end state is medium big twin we didn't scale down
             if(m_currentTwinStage == WhiteHeadStage.Stage3)
@@ -222,7 +222,7 @@ public class MPPConjoinedTwinsWH : MPPWhitehead
                     Debug.DrawLine(m_camera.transform.position, middlePoint, Color.magenta);
 
                     // Enlarge both inner colliders slightly while testing the middle point
-                    float previousTwinRadius = m_innerCollider.radius;
+                    float previousInnerRadius = m_innerCollider.radius;
                     float previousTwinInnerRadius = m_twinInnerCollider.radius;
 
                     m_innerCollider.radius *= 1.2f;
@@ -232,7 +232,7 @@ public class MPPConjoinedTwinsWH : MPPWhitehead
                     if (!m_innerCollider.OverlapPoint(middlePoint) && !m_twinInnerCollider.OverlapPoint(middlePoint))
                     {
                         Debug.Log("MPPConjoinedTwinsWH: Fingers center different from pimple centers: " + middlePoint);
-                        m_innerCollider.radius = previousTwinRadius;
+                        m_innerCollider.radius = previousInnerRadius;
                         m_twinInnerCollider.radius = previousTwinInnerRadius;
                         return;
                     }
@@ -241,7 +241,7 @@ public class MPPConjoinedTwinsWH : MPPWhitehead
                         // We were pinching the bigger twin
                         if (m_innerCollider.OverlapPoint(middlePoint))
                         {
-                            m_innerCollider.radius = previousTwinRadius;
+                            m_innerCollider.radius = previousInnerRadius;
                             m_twinInnerCollider.radius = previousTwinInnerRadius;
                             // The one with the heart
                             if (m_currentTwinStage == WhiteHeadStage.Stage3)
@@ -308,7 +308,7 @@ public class MPPConjoinedTwinsWH : MPPWhitehead
                         // We were pinching the smaller twin
                         else
                         {
-                            m_innerCollider.radius = previousTwinRadius;
+                            m_innerCollider.radius = previousInnerRadius;
                             m_twinInnerCollider.radius = previousTwinInnerRadius;
 
                             float pinchDistance = Mathf.Abs(m_initialDistance - currentDistance);
@@ -397,7 +397,7 @@ public class MPPConjoinedTwinsWH : MPPWhitehead
             nextObj = m_whiteHeadSprites[(int)p_nextStage];
 
             // Unlocking the first stage of the big pimple
-            if ((int)m_currentStage == 0)
+            if (m_currentStage == WhiteHeadStage.Stage1)
             {
                 // Scale down the first one
                 currentObj.transform.DOScale(new Vector3(newScale, newScale, 1), 0.5f).OnComplete(() =>
@@ -458,7 +458,7 @@ public class MPPConjoinedTwinsWH : MPPWhitehead
         float newScale = m_smallTwinStartScale - 0.1625f * (int)p_nextTwinStage;
 
         // We're transitioning from stage0 to stage1
-        if ((int)m_currentTwinStage == 0)
+        if (m_currentTwinStage == WhiteHeadStage.Stage1)
         {
             MonoSingleton<MPPAudioManager>.instance.PlayPimpleSFX(PimpleSFX.TwinSmallOut);
             // Let's change the scale of it first

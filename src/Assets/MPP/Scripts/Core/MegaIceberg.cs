@@ -69,7 +69,7 @@ public class MegaIceberg : Blackhead
 
         m_pusScaleAddedPerIncrement = 0.05f;
 
-        m_pinchesReqToPop = (byte)(Random.Range(6, 9));
+        m_pinchesReqToPop = Random.Range(6, 9);
 
         m_camera = Camera.main;
         m_cameraZoomSize = m_camera.GetComponent<MPPCameraManager>().GetZoomValueForLevel(ZoomLevel.Third) * 1.8f;
@@ -122,7 +122,7 @@ public class MegaIceberg : Blackhead
 
     public override void OnSuccessfulSqueeze()
     {
-        if ((int)m_popProgress < m_pinchesReqToPop)
+        if (m_popProgress < m_pinchesReqToPop)
         {
             Debug.LogWarning(GetType().Name + ": Success! Squeeze some more");
 
@@ -186,7 +186,7 @@ public class MegaIceberg : Blackhead
 
     public override Vector3 GetSqueezablePoint()
     {
-        if ((int)m_popProgress == m_pinchesReqToPop)
+        if (m_popProgress == m_pinchesReqToPop)
         {
             if (m_kernel != null)
             {

@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
@@ -25,7 +24,7 @@ public class MPPMegaTarToothpaste : Blackhead
         this.m_kernelCollider.enabled = false;
         if (this.m_pimplePinched)
         {
-            this.m_pusRoot.GetComponent<SpriteRenderer>().DOFade(0f, 0.5f).OnComplete(new TweenCallback(this.DestroySelf));
+            this.m_pusRoot.GetComponent<SpriteRenderer>().DOFade(0f, 0.5f).OnComplete(this.DestroySelf);
             this.m_pusSprites[0].DOFade(0f, 0.5f);
         }
     }
@@ -50,7 +49,7 @@ public class MPPMegaTarToothpaste : Blackhead
         this.m_hurtcount = 0;
         this.m_popProgress = 0;
         this.m_isActive = false;
-        this.m_pinchesReqToPop = global::UnityEngine.Random.Range(9, 14);
+        this.m_pinchesReqToPop = Random.Range(9, 14);
         this.m_lastYFingerPos = -1f;
         this.m_ultKernel = this.m_kernel.GetComponent<MPPMegaTarToothpasteKernel>();
         this.m_kernelCollider = this.m_ultKernel.transform.GetComponent<Collider2D>();
@@ -114,7 +113,7 @@ public class MPPMegaTarToothpaste : Blackhead
         if (!this.m_isPinching)
         {
             this.m_prevTouchLocFinger1 = this.m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
-            this.m_timeOfFirstTouch = global::UnityEngine.Time.time;
+            this.m_timeOfFirstTouch = Time.time;
             this.m_pimplePinched = false;
             this.m_isPinching = true;
             if (p_touchIndices.Count == 2)
@@ -163,26 +162,25 @@ public class MPPMegaTarToothpaste : Blackhead
                 return;
             }
             this.m_currentTouchLocFinger1 = this.m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
-            float num = this.m_currentTouchLocFinger1.y;
-            if (num > this.m_lastYFingerPos)
+            float fingerY = this.m_currentTouchLocFinger1.y;
+            if (fingerY > this.m_lastYFingerPos)
             {
                 Debug.Log("Finger not moving downwards, maintaining y position");
-                num = this.m_lastYFingerPos;
-                this.m_lastYFingerPos = num;
+                fingerY = this.m_lastYFingerPos;
             }
             else
             {
-                this.m_lastYFingerPos = num;
+                this.m_lastYFingerPos = fingerY;
             }
-            Vector2 vector = this.m_currentTouchLocFinger1 - this.m_prevTouchLocFinger1;
-            float z = Mathf.Clamp(Vector2.SignedAngle(MonoSingleton<GlobalVars>.instance.VEC_DOWN, vector), -MPPMegaTarToothpaste.m_maxKernelAngle, MPPMegaTarToothpaste.m_maxKernelAngle);
-            Vector3 endValue = new Vector3(0f, 0f, z);
-            this.m_kernelPivotPoint.transform.DOLocalRotate(endValue, MPPMegaTarToothpaste.m_rotWhilePull, RotateMode.Fast);
-            float num2 = this.m_initYFingerPos - num;
-            Vector3 endValue2 = new Vector3(0f, this.m_kernelPullableYPos - num2, 0f);
-            this.m_ultKernel.transform.DOLocalMoveY(base.transform.InverseTransformPoint(endValue2).y, 0f, false);
-            float num3 = Mathf.Lerp(MPPMegaTarToothpaste.m_minHoleScale, MPPMegaTarToothpaste.m_maxHoleScale, num2 / this.m_yPullDistances[2]);
-            this.m_pusRoot.transform.DOScale(new Vector3(num3, num3, 1f), 0f);
+            Vector2 pullDirection = this.m_currentTouchLocFinger1 - this.m_prevTouchLocFinger1;
+            float kernelAngle = Mathf.Clamp(Vector2.SignedAngle(MonoSingleton<GlobalVars>.instance.VEC_DOWN, pullDirection), -MPPMegaTarToothpaste.m_maxKernelAngle, MPPMegaTarToothpaste.m_maxKernelAngle);
+            Vector3 kernelRotation = new Vector3(0f, 0f, kernelAngle);
+            this.m_kernelPivotPoint.transform.DOLocalRotate(kernelRotation, MPPMegaTarToothpaste.m_rotWhilePull, RotateMode.Fast);
+            float pullDistance = this.m_initYFingerPos - fingerY;
+            Vector3 kernelTargetPos = new Vector3(0f, this.m_kernelPullableYPos - pullDistance, 0f);
+            this.m_ultKernel.transform.DOLocalMoveY(base.transform.InverseTransformPoint(kernelTargetPos).y, 0f, false);
+            float holeScale = Mathf.Lerp(MPPMegaTarToothpaste.m_minHoleScale, MPPMegaTarToothpaste.m_maxHoleScale, pullDistance / this.m_yPullDistances[2]);
+            this.m_pusRoot.transform.DOScale(new Vector3(holeScale, holeScale, 1f), 0f);
             if (this.m_lastPull)
             {
                 if (!this.m_lastPullSFXPlayed)
@@ -196,18 +194,18 @@ public class MPPMegaTarToothpaste : Blackhead
                 }
             } else
             {
-                float num4 = num2 + this.m_hurtOffset;
-                if (num4 > this.m_yPullDistances[2] && this.m_kernelLengthPulled == TarLength.Medium)
+                float totalPull = pullDistance + this.m_hurtOffset;
+                if (totalPull > this.m_yPullDistances[2] && this.m_kernelLengthPulled == TarLength.Medium)
                 {
                     this.m_ultKernel.SwapKernels();
                     this.m_kernelLengthPulled = TarLength.Long;
                     Debug.Log("Change sprite to long-length");
-                } else if (num4 > this.m_yPullDistances[1] && this.m_kernelLengthPulled == TarLength.Short)
+                } else if (totalPull > this.m_yPullDistances[1] && this.m_kernelLengthPulled == TarLength.Short)
                 {
                     this.m_ultKernel.SwapKernels();
                     this.m_kernelLengthPulled = TarLength.Medium;
                     Debug.Log("Change sprite to medium-length");
-                } else if (num4 > this.m_yPullDistances[0] && this.m_kernelLengthPulled == TarLength.None)
+                } else if (totalPull > this.m_yPullDistances[0] && this.m_kernelLengthPulled == TarLength.None)
                 {
                     MonoSingleton<MPPAudioManager>.instance.PlayPimpleSFX(PimpleSFX.TarOut);
                     this.m_kernelLengthPulled = TarLength.Short;
@@ -234,31 +232,31 @@ public class MPPMegaTarToothpaste : Blackhead
             }
             if (this.m_currentdistance > Vector2.Distance(this.m_prevTouchLocFinger1, this.m_prevTouchLocFinger2))
             {
-                Debug.Log(string.Concat(this.m_prevTouchLocFinger1, " ", this.m_prevTouchLocFinger2));
+                Debug.Log(this.m_prevTouchLocFinger1 + " " + this.m_prevTouchLocFinger2);
                 Debug.Log(base.GetType().Name + ": Fingers moving away (opposite of pinch) : " + this.m_currentdistance + " : " + Vector2.Distance(this.m_prevTouchLocFinger1, this.m_prevTouchLocFinger2));
                 return;
             }
-            Vector2 b = global::UnityEngine.Vector2.Lerp(this.m_currentTouchLocFinger1, this.m_currentTouchLocFinger2, 0.5f);
-            float radius = this.m_centerCollider.radius;
+            Vector2 fingersCenter = Vector2.Lerp(this.m_currentTouchLocFinger1, this.m_currentTouchLocFinger2, 0.5f);
+            float originalRadius = this.m_centerCollider.radius;
             this.m_centerCollider.radius *= this.m_circleRadiusMultiplier;
-            if (!this.m_centerCollider.OverlapPoint(b))
+            if (!this.m_centerCollider.OverlapPoint(fingersCenter))
             {
-                Debug.Log(base.GetType().Name + ": Fingers center different from pimple center: " + b);
-                this.m_centerCollider.radius = radius;
+                Debug.Log(base.GetType().Name + ": Fingers center different from pimple center: " + fingersCenter);
+                this.m_centerCollider.radius = originalRadius;
                 return;
             }
-            this.m_centerCollider.radius = radius;
-            float num5 = Mathf.Abs(this.m_initialDistance - this.m_currentdistance);
-            if (num5 < this.m_pinchDistance)
+            this.m_centerCollider.radius = originalRadius;
+            float pinchDistance = Mathf.Abs(this.m_initialDistance - this.m_currentdistance);
+            if (pinchDistance < this.m_pinchDistance)
             {
-                Debug.Log(base.GetType().Name + ": Pinch too short: " + num5 + " : " + this.m_initialDistance + " : " + this.m_currentdistance);
+                Debug.Log(base.GetType().Name + ": Pinch too short: " + pinchDistance + " : " + this.m_initialDistance + " : " + this.m_currentdistance);
                 return;
             }
-            float num6 = global::UnityEngine.Time.time - this.m_timeOfFirstTouch;
-            float num7 = num5 / num6;
-            if (num7 < this.m_pinchSpeed)
+            float pinchTime = Time.time - this.m_timeOfFirstTouch;
+            float pinchSpeed = pinchDistance / pinchTime;
+            if (pinchSpeed < this.m_pinchSpeed)
             {
-                Debug.Log(base.GetType().Name + ": Speed too slow: " + num7);
+                Debug.Log(base.GetType().Name + ": Speed too slow: " + pinchSpeed);
                 return;
             }
             Debug.Log("Successful squeeze");
@@ -370,7 +368,7 @@ public class MPPMegaTarToothpaste : Blackhead
             this.OnPimplePopSuccess();
             return;
         }
-        if (this.m_popProgress == Mathf.RoundToInt((float)this.m_pinchesReqToPop * 0.33f) || this.m_popProgress == Mathf.RoundToInt((float)this.m_pinchesReqToPop * 0.67f))
+        if (this.m_popProgress == Mathf.RoundToInt(this.m_pinchesReqToPop * 0.33f) || this.m_popProgress == Mathf.RoundToInt(this.m_pinchesReqToPop * 0.67f))
         {
             GameManager.OnPulledBeforeSqueezing();
         }
@@ -414,9 +412,7 @@ public class MPPMegaTarToothpaste : Blackhead
             }
         }
         this.m_pusRoot.transform.DOScale(new Vector3(MPPMegaTarToothpaste.m_minHoleScale, MPPMegaTarToothpaste.m_minHoleScale, 1f), this.m_animDuration).SetEase(Ease.InSine);
-        int hurtcount = this.m_hurtcount + 1;
-        this.m_hurtcount = hurtcount;
-        if (hurtcount >= this.m_maxHurtCount)
+        if (++this.m_hurtcount >= this.m_maxHurtCount)
         {
             base.StartCoroutine(GameManager.OnHurt());
             this.OnPimplePopFail();
@@ -428,7 +424,6 @@ public class MPPMegaTarToothpaste : Blackhead
             this.m_isActive = true;
             this.m_wasHurtWhilePusOut = false;
         }
-        yield break;
     }
 
     protected void ReturnKernelToPullablePos()
