@@ -60,7 +60,7 @@ public class MPPAchievementsTracker : MonoSingleton<MPPAchievementsTracker>
 
             OnAchievementUnlocked.Invoke(GetAchievementDescription(tempProgress));
 
-            tempProgress.SetRewardTier((int)achievementConstants[descID].rewardTier);
+            tempProgress.SetRewardTier(achievementConstants[descID].rewardTier);
             tempProgress.MarkDone();
             SaveProgression(tempProgress);
         }

@@ -72,25 +72,25 @@ public class SpawnController
 		if (!p_isPastLevel5)
 		{
 			m_preLevel6MegaIndex = -1;
-			int num = 0;
+			int frontSpawnsLeft = 0;
 			if (m_manager.CurrentLevel == 0)
 			{
-				num = 4;
+				frontSpawnsLeft = 4;
 			}
-			for (short num2 = -1; ++num2 < m_currentLevel.Batch.PimpleData.Length; )
+			for (short dataIndex = -1; ++dataIndex < m_currentLevel.Batch.PimpleData.Length; )
 			{
-				PimpleData p_data = m_currentLevel.Batch.PimpleData[num2];
-				for (short num3 = -1; ++num3 < p_data.SpawnCount; )
+				PimpleData pimpleData = m_currentLevel.Batch.PimpleData[dataIndex];
+				for (short spawnIndex = -1; ++spawnIndex < pimpleData.SpawnCount; )
 				{
-					Debug.Log("Prelevel 6: Spawning " + p_data.PimpleType + "#" + (num3 + 1) + "/" + p_data.SpawnCount);
-					if (num > 0)
+					Debug.Log("Prelevel 6: Spawning " + pimpleData.PimpleType + "#" + (spawnIndex + 1) + "/" + pimpleData.SpawnCount);
+					if (frontSpawnsLeft > 0)
 					{
-						SpawnPimpleOfTypeUsingSpawnPoints(p_data, HeadView.Front);
-						num--;
+						SpawnPimpleOfTypeUsingSpawnPoints(pimpleData, HeadView.Front);
+						frontSpawnsLeft--;
 					}
 					else
 					{
-						SpawnPimpleOfTypeUsingSpawnPoints(p_data);
+						SpawnPimpleOfTypeUsingSpawnPoints(pimpleData);
 					}
 				}
 			}
@@ -98,30 +98,30 @@ public class SpawnController
 		}
 		else
 		{
-			for (short num4 = -1; ++num4 < m_currentLevel.Batch.PimpleData.Length; )
+			for (short dataIndex = -1; ++dataIndex < m_currentLevel.Batch.PimpleData.Length; )
 			{
-				int spawnChance = m_currentLevel.Batch.PimpleData[num4].SpawnChance;
+				int spawnChance = m_currentLevel.Batch.PimpleData[dataIndex].SpawnChance;
 				if (m_spawnProbabilityMap.ContainsKey(spawnChance))
 				{
-					m_spawnProbabilityMap[spawnChance].Add(m_currentLevel.Batch.PimpleData[num4]);
+					m_spawnProbabilityMap[spawnChance].Add(m_currentLevel.Batch.PimpleData[dataIndex]);
 					continue;
 				}
 				m_spawnProbabilityMap[spawnChance] = new List<PimpleData>();
-				m_spawnProbabilityMap[spawnChance].Add(m_currentLevel.Batch.PimpleData[num4]);
+				m_spawnProbabilityMap[spawnChance].Add(m_currentLevel.Batch.PimpleData[dataIndex]);
 			}
 			Debug.Log("Spawning " + m_currentLevel.Batch.SpawnAmountSubsequent + " pimples");
-			List<int> list = new List<int>(m_spawnProbabilityMap.Keys);
-			list.Sort();
-			for (short num5 = -1; ++num5 < m_currentLevel.Batch.SpawnAmountSubsequent; )
+			List<int> spawnChances = new List<int>(m_spawnProbabilityMap.Keys);
+			spawnChances.Sort();
+			for (short spawnIndex = -1; ++spawnIndex < m_currentLevel.Batch.SpawnAmountSubsequent; )
 			{
-				int num6 = UnityEngine.Random.Range(0, list[list.Count - 1]);
-				for (short num7 = -1; ++num7 < list.Count; )
+				int roll = UnityEngine.Random.Range(0, spawnChances[spawnChances.Count - 1]);
+				for (short chanceIndex = -1; ++chanceIndex < spawnChances.Count; )
 				{
-					if (num6 >= list[num7] && num7 != list.Count - 1)
+					if (roll >= spawnChances[chanceIndex] && chanceIndex != spawnChances.Count - 1)
 					{
 						continue;
 					}
-					SpawnPimpleOfTypeUsingSpawnPoints(m_spawnProbabilityMap[list[num7]][UnityEngine.Random.Range(0, m_spawnProbabilityMap[list[num7]].Count)]);
+					SpawnPimpleOfTypeUsingSpawnPoints(m_spawnProbabilityMap[spawnChances[chanceIndex]][UnityEngine.Random.Range(0, m_spawnProbabilityMap[spawnChances[chanceIndex]].Count)]);
 					break;
 				}
 			}
@@ -140,19 +140,19 @@ public class SpawnController
 			{
 				continue;
 			}
-			Vector2 vector = spawnPoints[i];
-			if (!IsAreaClearForSpawn(m_spawns, vector, 0.5f))
+			Vector2 spawnPoint = spawnPoints[i];
+			if (!IsAreaClearForSpawn(m_spawns, spawnPoint, 0.5f))
 			{
 				continue;
 			}
-			float num = UnityEngine.Random.Range(0f, 100f);
-			if (!(num > 5f))
+			float roll = UnityEngine.Random.Range(0f, 100f);
+			if (roll <= 5f)
 			{
 				bool isMole = false;
-				GameObject originalObject;
-				if (m_moleCount < 3 && m_manager.CurrentLevel >= 2)
+				GameObject distractionPrefab;
+				if (m_moleCount < MOLE_MAX && m_manager.CurrentLevel >= 2)
 				{
-					originalObject = p_distController.GetDistractionObject(out isMole, num);
+					distractionPrefab = p_distController.GetDistractionObject(out isMole, roll);
 					if (isMole)
 					{
 						m_moleCount++;
@@ -160,11 +160,11 @@ public class SpawnController
 				}
 				else
 				{
-					originalObject = p_distController.FreckleObject;
+					distractionPrefab = p_distController.FreckleObject;
 				}
-				Quaternion p_rot = Quaternion.AngleAxis(UnityEngine.Random.value * 360f, Vector3.forward);
+				Quaternion rotation = Quaternion.AngleAxis(UnityEngine.Random.value * 360f, Vector3.forward);
 				m_usedSpawnPointMap[p_view].Add(i);
-				SpawnDistractionAtView(originalObject, vector, p_rot, p_face, isMole);
+				SpawnDistractionAtView(distractionPrefab, spawnPoint, rotation, p_face, isMole);
 			}
 		}
 	}
@@ -176,9 +176,9 @@ public class SpawnController
 
 	public void ToggleFaceColliders(bool p_active)
 	{
-		for (short num = -1; ++num < m_currentLevel.SpawnableAreas.Length; )
+		for (short i = -1; ++i < m_currentLevel.SpawnableAreas.Length; )
 		{
-			PimpleSpawnArea pimpleSpawnArea = m_currentLevel.SpawnableAreas[num];
+			PimpleSpawnArea pimpleSpawnArea = m_currentLevel.SpawnableAreas[i];
 			ToggleFaceEdgeCollider(p_active, m_viewRoots[pimpleSpawnArea.SpawnableView]);
 		}
 	}
@@ -186,10 +186,10 @@ public class SpawnController
 	protected void ToggleFaceEdgeCollider(bool p_active, GameObject p_object)
 	{
 		p_object.GetComponent<BoxCollider2D>().enabled = !p_active;
-		EdgeCollider2D[] componentsInChildren = p_object.GetComponentsInChildren<EdgeCollider2D>();
-		for (short num = -1; ++num < componentsInChildren.Length; )
+		EdgeCollider2D[] edgeColliders = p_object.GetComponentsInChildren<EdgeCollider2D>();
+		for (short i = -1; ++i < edgeColliders.Length; )
 		{
-			componentsInChildren[num].enabled = p_active;
+			edgeColliders[i].enabled = p_active;
 		}
 		p_object.SetActive(p_active);
 	}
@@ -197,40 +197,40 @@ public class SpawnController
 	public GameObject SpawnDebugPimple(string p_name)
 	{
 		GameObject pimplePrefab = Resources.Load("Prefabs/Pimples/" + p_name) as GameObject;
-		PimpleData p_data = default(PimpleData);
-		p_data.PimpleType = pimplePrefab.GetComponent<PimpleImpl>().m_pimpleType;
-		p_data.SpawnChance = 100;
-		p_data.UseablePrefab = pimplePrefab;
-		p_data.SpawnCount = 0;
+		PimpleData pimpleData = default(PimpleData);
+		pimpleData.PimpleType = pimplePrefab.GetComponent<PimpleImpl>().m_pimpleType;
+		pimpleData.SpawnChance = 100;
+		pimpleData.UseablePrefab = pimplePrefab;
+		pimpleData.SpawnCount = 0;
 		HeadView currentHeadView = m_viewController.CurrentHeadView;
 		if (currentHeadView == HeadView.None)
 		{
 			currentHeadView = HeadView.Front;
 		}
-		return SpawnPimpleOfTypeUsingSpawnPoints(p_data, currentHeadView, p_isRequiredToPop: false);
+		return SpawnPimpleOfTypeUsingSpawnPoints(pimpleData, currentHeadView, p_isRequiredToPop: false);
 	}
 
 	protected GameObject SpawnPimpleAtView(GameObject p_pimpleObject, Vector2 p_pos, GameObject p_face, Quaternion p_rot, Vector3 p_scale)
 	{
-		Vector3 vector = new Vector3(p_pos.x, p_pos.y, -0.1f);
-		GameObject gameObject = UnityEngine.Object.Instantiate(p_pimpleObject, vector, p_rot, p_face.transform);
-		gameObject.transform.localScale = p_scale;
-		PimpleImpl component = gameObject.GetComponent<PimpleImpl>();
-		if ((bool)component)
+		Vector3 position = new Vector3(p_pos.x, p_pos.y, -0.1f);
+		GameObject pimpleObject = UnityEngine.Object.Instantiate(p_pimpleObject, position, p_rot, p_face.transform);
+		pimpleObject.transform.localScale = p_scale;
+		PimpleImpl pimple = pimpleObject.GetComponent<PimpleImpl>();
+		if (pimple)
 		{
-			component.GameManager = m_manager;
+			pimple.GameManager = m_manager;
 		}
-		return gameObject;
+		return pimpleObject;
 	}
 
 	protected void SpawnDistractionAtView(GameObject p_distractionObject, Vector2 p_pos, Quaternion p_rot, GameObject p_face, bool p_isMole)
 	{
 		Vector3 position = new Vector3(p_pos.x, p_pos.y, -0.1f);
-		GameObject gameObject = UnityEngine.Object.Instantiate(p_distractionObject, position, p_rot, p_face.transform);
-		m_distractions.Add(gameObject.transform);
+		GameObject distraction = UnityEngine.Object.Instantiate(p_distractionObject, position, p_rot, p_face.transform);
+		m_distractions.Add(distraction.transform);
 		if (p_isMole)
 		{
-			gameObject.transform.DOScale(p_distractionObject.transform.localScale.x * (1f - (float)Random.Range(0, 3) * 0.2f), 0f);
+			distraction.transform.DOScale(p_distractionObject.transform.localScale.x * (1f - Random.Range(0, 3) * 0.2f), 0f);
 		}
 		Debug.Log("SpawnController: Spawned " + p_distractionObject.name + " at " + p_pos + " on " + p_face.name);
 	}
@@ -238,18 +238,18 @@ public class SpawnController
 	protected void CreateLinkedSidePimple(Vector2 p_pos, GameObject p_basePimple, HeadView p_view, PimpleSpawnArea p_baseSpawnArea)
 	{
 		p_pos = p_basePimple.transform.localPosition;
-		bool flag = p_pos.y < m_neckStartY;
+		bool isOnNeck = p_pos.y < m_neckStartY;
 		HeadView headView = HeadView.None;
-		float num = m_linkedPimpleFrontMinSpawnRange;
-		if (flag)
+		float minSpawnRange = m_linkedPimpleFrontMinSpawnRange;
+		if (isOnNeck)
 		{
-			num *= 2.5f;
+			minSpawnRange *= 2.5f;
 		}
-		if (p_pos.x < 0f - num)
+		if (p_pos.x < -minSpawnRange)
 		{
 			headView = HeadView.SideR;
 		}
-		else if (p_pos.x > num)
+		else if (p_pos.x > minSpawnRange)
 		{
 			headView = HeadView.SideL;
 		}
@@ -257,18 +257,18 @@ public class SpawnController
 		{
 			return;
 		}
-		_ = m_currentLevel.GetDataForView(headView);
+		m_currentLevel.GetDataForView(headView);
 		ToggleFaceEdgeCollider(p_active: true, m_viewRoots[headView]);
 		p_pos.y += p_baseSpawnArea.SpawnOffset.y;
-		Vector2 vector = m_viewRoots[headView].transform.TransformPoint(Vector2.up * p_pos.y);
-		Vector2 to = vector + Vector2.left * 30f;
+		Vector2 rayStart = m_viewRoots[headView].transform.TransformPoint(Vector2.up * p_pos.y);
+		Vector2 to = rayStart + Vector2.left * 30f;
 		if (headView == HeadView.SideR)
 		{
-			to = vector + Vector2.right * 30f;
+			to = rayStart + Vector2.right * 30f;
 		}
-		Vector2 point = Physics2D.Linecast(vector, to, m_faceMask).point;
+		Vector2 point = Physics2D.Linecast(rayStart, to, m_faceMask).point;
 		point = m_viewRoots[headView].transform.InverseTransformPoint(point);
-		if (flag)
+		if (isOnNeck)
 		{
 			p_pos.x *= m_linkedPimpleSidePosScaleFactor * 0.66f;
 		}
@@ -285,42 +285,41 @@ public class SpawnController
 			p_pos.x = point.x + p_pos.x;
 		}
 		p_pos = m_viewRoots[headView].transform.TransformPoint(p_pos);
-		p_pos.y = vector.y;
+		p_pos.y = rayStart.y;
 		if (!IsAreaClearForSpawn(ref m_spawns, ref p_pos, p_basePimple.GetComponent<PimpleImpl>().GetAllowableDistance()))
 		{
 			ToggleFaceEdgeCollider(p_active: false, m_viewRoots[headView]);
 			return;
 		}
-		GameObject gameObject = SpawnPimpleAtView(p_basePimple.GetComponent<PimpleImpl>().GetLinkedPimplePrefab(), p_pos, m_viewRoots[headView], p_basePimple.transform.rotation, p_basePimple.transform.localScale);
-		gameObject.AddComponent<LinkedPimpleGuide>().SetCorrectView(p_view, m_viewController);
+		GameObject linkedPimple = SpawnPimpleAtView(p_basePimple.GetComponent<PimpleImpl>().GetLinkedPimplePrefab(), p_pos, m_viewRoots[headView], p_basePimple.transform.rotation, p_basePimple.transform.localScale);
+		linkedPimple.AddComponent<LinkedPimpleGuide>().SetCorrectView(p_view, m_viewController);
 		point = m_viewRoots[headView].transform.TransformPoint(point);
-		float num2 = Vector2.Distance(vector, p_pos) / Vector2.Distance(vector, point);
-		SpriteRenderer[] componentsInChildren = gameObject.GetComponentsInChildren<SpriteRenderer>();
-		SpriteRenderer[] array = componentsInChildren;
-		foreach (SpriteRenderer val in array)
+		float distanceRatio = Vector2.Distance(rayStart, p_pos) / Vector2.Distance(rayStart, point);
+		SpriteRenderer[] spriteRenderers = linkedPimple.GetComponentsInChildren<SpriteRenderer>();
+		foreach (SpriteRenderer spriteRenderer in spriteRenderers)
 		{
-			Color color = val.color;
-			if (flag)
+			Color color = spriteRenderer.color;
+			if (isOnNeck)
 			{
-				color.a = 0.8f - num2;
+				color.a = 0.8f - distanceRatio;
 			}
 			else
 			{
-				color.a = 1f - num2 + m_linkedPimpleMinAlpha;
+				color.a = 1f - distanceRatio + m_linkedPimpleMinAlpha;
 			}
 			color.a = 0.5f;
-			val.color = color;
+			spriteRenderer.color = color;
 		}
-		if (flag)
+		if (isOnNeck)
 		{
-			gameObject.transform.LookAt(new Vector3(m_viewRoots[headView].transform.position.x - ((headView == HeadView.SideL) ? (0f - m_linkedPimpleRotateAroundDistance) : m_linkedPimpleRotateAroundDistance) * 1.5f, gameObject.transform.position.y, m_viewRoots[headView].transform.position.z + m_linkedPimpleRotateAroundDistance));
+			linkedPimple.transform.LookAt(new Vector3(m_viewRoots[headView].transform.position.x - ((headView == HeadView.SideL) ? (-m_linkedPimpleRotateAroundDistance) : m_linkedPimpleRotateAroundDistance) * 1.5f, linkedPimple.transform.position.y, m_viewRoots[headView].transform.position.z + m_linkedPimpleRotateAroundDistance));
 		}
 		else
 		{
-			gameObject.transform.LookAt(new Vector3(m_viewRoots[headView].transform.position.x, gameObject.transform.position.y, m_viewRoots[headView].transform.position.z + m_linkedPimpleRotateAroundDistance));
+			linkedPimple.transform.LookAt(new Vector3(m_viewRoots[headView].transform.position.x, linkedPimple.transform.position.y, m_viewRoots[headView].transform.position.z + m_linkedPimpleRotateAroundDistance));
 		}
 		ToggleFaceEdgeCollider(p_active: false, m_viewRoots[headView]);
-		p_basePimple.GetComponent<PimpleImpl>().AddLinkedPimple(gameObject);
+		p_basePimple.GetComponent<PimpleImpl>().AddLinkedPimple(linkedPimple);
 	}
 
 	protected void CreateLinkedFrontPimple(Vector2 p_pos, GameObject p_basePimple, HeadView p_view, PimpleSpawnArea p_baseSpawnArea)
@@ -347,13 +346,13 @@ public class SpawnController
 			spawnArea = m_currentLevel.GetDataForView(headView);
 		}
 		ToggleFaceEdgeCollider(p_active: true, m_viewRoots[headView]);
-		Vector2 vector = m_viewRoots[headView].transform.TransformPoint(Vector2.up * p_pos.y);
-		Vector2 to = vector + Vector2.right * 30f;
+		Vector2 rayStart = m_viewRoots[headView].transform.TransformPoint(Vector2.up * p_pos.y);
+		Vector2 to = rayStart + Vector2.right * 30f;
 		if (p_view == HeadView.SideR)
 		{
-			to = vector + Vector2.left * 30f;
+			to = rayStart + Vector2.left * 30f;
 		}
-		Vector2 point = Physics2D.Linecast(vector, to, m_faceMask).point;
+		Vector2 point = Physics2D.Linecast(rayStart, to, m_faceMask).point;
 		point = m_viewRoots[headView].transform.InverseTransformPoint(point);
 		p_pos.x *= m_linkedPimpleFrontPosScaleFactor;
 		if (p_view == HeadView.SideR)
@@ -362,35 +361,34 @@ public class SpawnController
 		}
 		p_pos.x = point.x + p_pos.x;
 		p_pos = m_viewRoots[headView].transform.TransformPoint(p_pos);
-		p_pos.y = vector.y;
+		p_pos.y = rayStart.y;
 		if (!IsAreaClearForSpawn(ref m_spawns, ref p_pos, p_basePimple.GetComponent<PimpleImpl>().GetAllowableDistance()))
 		{
 			ToggleFaceEdgeCollider(p_active: false, m_viewRoots[headView]);
 			return;
 		}
-		GameObject gameObject = SpawnPimpleAtView(p_basePimple.GetComponent<PimpleImpl>().GetLinkedPimplePrefab(), p_pos, m_viewRoots[headView], p_basePimple.transform.rotation, p_basePimple.GetComponent<PimpleImpl>().GetLinkedPimplePrefab().transform.localScale);
-		gameObject.transform.LookAt(new Vector3(m_viewRoots[headView].transform.position.x, p_basePimple.transform.position.y, m_viewRoots[headView].transform.position.z + m_linkedPimpleRotateAroundDistance));
-		gameObject.AddComponent<LinkedPimpleGuide>().SetCorrectView(p_view, m_viewController);
+		GameObject linkedPimple = SpawnPimpleAtView(p_basePimple.GetComponent<PimpleImpl>().GetLinkedPimplePrefab(), p_pos, m_viewRoots[headView], p_basePimple.transform.rotation, p_basePimple.GetComponent<PimpleImpl>().GetLinkedPimplePrefab().transform.localScale);
+		linkedPimple.transform.LookAt(new Vector3(m_viewRoots[headView].transform.position.x, p_basePimple.transform.position.y, m_viewRoots[headView].transform.position.z + m_linkedPimpleRotateAroundDistance));
+		linkedPimple.AddComponent<LinkedPimpleGuide>().SetCorrectView(p_view, m_viewController);
 		point = m_viewRoots[headView].transform.TransformPoint(point);
-		float num = Vector2.Distance(vector, p_pos) / Vector2.Distance(point, vector);
-		float num2 = Mathf.Max(1f - num + m_linkedPimpleMinAlpha, 0.75f);
-		num2 = 0.33f;
-		SpriteRenderer[] componentsInChildren = gameObject.GetComponentsInChildren<SpriteRenderer>();
-		SpriteRenderer[] array = componentsInChildren;
-		foreach (SpriteRenderer val in array)
+		float distanceRatio = Vector2.Distance(rayStart, p_pos) / Vector2.Distance(point, rayStart);
+		float alpha = Mathf.Max(1f - distanceRatio + m_linkedPimpleMinAlpha, 0.75f);
+		alpha = 0.33f;
+		SpriteRenderer[] spriteRenderers = linkedPimple.GetComponentsInChildren<SpriteRenderer>();
+		foreach (SpriteRenderer spriteRenderer in spriteRenderers)
 		{
-			Color color = val.color;
-			color.a = num2;
-			val.color = color;
+			Color color = spriteRenderer.color;
+			color.a = alpha;
+			spriteRenderer.color = color;
 		}
-		p_basePimple.GetComponent<PimpleImpl>().AddLinkedPimple(gameObject);
+		p_basePimple.GetComponent<PimpleImpl>().AddLinkedPimple(linkedPimple);
 		ToggleFaceEdgeCollider(p_active: false, m_viewRoots[headView]);
 		m_viewRoots[headView].gameObject.SetActive(value: false);
 	}
 
 	protected GameObject SpawnPimpleOfTypeUsingSpawnPoints(PimpleData p_data, HeadView p_view = HeadView.All, bool p_isRequiredToPop = true)
 	{
-		int num = 0;
+		int attempts = 0;
 		HeadView headView;
 		if (p_view != HeadView.All)
 		{
@@ -400,42 +398,42 @@ public class SpawnController
 		{
 			headView = (HeadView)Random.Range(1, (int)p_view);
 		}
-		float num2 = m_linkedPimpleRotateAroundDistance;
+		float rotateAroundDistance = m_linkedPimpleRotateAroundDistance;
 		if (headView == HeadView.Back)
 		{
-			num2 *= 0.5f;
+			rotateAroundDistance *= 0.5f;
 		}
-		GameObject gameObject = m_viewRoots[headView];
+		GameObject face = m_viewRoots[headView];
 		PimpleSpawnArea dataForView = m_currentLevel.GetDataForView(headView);
 		while (true)
 		{
-			int num3 = UnityEngine.Random.Range(0, m_currentLevel.SpawnableAreas[(int)(headView - 1)].SpawnPoints.Length);
-			Vector2 p_pos = m_currentLevel.SpawnableAreas[(int)(headView - 1)].SpawnPoints[num3];
+			int spawnPointIndex = UnityEngine.Random.Range(0, m_currentLevel.SpawnableAreas[(int)(headView - 1)].SpawnPoints.Length);
+			Vector2 spawnPoint = m_currentLevel.SpawnableAreas[(int)(headView - 1)].SpawnPoints[spawnPointIndex];
 			PimpleImpl prefabPimple = p_data.UseablePrefab.GetComponent<PimpleImpl>();
-			if (!m_usedSpawnPointMap[headView].Contains(num3) && IsAreaClearForSpawn(ref m_spawns, ref p_pos, prefabPimple.GetAllowableDistance()))
+			if (!m_usedSpawnPointMap[headView].Contains(spawnPointIndex) && IsAreaClearForSpawn(ref m_spawns, ref spawnPoint, prefabPimple.GetAllowableDistance()))
 			{
-				GameObject gameObject2 = SpawnPimpleAtView(prefabPimple.gameObject, p_pos, gameObject, Quaternion.identity, prefabPimple.gameObject.transform.localScale);
-				PimpleImpl component = gameObject2.GetComponent<PimpleImpl>();
-				m_spawns.Add(component);
+				GameObject pimpleObject = SpawnPimpleAtView(prefabPimple.gameObject, spawnPoint, face, Quaternion.identity, prefabPimple.gameObject.transform.localScale);
+				PimpleImpl pimple = pimpleObject.GetComponent<PimpleImpl>();
+				m_spawns.Add(pimple);
 				if (!p_isRequiredToPop)
 				{
-					component.SetIsPoppable(p_isRequiredToPop);
+					pimple.SetIsPoppable(p_isRequiredToPop);
 				}
-				gameObject2.transform.LookAt(new Vector3(m_viewRoots[headView].transform.position.x + dataForView.SpawnOffset.x, gameObject2.transform.position.y, m_viewRoots[headView].transform.position.z + num2));
-				component.RotateAtRandomValue();
+				pimpleObject.transform.LookAt(new Vector3(m_viewRoots[headView].transform.position.x + dataForView.SpawnOffset.x, pimpleObject.transform.position.y, m_viewRoots[headView].transform.position.z + rotateAroundDistance));
+				pimple.RotateAtRandomValue();
 				if (headView == HeadView.Front)
 				{
-					CreateLinkedSidePimple(p_pos, gameObject2, headView, dataForView);
+					CreateLinkedSidePimple(spawnPoint, pimpleObject, headView, dataForView);
 				}
 				else if (headView == HeadView.SideL || headView == HeadView.SideR)
 				{
-					CreateLinkedFrontPimple(p_pos, gameObject2, headView, dataForView);
+					CreateLinkedFrontPimple(spawnPoint, pimpleObject, headView, dataForView);
 				}
-				m_usedSpawnPointMap[headView].Add(num3);
-				return gameObject2;
+				m_usedSpawnPointMap[headView].Add(spawnPointIndex);
+				return pimpleObject;
 			}
-			num++;
-			if (num > CYCLES_MAX)
+			attempts++;
+			if (attempts > CYCLES_MAX)
 			{
 				break;
 			}
@@ -469,25 +467,25 @@ public class SpawnController
 	{
 		HeadView currentHeadView = m_viewController.CurrentHeadView;
 		PimpleSpawnArea pimpleSpawnArea = m_currentLevel.SpawnableAreas[(int)currentHeadView - 1];
-		List<int> list = new List<int>();
+		List<int> freeSpawnPoints = new List<int>();
 		for (int i = 0; i < pimpleSpawnArea.SpawnPoints.Length; i++)
 		{
 			if (!m_usedSpawnPointMap[currentHeadView].Contains(i))
 			{
-				list.Add(i);
+				freeSpawnPoints.Add(i);
 			}
 		}
-		GameObject gameObject = ((p_currentLevelNum >= 5) ? m_currentLevel.GetRandomMega() : m_currentLevel.GetPreLevel6Mega(++m_preLevel6MegaIndex));
-		PimpleImpl component = gameObject.GetComponent<PimpleImpl>();
-		Vector2 vector = Vector2.zero;
+		GameObject megaPrefab = ((p_currentLevelNum >= 5) ? m_currentLevel.GetRandomMega() : m_currentLevel.GetPreLevel6Mega(++m_preLevel6MegaIndex));
+		PimpleImpl megaPimple = megaPrefab.GetComponent<PimpleImpl>();
+		Vector2 spawnPoint = Vector2.zero;
 		do
 		{
-			int index = (list.Count > 0) ? list[UnityEngine.Random.Range(0, list.Count)] : 0;
-			list.Remove(index);
-			vector = m_currentLevel.SpawnableAreas[(int)currentHeadView - 1].SpawnPoints[index];
+			int index = (freeSpawnPoints.Count > 0) ? freeSpawnPoints[UnityEngine.Random.Range(0, freeSpawnPoints.Count)] : 0;
+			freeSpawnPoints.Remove(index);
+			spawnPoint = m_currentLevel.SpawnableAreas[(int)currentHeadView - 1].SpawnPoints[index];
 		}
-		while (!IsAreaClearForSpawn(ref m_spawns, ref vector, component.GetAllowableDistance()) && list.Count > 0);
-		SpawnPimpleAtView(component.gameObject, vector, m_viewRoots[currentHeadView], Quaternion.identity, gameObject.transform.localScale);
+		while (!IsAreaClearForSpawn(ref m_spawns, ref spawnPoint, megaPimple.GetAllowableDistance()) && freeSpawnPoints.Count > 0);
+		SpawnPimpleAtView(megaPimple.gameObject, spawnPoint, m_viewRoots[currentHeadView], Quaternion.identity, megaPrefab.transform.localScale);
 	}
 
 	private Vector2 GetSpawnPointFromPixelData(Vector2 p_coordinates)

@@ -21,7 +21,7 @@ public class MPPGameManager: MonoBehaviour
 	protected short m_popsUntilNextMega;
 	protected short m_megasPopped;
 	protected short m_pimplesSpawned;
-	protected short m_megasSpawned;
+	protected short m_megasToSpawn;
 	protected bool m_hasActiveMega;
 	protected short m_eyePokes;
 	protected float m_timeOfLastPoke;
@@ -112,7 +112,7 @@ public class MPPGameManager: MonoBehaviour
 		}
 		m_cameraManager.Initialize (this);
 
-		if (PlayerPrefs.GetInt ("Intro", -1) == -1) {
+		if (PlayerPrefs.GetInt (HintService.INTRO_KEY, -1) == -1) {
 			m_hintService = gameObject.AddComponent<OnboardingService> ();
 		} else {
 			m_hintService = gameObject.AddComponent<HintService> ();
@@ -260,8 +260,8 @@ public class MPPGameManager: MonoBehaviour
 		//Spawn a face for each SpawnableArea
 		int tFaceCounter = -1;
 		while (++tFaceCounter < tLevelData.SpawnableAreas.Length) {
-			var tSpawnArea = tLevelData.SpawnableAreas [tFaceCounter] as PimpleSpawnArea;
-			var tFace = Instantiate (tSpawnArea.FacePrefab, tSpawnArea.FaceCenter, Quaternion.identity) as GameObject;
+			var tSpawnArea = tLevelData.SpawnableAreas [tFaceCounter];
+			var tFace = Instantiate (tSpawnArea.FacePrefab, tSpawnArea.FaceCenter, Quaternion.identity);
 			m_viewRoots [tSpawnArea.SpawnableView] = tFace;
 
 			foreach (var tHair in tFace.GetComponentsInChildren<MPPHairStrandController> ()) {
@@ -278,11 +278,11 @@ public class MPPGameManager: MonoBehaviour
 
 		//Megas
 		if (isExtendedGame) {
-			m_megasSpawned = tLevelData.Batch.MegaSpawnAmountSubsequent;
+			m_megasToSpawn = tLevelData.Batch.MegaSpawnAmountSubsequent;
 			m_pimplesSpawned = tLevelData.Batch.SpawnAmountSubsequent;
 			m_popsUntilNextMega = tLevelData.Batch.PopsUntilMegaSubsequent;
 		} else {
-			m_megasSpawned = tLevelData.Batch.MegaSpawnAmount;
+			m_megasToSpawn = tLevelData.Batch.MegaSpawnAmount;
 			m_pimplesSpawned = tLevelData.Batch.SpawnAmount;
 			m_popsUntilNextMega = tLevelData.Batch.PopsUntilMega;
 		}
@@ -292,7 +292,7 @@ public class MPPGameManager: MonoBehaviour
 
 		m_viewController.SetViews (ref m_viewRoots);
 		m_meterController.SetLevel((m_gameData.currentLevel % 5) + 1);
-		m_meterController.MegasRemaining = m_megasSpawned;
+		m_meterController.MegasRemaining = m_megasToSpawn;
 		m_meterController.SetMeterValue (0);
 
 		//	Load Audio Bank for the level
@@ -308,7 +308,7 @@ public class MPPGameManager: MonoBehaviour
 
 		//Hide every view except the first one
 		int i = 0;
-		while (++i < 5) {
+		while (++i < (int)HeadView.Count) {
 			m_viewRoots [(HeadView)i].gameObject.SetActive (false);
 			m_viewRoots [(HeadView)i].gameObject.GetComponent<BoxCollider2D> ().enabled = true;
 
@@ -474,7 +474,7 @@ public class MPPGameManager: MonoBehaviour
 	{
 		m_viewController.DisableZoomButton ();
 		MonoSingleton<MPPAudioManager>.instance.PlayGameSFX(GameSFX.Bad);
-		bool isMega = (int)m_activePimple.m_pimpleType >= (int)Pimple.Mega_Radial;
+		bool isMega = m_activePimple.m_pimpleType >= Pimple.Mega_Radial;
 		if (isMega) {
 			yield return m_overlayManager.ShowOhNo ();
 		} else {
@@ -489,7 +489,7 @@ public class MPPGameManager: MonoBehaviour
 		string isDebug = p_isPimpleRequired ? "debug" : "non-debug";
 		Debug.Log ("MPPGameManager: Popped a " + isDebug + " " + p_type);
 		m_popFeedback = PopFeedback.Popped;
-		bool isMega = (int)p_type >= (int)Pimple.Mega_Radial;
+		bool isMega = p_type >= Pimple.Mega_Radial;
 		MonoSingleton<MPPAchievementsTracker>.instance.OnPimplePop(p_type);
 
 		if (!p_isPimpleRequired) {
@@ -535,7 +535,7 @@ public class MPPGameManager: MonoBehaviour
 		}
 
 		//We're using the percentage here so we can adjust faces according to the mood
-		float completionPctg = (float)m_pimplesPopped / (m_spawnController.GetTotalSpawned () + m_megasSpawned);
+		float completionPctg = (float)m_pimplesPopped / (m_spawnController.GetTotalSpawned () + m_megasToSpawn);
 
 		if (completionPctg > 0.66f) {
 			m_viewController.SetMood (FaceMood.Happy);
@@ -572,9 +572,9 @@ public class MPPGameManager: MonoBehaviour
 		if (m_pimplesPopped < m_spawnController.GetTotalSpawned ()) {
 			m_viewController.EnableZoomButton ();
 
-			if (popProgress == 1.0f && m_megasSpawned > 0) {
+			if (popProgress == 1.0f && m_megasToSpawn > 0) {
 				Debug.Log ("GameManager: Spawn a mega");
-				m_megasSpawned--;
+				m_megasToSpawn--;
 				m_cameraManager.ZoomOut (true);
 				StartCoroutine (SpawnMegaPimple ());
 			} else {
@@ -972,8 +972,8 @@ public class MPPGameManager: MonoBehaviour
 	{
 		m_debugHairIndex = (m_debugHairIndex + 1) % m_debugHairColors.Length;
 		for (int i = 1; i <= m_viewRoots.Count; i++) {
-			GameObject tFront = m_viewRoots [(HeadView)i];
-			var tHairColorer = tFront.GetComponentInChildren<MPPHairColorer> ();
+			GameObject tFace = m_viewRoots [(HeadView)i];
+			var tHairColorer = tFace.GetComponentInChildren<MPPHairColorer> ();
 			if (tHairColorer) {
 				tHairColorer.ColorHairs (m_debugHairColors [m_debugHairIndex]);
 			}

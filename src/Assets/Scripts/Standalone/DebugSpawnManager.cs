@@ -21,10 +21,10 @@ public class DebugSpawnManager : MonoBehaviour
         m_panel.SetActive(!m_panel.activeSelf);
     }
 
-    public void OnSpawnPimpleClicked(string p_string)
+    public void OnSpawnPimpleClicked(string p_pimpleName)
     {
-        Debug.Log("Spawning " + p_string);
-        m_manager.SpawnDebugPimple(p_string);
+        Debug.Log("Spawning " + p_pimpleName);
+        m_manager.SpawnDebugPimple(p_pimpleName);
     }
 
 	private void Start()
@@ -38,7 +38,7 @@ public class DebugSpawnManager : MonoBehaviour
             GameObject spawnable = m_spawnables[i];
             m_spawnableDirectory[spawnable.name] = spawnable;
 
-            GameObject obj = Instantiate(m_button, m_panel.transform) as GameObject;
+            GameObject obj = Instantiate(m_button, m_panel.transform);
 
             Vector2 offsetVector = m_startSpawnPos + Vector2.right * ((i % 3) * m_xOffset);
             Vector2 newSpawnPos = offsetVector + Vector2.down * (Mathf.Floor(i / 3) * m_yOffset);

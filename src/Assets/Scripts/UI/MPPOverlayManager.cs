@@ -96,7 +96,7 @@ public class MPPOverlayManager : MonoBehaviour
     {
         m_dimOverlay.gameObject.SetActive(true);
         m_badOverlay.gameObject.SetActive(true);
-        m_badOverlay.transform.localScale = Vector3.one * 0.0f;
+        m_badOverlay.transform.localScale = Vector3.zero;
         var tempColor = m_badOverlay.color;
         tempColor.a = 1.0f;
         m_badOverlay.color = tempColor;
@@ -126,7 +126,7 @@ public class MPPOverlayManager : MonoBehaviour
     {
         m_dimOverlay.gameObject.SetActive(true);
         m_ohNoOverlay.gameObject.SetActive(true);
-        m_ohNoOverlay.transform.localScale = Vector3.one * 0.0f;
+        m_ohNoOverlay.transform.localScale = Vector3.zero;
         var tempColor = m_ohNoOverlay.color;
         tempColor.a = 1.0f;
         m_ohNoOverlay.color = tempColor;
@@ -261,7 +261,7 @@ public class MPPOverlayManager : MonoBehaviour
         m_dimOverlay.gameObject.SetActive(true);
         m_dimOverlay.DOFade(m_dimOverlayAlpha, 1.0f);
         m_megaOverlay.gameObject.SetActive(true);
-        m_megaOverlay.transform.localScale = Vector3.one * 0.0f;
+        m_megaOverlay.transform.localScale = Vector3.zero;
         
         m_megaOverlay.transform.DOScale( m_megaOverlayInitialScale, 1.0f )
             .SetEase(Ease.OutBack)
