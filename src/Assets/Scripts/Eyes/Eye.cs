@@ -53,7 +53,7 @@ public class Eye : MonoBehaviour {
 
 		//check if target is on the left or right of the forward position
 		//and how close the target is from the left or right axis
-		float _dotVal = SetDot (_cross);
+		float _dotVal = GetDot (_cross);
 
 		//revert the closer angle is to the direct forward axis (horizontal axis)
 		_dotVal = 1 - Mathf.Abs (_dotVal); 
@@ -77,11 +77,11 @@ public class Eye : MonoBehaviour {
 	}
 
 	//Update the following object
-	protected void SetFollowTo(Vector3 p_target, float p_bOffset, bool p_bInstant) {
+	protected void SetFollowTo(Vector3 p_target, float p_offset, bool p_bInstant) {
 		m_targetPrevious = m_targetCurrent;
 
 		StopAllCoroutines ();
-		Vector3 _offsetTarget = p_target + (Vector3.right * p_bOffset);
+		Vector3 _offsetTarget = p_target + (Vector3.right * p_offset);
 
 		if (p_bInstant) {
 			m_targetCurrent = _offsetTarget; 
@@ -98,7 +98,7 @@ public class Eye : MonoBehaviour {
 
 	//Check which plane the target is facing the eyes
 	//Assume Vector3.back as center target
-	public virtual float SetDot(Vector3 p_cross) {
+	public virtual float GetDot(Vector3 p_cross) {
 		return Vector3.Dot(p_cross, RIGHT);
 	}
 

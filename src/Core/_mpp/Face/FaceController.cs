@@ -75,9 +75,9 @@ public class FaceController : MonoBehaviour {
 			}
 
 			if(!m_bIsBlinking) {
-				fWillBlinkVal = m_faceAnimator.GetFloat("EmoteTimer") - Time.deltaTime;
+				float fEmoteTimerVal = m_faceAnimator.GetFloat("EmoteTimer") - Time.deltaTime;
 
-				if(fWillBlinkVal < -3f) {
+				if(fEmoteTimerVal < -3f) {
 					if(m_viewController != null)
 						m_faceAnimator.SetInteger("Mood", Random.Range((int)m_viewController.GetMood(), (int)FaceMood.Count));
 
@@ -85,19 +85,19 @@ public class FaceController : MonoBehaviour {
 					m_bIsMoody = false;
 				}
 				else {
-					m_faceAnimator.SetFloat("EmoteTimer", fWillBlinkVal);
+					m_faceAnimator.SetFloat("EmoteTimer", fEmoteTimerVal);
 
-					if(!m_bIsMoody && fWillBlinkVal <= 0f) {
+					if(!m_bIsMoody && fEmoteTimerVal <= 0f) {
 						switch(m_faceAnimator.GetInteger("Mood")) {
-							case 0:
+							case (int)FaceMood.Down:
 							MPPAudioManager.instance.PlayVoiceSFX(VoiceSFX.HumanSigh);
 							break;
 
-							case 1:
+							case (int)FaceMood.Neutral:
 							MPPAudioManager.instance.PlayVoiceSFX(VoiceSFX.HumanAnnoyed);
 							break;
 
-							case 2:
+							case (int)FaceMood.Happy:
 							MPPAudioManager.instance.PlayVoiceSFX(VoiceSFX.HumanSurprised);
 							break;
 
@@ -117,11 +117,11 @@ public class FaceController : MonoBehaviour {
 		}
 		else {
 			Vector3 v3RandomPos = Random.insideUnitSphere;
-			Vector3 v3Dir = new Vector3(Mathf.Clamp(v3RandomPos.x, -0.5f, 0.5f), v3RandomPos.y) * 10.24f + new Vector3(20.48f, 20.48f, -10f);
+			Vector3 v3Target = new Vector3(Mathf.Clamp(v3RandomPos.x, -0.5f, 0.5f), v3RandomPos.y) * 10.24f + new Vector3(20.48f, 20.48f, -10f);
 
 			for(int i = 0; i < m_eyes.Length; i++) {
 				if(m_eyes[i].isActiveAndEnabled)
-					m_eyes[i].SetFollowTo(v3Dir, false);
+					m_eyes[i].SetFollowTo(v3Target, false);
 			}
 		}
 	}
@@ -228,8 +228,7 @@ public class FaceController : MonoBehaviour {
 	}
 
 	public virtual void PlayLookAtAnim() {
-		int _ = Random.Range(0, 3);
-		if(_ < 2) return;
+		if(Random.Range(0, 3) < 2) return;
 		ResetTimers();
 		if(!m_faceAnimator.GetBool("OnLookAt")) {
 			int randomizer = Random.Range(1,3);

@@ -70,21 +70,21 @@ public class Draggable : MonoBehaviour, ITouchReceiver {
 	}
 
 	protected void UpdateAlpha() {
-		float _ = Vector3.Distance(m_mainCam.WorldToScreenPoint(transform.position), m_centerPos);
-		_ = 1 - _/m_deletionRadius;
+		float alpha = Vector3.Distance(m_mainCam.WorldToScreenPoint(transform.position), m_centerPos);
+		alpha = 1 - alpha/m_deletionRadius;
 
-		if(_ <= m_screenEdgePctg) {
-			_ /= m_screenEdgePctg;
+		if(alpha <= m_screenEdgePctg) {
+			alpha /= m_screenEdgePctg;
 		}
 		else {
-			_ = 1.0f;
+			alpha = 1.0f;
 		}
 
-		if(_ <= 0) {
+		if(alpha <= 0) {
 			Destroy(this.gameObject);
 		}
 		else if(m_updateAlpha) {
-			m_color.a = _;
+			m_color.a = alpha;
 			m_sprite.color = m_color;
 		}
 	}
@@ -112,14 +112,14 @@ public class Draggable : MonoBehaviour, ITouchReceiver {
 			int pos_count = m_lastPositions.Count;
 
 			if(pos_count > 1) {
-				Vector2 tmp1 = m_lastPositions.Dequeue();
-				int _=0;
-				while((_ += 1) < pos_count) {
-					Vector2 tmp2 = tmp1;
-					tmp1 = m_lastPositions.Dequeue();
+				Vector2 pos = m_lastPositions.Dequeue();
+				int i=0;
+				while((i += 1) < pos_count) {
+					Vector2 prevPos = pos;
+					pos = m_lastPositions.Dequeue();
 
-					m_xVel += tmp1.x - tmp2.x;
-					m_yVel += tmp1.y - tmp2.y;
+					m_xVel += pos.x - prevPos.x;
+					m_yVel += pos.y - prevPos.y;
 				}
 
 				m_xVel /= (pos_count*0.5f);

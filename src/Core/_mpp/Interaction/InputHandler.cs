@@ -54,11 +54,11 @@ public abstract class InputHandler {
 	 * 
 	 * return:	the index of the touch, or -1 if the touch is null/not found
 	 ************************************************************************/
-	public short IndexOfTouch(int p_touchIndex) {
-		short _ = -1;
-		while((_ += 1) < m_currentTouches.Count) {
-			if(m_currentTouches[_].TouchID == p_touchIndex) {
-				return _;
+	public short IndexOfTouch(int p_touchID) {
+		short i = -1;
+		while((i += 1) < m_currentTouches.Count) {
+			if(m_currentTouches[i].TouchID == p_touchID) {
+				return i;
 			}
 		}
 

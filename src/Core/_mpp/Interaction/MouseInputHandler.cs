@@ -44,9 +44,9 @@ public class MouseInputHandler : InputHandler {
 
 	public void CheckHeldInput() {
 		if(m_currentTouches.Count > 0) {
-			short _ = -1;
-			while((_ += 1) < m_currentTouches.Count) {
-				m_currentTouches[_] = new TouchEvent(m_currentTouches[_].TouchID, Input.mousePosition, new Vector2(Input.mousePosition.x, Input.mousePosition.y) - m_currentTouches[_].TouchPos);
+			short i = -1;
+			while((i += 1) < m_currentTouches.Count) {
+				m_currentTouches[i] = new TouchEvent(m_currentTouches[i].TouchID, Input.mousePosition, new Vector2(Input.mousePosition.x, Input.mousePosition.y) - m_currentTouches[i].TouchPos);
 			}
 
 			m_manager.DispatchHeldTouches(m_currentTouches);

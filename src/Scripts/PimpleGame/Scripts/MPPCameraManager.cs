@@ -109,8 +109,7 @@ public class MPPCameraManager : MonoBehaviour, ITouchReceiver {
                 if (col2d != null) {
                     GameObject go = col2d.transform.gameObject;
                     if (go.tag == "HairStrand") {
-                        MPPHairStrandController cont = go.GetComponent<MPPHairStrandCollider>().GetController;
-                        cont.OnStrandEngage();
+                        go.GetComponent<MPPHairStrandCollider>().GetController.OnStrandEngage();
                     } else if (go.tag == "Eye") {
                         m_gameManager.OnEyePoked(m_currentZoom);
                     } else {
@@ -144,8 +143,8 @@ public class MPPCameraManager : MonoBehaviour, ITouchReceiver {
 
                             if (go.GetComponent<LinkedPimpleGuide>() == null) {
                                 
-                                Vector3 kantWorldPoint = new Vector3(m_targetPosition.x, m_targetPosition.y, 0.0f);
-                                if (col2d = Physics2D.OverlapPoint(kantWorldPoint)) {
+                                Vector3 pimpleWorldPoint = new Vector3(m_targetPosition.x, m_targetPosition.y, 0.0f);
+                                if (col2d = Physics2D.OverlapPoint(pimpleWorldPoint)) {
                                     go = col2d.transform.gameObject;
                                 }
 
@@ -185,8 +184,7 @@ public class MPPCameraManager : MonoBehaviour, ITouchReceiver {
         for (int i = 0; i < p_touchIndices.Count; i++) {
             for (int j = 0; j < m_touchesOnScreen.Count; j++) {
                 if (m_touchesOnScreen[j].TouchID == p_touchIndices[i].TouchID) {
-                    TouchEvent eNEvent = p_touchIndices[i];
-                    m_touchesOnScreen[j] = eNEvent;
+                    m_touchesOnScreen[j] = p_touchIndices[i];
                 }
             }
         }

@@ -272,7 +272,7 @@ public class MPPCameraViewController : MonoBehaviour
                 m_frontButton.transform.DORewind();
                 m_frontButton.transform.DOPunchScale(Vector3.one * 0.25f, 1.0f, 0, 0f).SetLoops(2).OnComplete(() =>
                 {
-                    if (m_camera.CurrentZoom > 0)
+                    if (m_camera.CurrentZoom > ZoomLevel.First)
                         ToggleZoom();
                     else
                         ToggleFront();
