@@ -152,13 +152,13 @@ public class BlackheadClusterNode : Blackhead
   }
 
 
-  public override bool OnTouchesBegan(List<TouchEvent> p_touchIndices)
+  public override bool OnTouchesBegan(List<TouchEvent> p_touches)
   {
     if (!m_isActive)
     {
       return true;
     }
-    foreach (TouchEvent touch in p_touchIndices)
+    foreach (TouchEvent touch in p_touches)
     {
       if (m_centerCollider.OverlapPoint(m_camera.ScreenToWorldPoint(touch.TouchPos)))
       {
@@ -170,11 +170,11 @@ public class BlackheadClusterNode : Blackhead
         return false;
       }
     }
-    if (p_touchIndices.Count == 2)
+    if (p_touches.Count == 2)
     {
       if (m_canBeTouched)
       {
-        foreach (TouchEvent touch in p_touchIndices)
+        foreach (TouchEvent touch in p_touches)
         {
           if (!m_primaryCollider.OverlapPoint(m_camera.ScreenToWorldPoint(touch.TouchPos)))
           {
@@ -186,22 +186,22 @@ public class BlackheadClusterNode : Blackhead
     return true;
   }
 
-  public override void OnTouchesHeld(List<TouchEvent> p_touchIndices)
+  public override void OnTouchesHeld(List<TouchEvent> p_touches)
   {
     if (!m_isActive)
     {
       return;
     }
-    base.OnTouchesHeld(p_touchIndices);
+    base.OnTouchesHeld(p_touches);
   }
 
-  public override void OnTouchesReleased(List<TouchEvent> p_touchIndices)
+  public override void OnTouchesReleased(List<TouchEvent> p_touches)
   {
     if (!m_isActive || !m_canBeTouched)
     {
       return;
     }
-    base.OnTouchesReleased(p_touchIndices);
+    base.OnTouchesReleased(p_touches);
   }
 
   // Currently we increase one step regardless of SFX; this gives us opportunity to change this later

@@ -109,10 +109,10 @@ public class MPPNuttyCenterWH : MPPWhitehead
         MonoSingleton<MPPInputManager>.instance.RemoveReceiver(this);
     }
 
-    public override bool OnTouchesBegan(List<TouchEvent> p_touchIndices)
+    public override bool OnTouchesBegan(List<TouchEvent> p_touches)
     {
         if (!m_isActive) return true;
-        foreach (TouchEvent touch in p_touchIndices)
+        foreach (TouchEvent touch in p_touches)
         {
             // check for hurt by touch
             var touchPos = (Vector2)m_camera.ScreenToWorldPoint(touch.TouchPos);
@@ -128,15 +128,15 @@ public class MPPNuttyCenterWH : MPPWhitehead
         return true;
     }
 
-    public override void OnTouchesHeld(List<TouchEvent> p_touchIndices)
+    public override void OnTouchesHeld(List<TouchEvent> p_touches)
     {
         if (!m_isActive) return;
 
         // pinch logic here
-        if (p_touchIndices.Count == 2 && !m_isPinching)
+        if (p_touches.Count == 2 && !m_isPinching)
         {
-            m_firstTouchLocation1 = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
-            m_firstTouchLocation2 = m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+            m_firstTouchLocation1 = m_camera.ScreenToWorldPoint(p_touches[0].TouchPos);
+            m_firstTouchLocation2 = m_camera.ScreenToWorldPoint(p_touches[1].TouchPos);
 
             // Get initial distance
             m_initialDistance = Vector2.Distance(m_firstTouchLocation1, m_firstTouchLocation2);
@@ -148,7 +148,7 @@ public class MPPNuttyCenterWH : MPPWhitehead
         }
 
         // check for hurt by touch
-        foreach (TouchEvent touch in p_touchIndices)
+        foreach (TouchEvent touch in p_touches)
         {
             var touchPos = (Vector2)m_camera.ScreenToWorldPoint(touch.TouchPos);
 
@@ -162,11 +162,11 @@ public class MPPNuttyCenterWH : MPPWhitehead
 
         // PINCH
 
-        if (p_touchIndices.Count == 2 && !m_pimplePinched)
+        if (p_touches.Count == 2 && !m_pimplePinched)
         {
 
-            Vector2 currentTouchLocation1 = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
-            Vector2 currentTouchLocation2 = m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+            Vector2 currentTouchLocation1 = m_camera.ScreenToWorldPoint(p_touches[0].TouchPos);
+            Vector2 currentTouchLocation2 = m_camera.ScreenToWorldPoint(p_touches[1].TouchPos);
 
             float distance = Vector2.Distance(currentTouchLocation1, currentTouchLocation2);
 

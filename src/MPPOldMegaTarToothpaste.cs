@@ -60,10 +60,10 @@ public class MPPOldMegaTarToothpaste : Blackhead
         m_popProgress = 0;
     }
 
-    public override bool OnTouchesBegan(List<TouchEvent> p_touchIndices)
+    public override bool OnTouchesBegan(List<TouchEvent> p_touches)
     {
         if (!m_isActive) return true;
-        foreach(TouchEvent touch in p_touchIndices)
+        foreach(TouchEvent touch in p_touches)
         {
             // check for hurt by touch
             var touchPos = (Vector2)m_camera.ScreenToWorldPoint(touch.TouchPos);
@@ -79,15 +79,15 @@ public class MPPOldMegaTarToothpaste : Blackhead
         return true;
     }
 
-    public override void OnTouchesHeld(List<TouchEvent> p_touchIndices)
+    public override void OnTouchesHeld(List<TouchEvent> p_touches)
     {
         if (!m_isActive) return;
 
         // pinch logic here
-        if (p_touchIndices.Count == 2 && !m_isPinching)
+        if (p_touches.Count == 2 && !m_isPinching)
         {
-            m_prevTouchLocFinger1 = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
-            m_prevTouchLocFinger2 = m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+            m_prevTouchLocFinger1 = m_camera.ScreenToWorldPoint(p_touches[0].TouchPos);
+            m_prevTouchLocFinger2 = m_camera.ScreenToWorldPoint(p_touches[1].TouchPos);
 
             // Get initial distance
             m_initialDistance = Vector2.Distance(m_prevTouchLocFinger1, m_prevTouchLocFinger2);
@@ -99,7 +99,7 @@ public class MPPOldMegaTarToothpaste : Blackhead
         }
 
         // check for hurt by touch
-        foreach (TouchEvent touch in p_touchIndices)
+        foreach (TouchEvent touch in p_touches)
         {
             var touchPos = (Vector2)m_camera.ScreenToWorldPoint(touch.TouchPos);
 
@@ -113,15 +113,15 @@ public class MPPOldMegaTarToothpaste : Blackhead
 
         // PINCH
 
-        if (p_touchIndices.Count == 2 && !m_pimplePinched && m_popProgress >= 0)
+        if (p_touches.Count == 2 && !m_pimplePinched && m_popProgress >= 0)
         {
             if (m_prevTouchLocFinger1 == m_prevTouchLocFinger2)
             {
                 return;
             }
 
-            m_currentTouchLocFinger1 = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
-            m_currentTouchLocFinger2 = m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+            m_currentTouchLocFinger1 = m_camera.ScreenToWorldPoint(p_touches[0].TouchPos);
+            m_currentTouchLocFinger2 = m_camera.ScreenToWorldPoint(p_touches[1].TouchPos);
 
             m_currentdistance = Vector2.Distance(m_currentTouchLocFinger1, m_currentTouchLocFinger2);
 

@@ -11,12 +11,12 @@ public class MPPRegularScab : MPPScab
 		m_endStage = ScabStage.Stage9;
 	}
 
-	public override void OnTouchesHeld(List<TouchEvent> p_touchIndices)
+	public override void OnTouchesHeld(List<TouchEvent> p_touches)
 	{
 		if (!m_isActive || m_stageSwitchedAlready) 
 			return;
 
-		m_currentPoint = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
+		m_currentPoint = m_camera.ScreenToWorldPoint(p_touches[0].TouchPos);
 		if (!IsSwipingDownwardsLocally(m_currentPoint)) 
 			return;
 
@@ -105,8 +105,8 @@ public class MPPRegularScab : MPPScab
 		m_startingPoint = m_currentPoint;
 	}
 
-	public override void OnTouchesReleased(List<TouchEvent> p_touchIndices)
+	public override void OnTouchesReleased(List<TouchEvent> p_touches)
 	{
-		base.OnTouchesReleased(p_touchIndices);
+		base.OnTouchesReleased(p_touches);
 	}
 }

@@ -138,18 +138,18 @@ public class MPPScab : PimpleImpl, ITouchReceiver
 
     //returns false if we've touched ourselves
 
-    public bool OnTouchesBegan(List<TouchEvent> p_touchIndices)
+    public bool OnTouchesBegan(List<TouchEvent> p_touches)
     {
         if (!m_isActive)
             return true;
-        m_startingPoint = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos); 
+        m_startingPoint = m_camera.ScreenToWorldPoint(p_touches[0].TouchPos); 
 
         // Check if the starting point touched a peel point
         if (!CheckIfTouchingPeelPoints(m_startingPoint))
         {
             Debug.LogWarning("MPPScab: Did not touch a peel point");
 
-            foreach (var touch in p_touchIndices)
+            foreach (var touch in p_touches)
             {
                 foreach (var circle in m_hurtCircles)
                 {
@@ -167,13 +167,13 @@ public class MPPScab : PimpleImpl, ITouchReceiver
         return true;
     }
 
-    public virtual void OnTouchesHeld(List<TouchEvent> p_touchIndices)
+    public virtual void OnTouchesHeld(List<TouchEvent> p_touches)
     {
         
         
     }
 
-    public virtual void OnTouchesReleased(List<TouchEvent> p_touchIndices)
+    public virtual void OnTouchesReleased(List<TouchEvent> p_touches)
     {
 
         m_stageSwitchedAlready = false;

@@ -121,7 +121,7 @@ public class MPPMegaUltimateCrater : Blackhead {
 		}
 	}
 
-	public override bool OnTouchesBegan(List<TouchEvent> p_touchIndices)
+	public override bool OnTouchesBegan(List<TouchEvent> p_touches)
 	{
 		if(!m_isActive)
 		{
@@ -135,7 +135,7 @@ public class MPPMegaUltimateCrater : Blackhead {
 				return false;
 			}
 			
-			foreach(TouchEvent touchInfo in p_touchIndices)
+			foreach(TouchEvent touchInfo in p_touches)
 			{
 				Vector3 touchLoc = m_camera.ScreenToWorldPoint(touchInfo.TouchPos);
 
@@ -153,25 +153,25 @@ public class MPPMegaUltimateCrater : Blackhead {
 		return true;
 	}
 
-	public override void OnTouchesHeld(List<TouchEvent> p_touchIndices)
+	public override void OnTouchesHeld(List<TouchEvent> p_touches)
 	{
 		if(!m_isActive)
 		{
 			return;
 		}
 
-		if(p_touchIndices.Count > 2)
+		if(p_touches.Count > 2)
 		{
 			Debug.Log("More than 2 fingers onscreen, return");
 			return;
 		}
 		if(!m_isPinching)
 		{
-			m_prevTouchLocFinger1 = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
+			m_prevTouchLocFinger1 = m_camera.ScreenToWorldPoint(p_touches[0].TouchPos);
 			m_currentTouchLocFinger1 = m_prevTouchLocFinger1;
-			if(p_touchIndices.Count == 2)
+			if(p_touches.Count == 2)
 			{
-				m_prevTouchLocFinger2 = m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+				m_prevTouchLocFinger2 = m_camera.ScreenToWorldPoint(p_touches[1].TouchPos);
 				m_initialDistance = Vector2.Distance(m_prevTouchLocFinger1, m_prevTouchLocFinger2);
 			}
 			m_timeOfFirstTouch = Time.time;
@@ -193,13 +193,13 @@ public class MPPMegaUltimateCrater : Blackhead {
 
 		m_lastTouchLocFinger1 = m_currentTouchLocFinger1;
 		m_lastYFingerPos = m_lastTouchLocFinger1.y;
-		m_currentTouchLocFinger1 = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
+		m_currentTouchLocFinger1 = m_camera.ScreenToWorldPoint(p_touches[0].TouchPos);
 
 		Debug.DrawLine(transform.position, m_currentTouchLocFinger1, Color.cyan, 10);
 
 
 
-		if(p_touchIndices.Count == 1)
+		if(p_touches.Count == 1)
 		{
 			if(m_isKernelOut)
 			{
@@ -224,7 +224,7 @@ public class MPPMegaUltimateCrater : Blackhead {
 						if(!m_beganMovingKernel)
 						{
 							m_beganMovingKernel = true;
-							m_kernelTouchID = p_touchIndices[0].TouchID;
+							m_kernelTouchID = p_touches[0].TouchID;
 							MonoSingleton<MPPAudioManager>.instance.PlayPimpleSFX(PimpleSFX.CraterOut);
 						}
 						break;
@@ -239,7 +239,7 @@ public class MPPMegaUltimateCrater : Blackhead {
 			else
 			{
 				//check first touch pos.
-				foreach(TouchEvent touchInfo in p_touchIndices)
+				foreach(TouchEvent touchInfo in p_touches)
 				{
 					Vector3 touchLoc = m_camera.ScreenToWorldPoint(touchInfo.TouchPos);
 
@@ -282,14 +282,14 @@ public class MPPMegaUltimateCrater : Blackhead {
 				}
 			}
 		}
-		else if(p_touchIndices.Count == 2)
+		else if(p_touches.Count == 2)
 		{
 			if(m_prevTouchLocFinger1 == m_prevTouchLocFinger2 || m_isKernelOut || !m_edgeController.EdgesAreAllUsed)
 			{
 				return;
 			}
 
-			m_currentTouchLocFinger2 = m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+			m_currentTouchLocFinger2 = m_camera.ScreenToWorldPoint(p_touches[1].TouchPos);
 
 			m_currentdistance = Vector2.Distance(m_currentTouchLocFinger1, m_currentTouchLocFinger2);
 
@@ -349,15 +349,15 @@ public class MPPMegaUltimateCrater : Blackhead {
 		}
 	}
 
-	public override void OnTouchesReleased(List<TouchEvent> p_touchIndices)
+	public override void OnTouchesReleased(List<TouchEvent> p_touches)
 	{
-		base.OnTouchesReleased(p_touchIndices);
+		base.OnTouchesReleased(p_touches);
 		
 		if(m_beganMovingKernel)
 		{
-			if(p_touchIndices.Count == 1)
+			if(p_touches.Count == 1)
 			{
-				if(p_touchIndices[0].TouchID == m_kernelTouchID)
+				if(p_touches[0].TouchID == m_kernelTouchID)
 				{
 					m_beganMovingKernel = false;
 				}

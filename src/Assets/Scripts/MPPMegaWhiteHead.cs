@@ -145,19 +145,19 @@ public class MPPMegaWhiteHead : MPPWhitehead {
 		}
 	}
 
-	public override void OnTouchesHeld(List<TouchEvent> p_touchIndices)
+	public override void OnTouchesHeld(List<TouchEvent> p_touches)
 	{
 		if(!m_isActive)
 		{
 			return;
 		}
 
-		if(p_touchIndices.Count == 2)	// pinch
+		if(p_touches.Count == 2)	// pinch
 		{
 			if(!m_isPinching)
 			{
-				m_firstTouchLocation1 = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
-				m_firstTouchLocation2 = m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+				m_firstTouchLocation1 = m_camera.ScreenToWorldPoint(p_touches[0].TouchPos);
+				m_firstTouchLocation2 = m_camera.ScreenToWorldPoint(p_touches[1].TouchPos);
 				m_initialDistance = Vector2.Distance(m_firstTouchLocation1, m_firstTouchLocation2);
 				m_timeOfFirstTouch = Time.time;
 
@@ -166,7 +166,7 @@ public class MPPMegaWhiteHead : MPPWhitehead {
 			}
 		}
 
-		foreach(TouchEvent touchInfo in p_touchIndices)
+		foreach(TouchEvent touchInfo in p_touches)
 		{
 			if(m_innerCollider.OverlapPoint(m_camera.ScreenToWorldPoint(touchInfo.TouchPos)))
 			{
@@ -175,10 +175,10 @@ public class MPPMegaWhiteHead : MPPWhitehead {
 			}
 		}
 
-		if(p_touchIndices.Count == 2 && !m_pimplePinched)
+		if(p_touches.Count == 2 && !m_pimplePinched)
 		{
-			Vector2 firstTouchLoc = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
-			Vector2 secondTouchLoc = m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+			Vector2 firstTouchLoc = m_camera.ScreenToWorldPoint(p_touches[0].TouchPos);
+			Vector2 secondTouchLoc = m_camera.ScreenToWorldPoint(p_touches[1].TouchPos);
 
 			float distance = Vector2.Distance( firstTouchLoc, secondTouchLoc);
 

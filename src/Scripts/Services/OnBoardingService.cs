@@ -208,7 +208,7 @@ public class OnboardingService : HintService, ITouchReceiver
 
     #region ITouchReceiver methods
 
-    public bool OnTouchesBegan(List<TouchEvent> p_touchIndices)
+    public bool OnTouchesBegan(List<TouchEvent> p_touches)
     {
         if (m_cameraManager.CurrentZoom == ZoomLevel.First && !IsPointerOverUIObject())
         {
@@ -227,8 +227,8 @@ public class OnboardingService : HintService, ITouchReceiver
         return true;
     }
 
-    public void OnTouchesHeld(List<TouchEvent> p_touchIndices) { }
-    public void OnTouchesReleased(List<TouchEvent> p_touchIndices) { }
+    public void OnTouchesHeld(List<TouchEvent> p_touches) { }
+    public void OnTouchesReleased(List<TouchEvent> p_touches) { }
     #endregion
 
 }

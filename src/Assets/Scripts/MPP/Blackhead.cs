@@ -183,13 +183,13 @@ public class Blackhead : PimpleImpl, ITouchReceiver {
         yield return m_pusRoot.transform.DOBlendableLocalMoveBy(Vector3.up * m_popupDistance * (p_isComplete ? 5 : 1), m_animDuration).WaitForCompletion();
 	}
 	
-	public virtual bool OnTouchesBegan(List<TouchEvent> p_touchIndices) {
+	public virtual bool OnTouchesBegan(List<TouchEvent> p_touches) {
 		if(!m_isActive) {
 			return true;
 		}
 
 		if(m_popProgress == 0) {
-			foreach(TouchEvent t in p_touchIndices) {
+			foreach(TouchEvent t in p_touches) {
 				if(m_centerCollider.OverlapPoint(m_camera.ScreenToWorldPoint(t.TouchPos))) {
 					m_isActive = false; //disengage until squeeze complete/missed to prevent messing up target tween
 					MonoSingleton<MPPAudioManager>.instance.PlayPimpleSFX(PimpleSFX.BlackheadInit);
@@ -199,7 +199,7 @@ public class Blackhead : PimpleImpl, ITouchReceiver {
 			}
 		} else if(m_popProgress > 0) {
             //TOUCH INSIDE CENTER RADIUS
-			foreach(TouchEvent t in p_touchIndices) {
+			foreach(TouchEvent t in p_touches) {
 				if(m_centerCollider.OverlapPoint(m_camera.ScreenToWorldPoint(t.TouchPos))) {
 					StartCoroutine(Hurt());
 					return false;
@@ -210,14 +210,14 @@ public class Blackhead : PimpleImpl, ITouchReceiver {
 		return true;
 	}
 
-	public virtual void OnTouchesHeld(List<TouchEvent> p_touchIndices) {
+	public virtual void OnTouchesHeld(List<TouchEvent> p_touches) {
 		if(!m_isActive) {
 			return;
 		}
 
-		if (p_touchIndices.Count == 2 && !m_isPinching) { //first 2 touches detected
-			m_prevTouchLocFinger1 = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
-			m_prevTouchLocFinger2 = m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+		if (p_touches.Count == 2 && !m_isPinching) { //first 2 touches detected
+			m_prevTouchLocFinger1 = m_camera.ScreenToWorldPoint(p_touches[0].TouchPos);
+			m_prevTouchLocFinger2 = m_camera.ScreenToWorldPoint(p_touches[1].TouchPos);
 			m_initialDistance = Vector2.Distance(m_prevTouchLocFinger1, m_prevTouchLocFinger2); //get initial distance of fingers
 			m_timeOfFirstTouch = Time.time;
 			m_pimplePinched = false;
@@ -228,20 +228,20 @@ public class Blackhead : PimpleImpl, ITouchReceiver {
 			return;
 		}
         //TOUCH INSIDE CENTER RADIUS
-		foreach (TouchEvent t in p_touchIndices) {
+		foreach (TouchEvent t in p_touches) {
 			if (m_centerCollider.OverlapPoint(m_camera.ScreenToWorldPoint(t.TouchPos))) {
 				StartCoroutine(Hurt());
 				return;
 			}
 		}
 
-		if (p_touchIndices.Count == 2 && !m_pimplePinched && m_popProgress > 0) { //all required touches detected and pimple not yet popped
+		if (p_touches.Count == 2 && !m_pimplePinched && m_popProgress > 0) { //all required touches detected and pimple not yet popped
             if (m_prevTouchLocFinger1 == m_prevTouchLocFinger2) {
                 return;
             }
 
-			m_currentTouchLocFinger1 = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
-			m_currentTouchLocFinger2 = m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+			m_currentTouchLocFinger1 = m_camera.ScreenToWorldPoint(p_touches[0].TouchPos);
+			m_currentTouchLocFinger2 = m_camera.ScreenToWorldPoint(p_touches[1].TouchPos);
             Debug.DrawLine(m_currentTouchLocFinger1, m_currentTouchLocFinger2, Color.red);
 
 			m_currentdistance = Vector2.Distance(m_currentTouchLocFinger1,m_currentTouchLocFinger2); //continously check distance
@@ -289,7 +289,7 @@ public class Blackhead : PimpleImpl, ITouchReceiver {
         }
 	}
 
-	public virtual void OnTouchesReleased(List<TouchEvent> p_touchIndices) {
+	public virtual void OnTouchesReleased(List<TouchEvent> p_touches) {
 		m_isPinching = false;
 		m_prevTouchLocFinger1 = Vector2.zero;
 		m_prevTouchLocFinger2 = Vector2.zero;

@@ -49,14 +49,14 @@ public class MPPHairStrandController: MonoBehaviour, ITouchReceiver {
     /// <summary>
     /// Doesn't care events, already set to receiver on release
     /// </summary>
-    public bool OnTouchesBegan(List<TouchEvent> p_touchIndices) {
+    public bool OnTouchesBegan(List<TouchEvent> p_touches) {
         return true;
     }
 
-    public void OnTouchesHeld(List<TouchEvent> p_touchIndices) {
+    public void OnTouchesHeld(List<TouchEvent> p_touches) {
         if (!m_hasBeenSwiped) {
             // swiping around
-            Vector2 currTouchPos = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
+            Vector2 currTouchPos = m_camera.ScreenToWorldPoint(p_touches[0].TouchPos);
             if (!m_hasFirstTouch) {
                 m_initTouchLocation = currTouchPos;
                 m_hasFirstTouch = true;
@@ -79,7 +79,7 @@ public class MPPHairStrandController: MonoBehaviour, ITouchReceiver {
         }
     }
 
-    public void OnTouchesReleased(List<TouchEvent> p_touchIndices) {
+    public void OnTouchesReleased(List<TouchEvent> p_touches) {
         // reset
         m_hasFirstTouch = false;
 

@@ -23,13 +23,13 @@ public class Draggable : MonoBehaviour, ITouchReceiver {
 	protected float m_deletionRadius = 100f;
 	protected float m_screenEdgePctg = 1f;
 
-	public bool OnTouchesBegan(List<TouchEvent> p_touchIndices) {
+	public bool OnTouchesBegan(List<TouchEvent> p_touches) {
 		if(m_mainCam.GetComponent<MPPCameraManager>().CurrentZoom != ZoomLevel.Third) {
 			return true;
 		}
 		
 		if(!m_isDragging) {
-			TouchEvent _t = p_touchIndices[0];
+			TouchEvent _t = p_touches[0];
 			Vector3 _v3 = Camera.main.ScreenToWorldPoint(_t.TouchPos);
 			
 			if(m_collider.OverlapPoint(_v3) && !EventSystem.current.IsPointerOverGameObject(_t.TouchID)){
@@ -49,9 +49,9 @@ public class Draggable : MonoBehaviour, ITouchReceiver {
 		return true;
 	}
 
-	public void OnTouchesHeld(List<TouchEvent> p_touchIndices) {
+	public void OnTouchesHeld(List<TouchEvent> p_touches) {
 		if(m_isDragging) {
-			foreach(TouchEvent _t in p_touchIndices){
+			foreach(TouchEvent _t in p_touches){
 				if(_t.TouchID != m_touchID){continue;}
 
 				Vector3 _v3 = m_mainCam.ScreenToWorldPoint(_t.TouchPos);
@@ -102,7 +102,7 @@ public class Draggable : MonoBehaviour, ITouchReceiver {
 		}
 	}
 
-	public void OnTouchesReleased(List<TouchEvent> p_touchIndices) {
+	public void OnTouchesReleased(List<TouchEvent> p_touches) {
 		Debug.Log("Draggable OnTouchesReleased");
 		if(m_isDragging) {
 			m_isDragging = false;

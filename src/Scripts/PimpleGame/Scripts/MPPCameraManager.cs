@@ -82,17 +82,17 @@ public class MPPCameraManager : MonoBehaviour, ITouchReceiver {
     }
 
     #region input handling functions
-    public bool OnTouchesBegan(List<TouchEvent> p_touchIndices) {
-        return OnTouchesBegan(p_touchIndices, false);
+    public bool OnTouchesBegan(List<TouchEvent> p_touches) {
+        return OnTouchesBegan(p_touches, false);
     }
 
-    public bool OnTouchesBegan(List<TouchEvent> p_touchIndices, bool p_override) {
+    public bool OnTouchesBegan(List<TouchEvent> p_touches, bool p_override) {
         if (!m_canMoveOrZoom && !p_override) {
             return true;
         }
 
-        TouchEvent eTouchEvent = p_touchIndices[0];
-        foreach (TouchEvent eTEvent in p_touchIndices) {
+        TouchEvent eTouchEvent = p_touches[0];
+        foreach (TouchEvent eTEvent in p_touches) {
             m_touchesOnScreen.Add(eTEvent);
         }
 
@@ -175,16 +175,16 @@ public class MPPCameraManager : MonoBehaviour, ITouchReceiver {
         return true;
     }
 
-    public void OnTouchesHeld(List<TouchEvent> p_touchIndices) {
-        if (!m_canMoveOrZoom || p_touchIndices.Count < 1 || IsPointerOverUIObject()) {
+    public void OnTouchesHeld(List<TouchEvent> p_touches) {
+        if (!m_canMoveOrZoom || p_touches.Count < 1 || IsPointerOverUIObject()) {
             return;
         }
 
-        TouchEvent eTouchEvent = p_touchIndices[0];
-        for (int i = 0; i < p_touchIndices.Count; i++) {
+        TouchEvent eTouchEvent = p_touches[0];
+        for (int i = 0; i < p_touches.Count; i++) {
             for (int j = 0; j < m_touchesOnScreen.Count; j++) {
-                if (m_touchesOnScreen[j].TouchID == p_touchIndices[i].TouchID) {
-                    m_touchesOnScreen[j] = p_touchIndices[i];
+                if (m_touchesOnScreen[j].TouchID == p_touches[i].TouchID) {
+                    m_touchesOnScreen[j] = p_touches[i];
                 }
             }
         }
@@ -216,19 +216,19 @@ public class MPPCameraManager : MonoBehaviour, ITouchReceiver {
         }
     }
 
-    public void OnTouchesReleased(List<TouchEvent> p_touchIndices) {
+    public void OnTouchesReleased(List<TouchEvent> p_touches) {
         if (!m_canMoveOrZoom) {
             return;
         }
 
         //Remove all from our list
-        foreach (TouchEvent eTEvent in p_touchIndices) {
+        foreach (TouchEvent eTEvent in p_touches) {
             m_touchesOnScreen.RemoveAll((item) => { return item.TouchID == eTEvent.TouchID; });
         }
 
         //Set new one if needed
         if (m_currentZoom == ZoomLevel.Second) {
-            foreach (TouchEvent eTEvent in p_touchIndices) {
+            foreach (TouchEvent eTEvent in p_touches) {
                 if (eTEvent.TouchID == m_panTouchID) {
                     if (m_touchesOnScreen.Count > 0) {
                         SetNewPanTouch(m_touchesOnScreen[0]);

@@ -139,11 +139,11 @@ public class MPPConjoinedTwinsWH : MPPWhitehead
         m_hurtcount = 0;
     }
 
-    public override bool OnTouchesBegan(List<TouchEvent> p_touchIndices)
+    public override bool OnTouchesBegan(List<TouchEvent> p_touches)
     {
         if (m_isActive)
         {
-            foreach (var touchIndex in p_touchIndices)
+            foreach (var touchIndex in p_touches)
             {
                 Vector2 touch = m_camera.ScreenToWorldPoint(touchIndex.TouchPos);
 
@@ -167,17 +167,17 @@ public class MPPConjoinedTwinsWH : MPPWhitehead
         return true;
     }
 
-    public override void OnTouchesHeld(List<TouchEvent> p_touchIndices)
+    public override void OnTouchesHeld(List<TouchEvent> p_touches)
     {
         if (m_isActive)
         {
             // If there are two fingers on the phone screen
-            if (p_touchIndices.Count == 2)
+            if (p_touches.Count == 2)
             {
                 if (!m_isPinching) // Initialization - Performed once
                 {
-                    m_firstTouchLocation1 = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
-                    m_firstTouchLocation2 = m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+                    m_firstTouchLocation1 = m_camera.ScreenToWorldPoint(p_touches[0].TouchPos);
+                    m_firstTouchLocation2 = m_camera.ScreenToWorldPoint(p_touches[1].TouchPos);
                     m_initialDistance = Vector2.Distance(m_firstTouchLocation1, m_firstTouchLocation2);
                     m_timeOfFirstTouch = Time.time;
 
@@ -186,7 +186,7 @@ public class MPPConjoinedTwinsWH : MPPWhitehead
                 }
 
                 // If the fingers are on the pimple area, do nothing
-                foreach (var touch in p_touchIndices)
+                foreach (var touch in p_touches)
                 {
                     Vector2 touchPos = m_camera.ScreenToWorldPoint(touch.TouchPos);
 
@@ -197,10 +197,10 @@ public class MPPConjoinedTwinsWH : MPPWhitehead
                 }
 
                 // Check if were pinching the pimple
-                if (p_touchIndices.Count == 2 && !m_pimplePinched)
+                if (p_touches.Count == 2 && !m_pimplePinched)
                 {
-                    Vector2 position1 = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
-                    Vector2 position2 = m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+                    Vector2 position1 = m_camera.ScreenToWorldPoint(p_touches[0].TouchPos);
+                    Vector2 position2 = m_camera.ScreenToWorldPoint(p_touches[1].TouchPos);
 
                     float currentDistance = Vector2.Distance(position1, position2);
 

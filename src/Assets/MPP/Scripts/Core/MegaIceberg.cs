@@ -81,14 +81,14 @@ public class MegaIceberg : Blackhead
         m_kernel.gameObject.SetActive(false);
     }
 
-    public override bool OnTouchesBegan(List<TouchEvent> p_touchIndices)
+    public override bool OnTouchesBegan(List<TouchEvent> p_touches)
     {
         // Only activate the pimple if is the Megaberg is active
         if (m_isActive)
         {
             if (m_popProgress == 0)
             {
-                foreach (var touchIndex in p_touchIndices)
+                foreach (var touchIndex in p_touches)
                 {
                     Vector2 touch = m_camera.ScreenToWorldPoint(touchIndex.TouchPos);
 
@@ -103,7 +103,7 @@ public class MegaIceberg : Blackhead
             }
             else if (m_popProgress >= 1)
             {
-                foreach (var touchIndex in p_touchIndices)
+                foreach (var touchIndex in p_touches)
                 {
                     Vector2 touch = m_camera.ScreenToWorldPoint(touchIndex.TouchPos);
                     

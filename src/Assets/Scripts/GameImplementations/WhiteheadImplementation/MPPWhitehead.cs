@@ -122,12 +122,12 @@ public class MPPWhitehead : PimpleImpl, ITouchReceiver
     {
     }
 
-    public virtual bool OnTouchesBegan(List<TouchEvent> p_touchIndices)
+    public virtual bool OnTouchesBegan(List<TouchEvent> p_touches)
     {
         if (!m_isActive)
             return true;
 
-        foreach (TouchEvent touch in p_touchIndices)
+        foreach (TouchEvent touch in p_touches)
         {
             if (m_innerCollider.OverlapPoint(m_camera.ScreenToWorldPoint(touch.TouchPos)))
             {
@@ -139,23 +139,23 @@ public class MPPWhitehead : PimpleImpl, ITouchReceiver
         return true;
     }
 
-    public virtual void OnTouchesHeld(List<TouchEvent> p_touchIndices)
+    public virtual void OnTouchesHeld(List<TouchEvent> p_touches)
     {
         if (!m_isActive)
             return;
 
         //record the starting positions when a new two-finger pinch begins
-        if (p_touchIndices.Count == 2 && !m_isPinching)
+        if (p_touches.Count == 2 && !m_isPinching)
         {
-            m_firstTouchLocation1 = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
-            m_firstTouchLocation2 = m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+            m_firstTouchLocation1 = m_camera.ScreenToWorldPoint(p_touches[0].TouchPos);
+            m_firstTouchLocation2 = m_camera.ScreenToWorldPoint(p_touches[1].TouchPos);
             m_initialDistance = Vector2.Distance(m_firstTouchLocation1, m_firstTouchLocation2);
             m_timeOfFirstTouch = Time.time;
             m_pimplePinched = false;
             m_isPinching = true;
         }
 
-        foreach (TouchEvent touch in p_touchIndices)
+        foreach (TouchEvent touch in p_touches)
         {
             if (m_innerCollider.OverlapPoint(m_camera.ScreenToWorldPoint(touch.TouchPos)))
             {
@@ -165,10 +165,10 @@ public class MPPWhitehead : PimpleImpl, ITouchReceiver
         }
 
         //exit if still not 2 touches or pimple is already pinched
-        if (p_touchIndices.Count == 2 && !m_pimplePinched)
+        if (p_touches.Count == 2 && !m_pimplePinched)
         {
-            Vector2 pinchLocation1 = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
-            Vector2 pinchLocation2 = m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+            Vector2 pinchLocation1 = m_camera.ScreenToWorldPoint(p_touches[0].TouchPos);
+            Vector2 pinchLocation2 = m_camera.ScreenToWorldPoint(p_touches[1].TouchPos);
             float pinchDistance = Vector2.Distance(pinchLocation1, pinchLocation2);
 
             Debug.DrawLine(pinchLocation1, pinchLocation2, Color.black);
@@ -238,7 +238,7 @@ public class MPPWhitehead : PimpleImpl, ITouchReceiver
         }
     }
 
-    public virtual void OnTouchesReleased(List<TouchEvent> p_touchIndices)
+    public virtual void OnTouchesReleased(List<TouchEvent> p_touches)
     {
         m_isPinching = false;
     }

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// </summary>
 public interface ITouchReceiver
 {
-    bool OnTouchesBegan(List<TouchEvent> p_touchIndices);
-    void OnTouchesHeld(List<TouchEvent> p_touchIndices);
-    void OnTouchesReleased(List<TouchEvent> p_touchIndices);
+    bool OnTouchesBegan(List<TouchEvent> p_touches);
+    void OnTouchesHeld(List<TouchEvent> p_touches);
+    void OnTouchesReleased(List<TouchEvent> p_touches);
 }

@@ -33,27 +33,27 @@ public class MPPInputManager : MonoSingleton<MPPInputManager> {
         }
     }
 
-    public void DispatchNewTouches(List<TouchEvent> p_touchIndices) {
+    public void DispatchNewTouches(List<TouchEvent> p_touches) {
         int i = m_touchReceivers.Count;
         while (--i > -1) { //dispatch recently added receivers first
-            bool goDeep = m_touchReceivers[i].OnTouchesBegan(p_touchIndices);
+            bool goDeep = m_touchReceivers[i].OnTouchesBegan(p_touches);
             if(!goDeep) {
                 break;
             }
         }
     }
 
-    public void DispatchReleasedTouches(List<TouchEvent> p_touchIndices) { 
+    public void DispatchReleasedTouches(List<TouchEvent> p_touches) { 
         int i = -1;
         while (++i < m_touchReceivers.Count) {
-            m_touchReceivers[i].OnTouchesReleased(p_touchIndices);
+            m_touchReceivers[i].OnTouchesReleased(p_touches);
         }
     }
 
-    public void DispatchHeldTouches(List<TouchEvent> p_touchIndices) {
+    public void DispatchHeldTouches(List<TouchEvent> p_touches) {
         int i = -1;
         while (++i < m_touchReceivers.Count) {
-            m_touchReceivers[i].OnTouchesHeld(p_touchIndices);
+            m_touchReceivers[i].OnTouchesHeld(p_touches);
         }
     }
 

@@ -103,14 +103,14 @@ public class MPPEasyCheeseWH : MPPWhitehead
         MonoSingleton<MPPInputManager>.instance.RemoveReceiver(this);
     }
 
-    public override bool OnTouchesBegan(List<TouchEvent> p_touchIndices)
+    public override bool OnTouchesBegan(List<TouchEvent> p_touches)
     {
         if (!m_isActive)
         {
             return true;
         }
 
-        foreach(TouchEvent touch in p_touchIndices)
+        foreach(TouchEvent touch in p_touches)
         {
             Vector2 currentPoint = m_camera.ScreenToWorldPoint(touch.TouchPos);
             if (m_innerCollider.OverlapPoint(currentPoint))
@@ -122,22 +122,22 @@ public class MPPEasyCheeseWH : MPPWhitehead
 
         return true;
     }
-    public override void OnTouchesHeld(List<TouchEvent> p_touchIndices)
+    public override void OnTouchesHeld(List<TouchEvent> p_touches)
     {
         if (!m_isActive)
         {
             return;
         }
-        if (p_touchIndices.Count == 2 && !m_isPinching)
+        if (p_touches.Count == 2 && !m_isPinching)
         {
-            m_firstTouchLocation1 = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
-            m_firstTouchLocation2 = m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+            m_firstTouchLocation1 = m_camera.ScreenToWorldPoint(p_touches[0].TouchPos);
+            m_firstTouchLocation2 = m_camera.ScreenToWorldPoint(p_touches[1].TouchPos);
             m_initialDistance = Vector2.Distance(m_firstTouchLocation1, m_firstTouchLocation2);
             m_timeOfFirstTouch = Time.time;
             m_pimplePinched = false;
             m_isPinching = true;
         }
-        foreach (TouchEvent touch in p_touchIndices)
+        foreach (TouchEvent touch in p_touches)
         {
             // If we hit the middle of the pimple, it's a hurt
             Vector2 currentPoint = m_camera.ScreenToWorldPoint(touch.TouchPos);
@@ -148,10 +148,10 @@ public class MPPEasyCheeseWH : MPPWhitehead
             }
         }
 
-        if (p_touchIndices.Count == 2 && !m_pimplePinched)
+        if (p_touches.Count == 2 && !m_pimplePinched)
         {
-            Vector2 point1 = m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
-            Vector2 point2 = m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+            Vector2 point1 = m_camera.ScreenToWorldPoint(p_touches[0].TouchPos);
+            Vector2 point2 = m_camera.ScreenToWorldPoint(p_touches[1].TouchPos);
 
             float fDistance = Vector2.Distance(point1, point2);
 

@@ -78,7 +78,7 @@ public class MPPMegaTarToothpaste : Blackhead
         this.m_ultKernel.ResetFromStart(true);
     }
 
-    public override bool OnTouchesBegan(List<TouchEvent> p_touchIndices)
+    public override bool OnTouchesBegan(List<TouchEvent> p_touches)
     {
         if (!this.m_isActive)
         {
@@ -86,7 +86,7 @@ public class MPPMegaTarToothpaste : Blackhead
         }
         if (this.m_popProgress > 0)
         {
-            foreach (TouchEvent touchEvent in p_touchIndices)
+            foreach (TouchEvent touchEvent in p_touches)
             {
                 if (this.m_centerCollider.OverlapPoint(this.m_camera.ScreenToWorldPoint(touchEvent.TouchPos)))
                 {
@@ -104,7 +104,7 @@ public class MPPMegaTarToothpaste : Blackhead
         return true;
     }
 
-    public override void OnTouchesHeld(List<TouchEvent> p_touchIndices)
+    public override void OnTouchesHeld(List<TouchEvent> p_touches)
     {
         if (!this.m_isActive)
         {
@@ -112,15 +112,15 @@ public class MPPMegaTarToothpaste : Blackhead
         }
         if (!this.m_isPinching)
         {
-            this.m_prevTouchLocFinger1 = this.m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
+            this.m_prevTouchLocFinger1 = this.m_camera.ScreenToWorldPoint(p_touches[0].TouchPos);
             this.m_timeOfFirstTouch = Time.time;
             this.m_pimplePinched = false;
             this.m_isPinching = true;
-            if (p_touchIndices.Count == 2)
+            if (p_touches.Count == 2)
             {
-                this.m_prevTouchLocFinger2 = this.m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+                this.m_prevTouchLocFinger2 = this.m_camera.ScreenToWorldPoint(p_touches[1].TouchPos);
                 this.m_initialDistance = Vector2.Distance(this.m_prevTouchLocFinger1, this.m_prevTouchLocFinger2);
-            } else if (p_touchIndices.Count == 1)
+            } else if (p_touches.Count == 1)
             {
                 this.m_initYFingerPos = this.m_prevTouchLocFinger1.y;
                 this.m_lastYFingerPos = this.m_initYFingerPos;
@@ -131,7 +131,7 @@ public class MPPMegaTarToothpaste : Blackhead
         {
             return;
         }
-        if (p_touchIndices.Count == 1 && this.m_pusIsOut)
+        if (p_touches.Count == 1 && this.m_pusIsOut)
         {
             if (this.m_yPullDistances.Length != 3)
             {
@@ -142,7 +142,7 @@ public class MPPMegaTarToothpaste : Blackhead
                 Debug.Log("Hurt while Pus Out, return");
                 return;
             }
-            foreach (TouchEvent touchEvent in p_touchIndices)
+            foreach (TouchEvent touchEvent in p_touches)
             {
                 if (this.m_centerCollider.OverlapPoint(this.m_camera.ScreenToWorldPoint(touchEvent.TouchPos)))
                 {
@@ -161,7 +161,7 @@ public class MPPMegaTarToothpaste : Blackhead
                 Debug.Log("Kernel can't be pulled yet");
                 return;
             }
-            this.m_currentTouchLocFinger1 = this.m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
+            this.m_currentTouchLocFinger1 = this.m_camera.ScreenToWorldPoint(p_touches[0].TouchPos);
             float fingerY = this.m_currentTouchLocFinger1.y;
             if (fingerY > this.m_lastYFingerPos)
             {
@@ -212,9 +212,9 @@ public class MPPMegaTarToothpaste : Blackhead
                     Debug.Log("Minimum pull registered, m_kernelLengthPulled");
                 }
             }
-        } else if (p_touchIndices.Count == 2 && this.m_prevTouchLocFinger1 != this.m_prevTouchLocFinger2 && !this.m_pusIsOut)
+        } else if (p_touches.Count == 2 && this.m_prevTouchLocFinger1 != this.m_prevTouchLocFinger2 && !this.m_pusIsOut)
         {
-            foreach (TouchEvent touchEvent2 in p_touchIndices)
+            foreach (TouchEvent touchEvent2 in p_touches)
             {
                 if (this.m_centerCollider.OverlapPoint(this.m_camera.ScreenToWorldPoint(touchEvent2.TouchPos)))
                 {
@@ -222,8 +222,8 @@ public class MPPMegaTarToothpaste : Blackhead
                     return;
                 }
             }
-            this.m_currentTouchLocFinger1 = this.m_camera.ScreenToWorldPoint(p_touchIndices[0].TouchPos);
-            this.m_currentTouchLocFinger2 = this.m_camera.ScreenToWorldPoint(p_touchIndices[1].TouchPos);
+            this.m_currentTouchLocFinger1 = this.m_camera.ScreenToWorldPoint(p_touches[0].TouchPos);
+            this.m_currentTouchLocFinger2 = this.m_camera.ScreenToWorldPoint(p_touches[1].TouchPos);
             this.m_currentdistance = Vector2.Distance(this.m_currentTouchLocFinger1, this.m_currentTouchLocFinger2);
             if (this.m_currentdistance > this.m_primaryCollider.radius)
             {
@@ -264,10 +264,10 @@ public class MPPMegaTarToothpaste : Blackhead
         }
     }
 
-    public override void OnTouchesReleased(List<TouchEvent> p_touchIndices)
+    public override void OnTouchesReleased(List<TouchEvent> p_touches)
     {
-        base.OnTouchesReleased(p_touchIndices);
-        foreach (TouchEvent touchEvent in p_touchIndices)
+        base.OnTouchesReleased(p_touches);
+        foreach (TouchEvent touchEvent in p_touches)
         {
             if (this.m_hurtFingerID == touchEvent.TouchID)
             {
